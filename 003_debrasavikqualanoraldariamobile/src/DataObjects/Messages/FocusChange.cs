@@ -1,0 +1,7 @@
+namespace de.brasavik.qualanor.aldaria.mobile.DataObjects.Messages;
+
+public enum FocusChange
+{
+    Focus,
+    Unfocus
+}

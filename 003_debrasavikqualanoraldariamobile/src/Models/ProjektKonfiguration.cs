@@ -1,0 +1,23 @@
+using CommunityToolkit.Datasync.Client;
+using CommunityToolkit.Datasync.Client.Http;
+using CommunityToolkit.Datasync.Client.Offline;
+using de.brasavik.qualanor.aldaria.mobile.Models;
+using Newtonsoft.Json;
+
+namespace de.brasavik.qualanor.aldaria.mobile.Models
+{
+    /// <summary>
+    /// Not registered in any context shown here, so it is neither pulled nor stored.
+    /// </summary>
+    public class ProjektKonfiguration : ServiceTableData
+    {
+        public string? Item_ID { get; set; }
+
+        public string? Bezeichnung { get; set; }
+        public string? Firma { get; set; }
+        public string? Kundennummer { get; set; }
+
+        public int? SpulenCount { get; set; }
+        public System.Guid? User_SID { get; set; }
+    }
+}

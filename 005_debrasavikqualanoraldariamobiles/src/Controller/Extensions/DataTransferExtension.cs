@@ -1,0 +1,221 @@
+using de.brasavik.common.mobile.service;
+using de.brasavik.qualanor.renvizo.data.Models;
+using de.brasavik.qualanor.aldaria.mobile.service.data;
+using de.brasavik.qualanor.aldaria.mobile.service.data.Models;
+using Newtonsoft.Json;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using System.Web;
+using System.Web.Http;
+
+namespace de.brasavik.qualanor.aldaria.mobile.service.Controller.Extensions
+{
+    public static class DataTransferExtension
+    {
+        public static async Task PushFreimeldungMessage(this TableControllerBase<FreimeldungMessage> tableControllerBase, Guid messageId)
+        {
+            DataContext dataContext = (DataContext)tableControllerBase.DataContext;
+            var user_sid = dataContext.GetUserId(HttpContext.Current.User.Identity);
+            if (!user_sid.HasValue)
+            {
+                throw new ArgumentException("HttpContext specifies no valid SID");
+            }
+            FreimeldungMessage message = dataContext.FreimeldungMessage.Single(b => b.Message_ID == messageId);
+
+            using (var webDb = new qualanor.renvizo.data.DataContext("ConnectionString", user_sid.Value.ToString()))
+            {
+                Freimeldung freimeldung = webDb.Freimeldung.Create();
+
+                freimeldung.Freimeldungsnummer = $"mobil - {Guid.NewGuid().ToString().ToUpper()}";
+                freimeldung.Projekt_ID = message.Projekt_ID;
+                freimeldung.Spulennummern = message.Spulennummern;
+                ((qualanor.renvizo.data.EntityBase)freimeldung).UserCreated = user_sid.Value.ToString();
+
+                webDb.Freimeldung.Add(freimeldung);
+                await webDb.SaveChangesAsync();
+            }
+        }
+
+        public static async Task PushMaterialverbrauchMessage(this TableControllerBase<MaterialverbrauchMessage> tableControllerBase, Guid messageId)
+        {
+            DataContext dataContext = (DataContext)tableControllerBase.DataContext;
+            var user_sid = dataContext.GetUserId(HttpContext.Current.User.Identity);
+            if (!user_sid.HasValue)
+            {
+                throw new ArgumentException("HttpContext specifies no valid SID");
+            }
+            MaterialverbrauchMessage message = dataContext.MaterialverbrauchMessage.Single(b => b.Message_ID == messageId);
+
+            using (var webDb = new qualanor.renvizo.data.DataContext("ConnectionString", user_sid.Value.ToString()))
+            {
+                MaterialverbrauchJournal materialverbrauchJournal = webDb.MaterialverbrauchJournal.Create();
+
+                materialverbrauchJournal.ID = Guid.NewGuid();
+                materialverbrauchJournal.Spulennummer = message.Spulennummer;
+                materialverbrauchJournal.Bewegungsnummer = message.Bewegungsnummer;
+                materialverbrauchJournal.Datum = message.Datum;
+                materialverbrauchJournal.Verbrauch = message.Verbrauch;
+                materialverbrauchJournal.Projekt_ID = message.Projekt_ID;
+                ((qualanor.renvizo.data.EntityBase)materialverbrauchJournal).UserCreated = user_sid.Value.ToString();
+
+                webDb.MaterialverbrauchJournal.Add(materialverbrauchJournal);
+                await webDb.SaveChangesAsync();
+            }
+        }
+
+        public static async Task PushProjektSpuleDeleteMessage(this TableControllerBase<ProjektSpuleDeleteMessage> tableControllerBase, Guid messageId)
+        {
+            DataContext dataContext = (DataContext)tableControllerBase.DataContext;
+            var user_sid = dataContext.GetUserId(HttpContext.Current.User.Identity);
+            if (!user_sid.HasValue)
+            {
+                throw new ArgumentException("HttpContext specifies no valid SID");
+            }
+            ProjektSpuleDeleteMessage message = dataContext.ProjektSpuleDeleteMessage.Single(b => b.Message_ID == messageId);
+            using (var webDb = new qualanor.renvizo.data.DataContext("ConnectionString", user_sid.Value.ToString()))
+            {
+                var spuleDb = webDb.ProjektSpule.SingleOrDefault(x => x.Projekt_ID == message.Projekt_ID && x.Spulennummer == message.Spulennummer && x.Bewegungsnummer == message.Bewegungsnummer);
+                webDb.ProjektSpule.Remove(spuleDb);
+                await webDb.SaveChangesAsync();
+            }
+        }
+
+        public static async Task PushProjektSpuleAddMessage(this TableControllerBase<ProjektSpuleAddMessage> tableControllerBase, Guid messageId)
+        {
+            DataContext dataContext = (DataContext)tableControllerBase.DataContext;
+            var user_sid = dataContext.GetUserId(HttpContext.Current.User.Identity);
+            if (!user_sid.HasValue)
+            {
+                throw new ArgumentException("HttpContext specifies no valid SID");
+            }
+            ProjektSpuleAddMessage message = dataContext.ProjektSpuleAddMessage.Single(b => b.Message_ID == messageId);
+            
+            using (var webDb = new qualanor.renvizo.data.DataContext("ConnectionString", user_sid.Value.ToString()))
+            {
+                var spulen = JsonConvert.DeserializeObject<List<string>>(message.Spulennummern);
+
+                var kundennummern = webDb.UserCredits.Where(x => x.User_SID == user_sid && x.Anwendungsrecht_ID == RenviZoAnwendungsrechte.SpulenstammdatenUndMietstatus && webDb.UserCredits.Any(y => y.User_SID == user_sid && y.Kundennummer == x.Kundennummer && (y.Anwendungsrecht_ID == RenviZoAnwendungsrechte.Projektadministration || y.Anwendungsrecht_ID == RenviZoAnwendungsrechte.Projektverwaltung))).Select(x => x.Kundennummer).Distinct().ToList();
+                var projekt = webDb.Projekt.Where(x => x.ID == message.Projekt_ID).SingleOrDefault();
+
+                foreach (var spulennummer in spulen)
+                {
+                    var spulenlieferung = webDb.Spulenlieferung.Where(x => x.Spulennummer == spulennummer && x.Entlastungsdatum == null && x.Freimeldungsdatum == null).SingleOrDefault();
+                    if (spulenlieferung?.KundennummerKunde == projekt?.Kundennummer)
+                    {
+                        if (kundennummern.Contains(spulenlieferung?.KundennummerKunde))
+                        {
+                            var spuleDb = webDb.ProjektSpule.SingleOrDefault(x => x.Spulennummer == spulenlieferung.Spulennummer && x.Bewegungsnummer == spulenlieferung.Bewegungsnummer);
+                            if (spuleDb != null)
+                            {
+                                if (spuleDb.Projekt_ID == message.Projekt_ID)
+                                {
+                                    continue;
+                                }
+                                webDb.ProjektSpule.Remove(spuleDb);
+                            }
+                            var projektSpule = webDb.ProjektSpule.Create();
+                            projektSpule.Projekt_ID = message.Projekt_ID;
+                            projektSpule.Spulennummer = spulenlieferung.Spulennummer;
+                            projektSpule.Bewegungsnummer = spulenlieferung.Bewegungsnummer;
+                            webDb.ProjektSpule.Add(projektSpule);
+                        }
+                    }                       
+                }
+                await webDb.SaveChangesAsync();
+            }
+        }
+
+
+        public static async Task PushSpuleStandortMessage(this TableControllerBase<SpuleStandortMessage> tableControllerBase, Guid messageId)
+        {
+            DataContext dataContext = (DataContext)tableControllerBase.DataContext;
+            var user_sid = dataContext.GetUserId(HttpContext.Current.User.Identity);
+            if (!user_sid.HasValue)
+            {
+                throw new ArgumentException("HttpContext specifies no valid SID");
+            }
+            SpuleStandortMessage message = dataContext.SpuleStandortMessage.Single(b => b.Message_ID == messageId);
+
+            using (var webDb = new qualanor.renvizo.data.DataContext("ConnectionString", user_sid.Value.ToString()))
+            {
+                var spulenlieferung = webDb.Spulenlieferung.Where(x => x.Spulennummer == message.Spulennummer && x.Entlastungsdatum == null).SingleOrDefault();
+                if (spulenlieferung != null)
+                {
+                    var db = webDb.SpulenlieferungStandort.Where(x => x.Spulennummer == spulenlieferung.Spulennummer && x.Bewegungsnummer == spulenlieferung.Bewegungsnummer).OrderByDescending(x => x.Datum).ToList();
+                    int i = 0;
+                    while (i < db.Count && message.Datum.CompareTo(db.ElementAt(i).Datum) < 0) { i++; }
+                    if (i > 0)
+                    {
+                        if (db.ElementAt(i - 1).Adresse.Laengengrad.HasValue && db.ElementAt(i - 1).Adresse.Breitengrad.HasValue)
+                        {
+                            db.ElementAt(i - 1).AbstandZumLetztenStandortInMeter = Helper.KoordinatenHelper.GetDistanzInGanzenMetern((decimal)message.Breitengrad, (decimal)message.Laengengrad, (decimal)db.ElementAt(i - 1).Adresse.Breitengrad.Value, (decimal)db.ElementAt(i - 1).Adresse.Laengengrad.Value);
+                        }
+                        else
+                        {
+                            var folgeKoordinaten = Helper.KoordinatenHelper.GetFirstKoordinaten(db.ElementAt(i - 1).Adresse.Strasse + " " + db.ElementAt(i - 1).Adresse.Hausnummer + ", "
+                                                                     + db.ElementAt(i - 1).Adresse.PLZ + " " + db.ElementAt(i - 1).Adresse.Ort + ", "
+                                                                     + db.ElementAt(i - 1).Adresse.Land_ID);
+                            db.ElementAt(i - 1).AbstandZumLetztenStandortInMeter = folgeKoordinaten == null ? (int?)null : Helper.KoordinatenHelper.GetDistanzInGanzenMetern((decimal)message.Breitengrad, (decimal)message.Laengengrad, (decimal)folgeKoordinaten.Latitude, (decimal)folgeKoordinaten.Longitude);
+                        }
+                    }
+
+                    Adresse adresse = webDb.Adresse.Create();
+                    adresse.ID = Guid.NewGuid();
+                    adresse.Strasse = message.Strasse;
+                    adresse.Hausnummer = message.Hausnummer;
+                    adresse.PLZ = message.PLZ;
+                    adresse.Ort = message.Ort;
+                    adresse.Land_ID = message.Land;
+                    adresse.Laengengrad = message.Laengengrad;
+                    adresse.Breitengrad = message.Breitengrad;
+                    ((qualanor.renvizo.data.EntityBase)adresse).UserCreated = user_sid.Value.ToString();
+                    webDb.Adresse.Add(adresse);
+
+                    var spulenlieferungStandort = webDb.SpulenlieferungStandort.Create();
+                    spulenlieferungStandort.Adresse_ID = adresse.ID;
+                    spulenlieferungStandort.Bewegungsnummer = spulenlieferung.Bewegungsnummer;
+                    spulenlieferungStandort.Spulennummer = spulenlieferung.Spulennummer;
+                    spulenlieferungStandort.Datum = message.Datum;
+                    spulenlieferungStandort.ErfassendesSystem = SpulenlieferungStandortErfassendesSystem.AldaRia;
+                    GoogleApi.Entities.Common.Location koordinaten = null;
+                    if (i < db.Count)
+                    {
+                        if (db.ElementAt(i).Adresse.Laengengrad.HasValue && db.ElementAt(i).Adresse.Breitengrad.HasValue)
+                        {
+                            spulenlieferungStandort.AbstandZumLetztenStandortInMeter = Helper.KoordinatenHelper.GetDistanzInGanzenMetern((decimal)db.ElementAt(i).Adresse.Breitengrad.Value, (decimal)db.ElementAt(i).Adresse.Laengengrad.Value, (decimal)message.Breitengrad, (decimal)message.Laengengrad);
+                        }
+                        else
+                        {
+                            koordinaten = Helper.KoordinatenHelper.GetFirstKoordinaten(db.ElementAt(i).Adresse.Strasse + " " + db.ElementAt(i).Adresse.Hausnummer + ", "
+                                                                     + db.ElementAt(i).Adresse.PLZ + " " + db.ElementAt(i).Adresse.Ort + ", "
+                                                                     + db.ElementAt(i).Adresse.Land_ID);
+                            spulenlieferungStandort.AbstandZumLetztenStandortInMeter = koordinaten == null ? (int?)null : Helper.KoordinatenHelper.GetDistanzInGanzenMetern((decimal)koordinaten.Latitude, (decimal)koordinaten.Longitude, (decimal)message.Breitengrad, (decimal)message.Laengengrad);
+                        }
+                    }
+                    webDb.SpulenlieferungStandort.Add(spulenlieferungStandort);
+                    await webDb.SaveChangesAsync();
+                }
+            }
+        }
+
+        public static async Task PushLogoutMessage(this TableControllerBase<LogoutMessage> tableControllerBase, Guid messageId)
+        {
+            DataContext dataContext = (DataContext)tableControllerBase.DataContext;
+            var user_sid = dataContext.GetUserId(HttpContext.Current.User.Identity);
+            if (!user_sid.HasValue)
+            {
+                throw new ArgumentException("HttpContext specifies no valid SID");
+            }
+            LogoutMessage message = dataContext.LogoutMessage.Single(b => b.Message_ID == messageId);
+
+            var publicKey = dataContext.UserPublicKey.SingleOrDefault(x => x.User_SID == message.User_SID && x.Key == message.PublicKey);
+            if(publicKey != null)
+            {
+                publicKey.LogoutDatum = message.Datum;
+                await dataContext.SaveChangesAsync();
+            }
+        }
+    }
+}
