@@ -7,9 +7,6 @@ namespace de.brasavik.qualanor.renvizo.data
     using de.brasavik.qualanor.renvizo.data.Views;
     using de.brasavik.qualanor.renvizo.data.Models;
     using de.brasavik.qualanor.renvizo.data.Models.Auth;
-    using de.brasavik.qualanor.renvizo.data.Models.Email;
-    using de.brasavik.qualanor.renvizo.data.Models.Notification;
-    using de.brasavik.qualanor.renvizo.data.Utilities;
 
 	public partial class DataContext : System.Data.Entity.DbContext
 	{
