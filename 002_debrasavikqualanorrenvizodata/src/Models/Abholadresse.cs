@@ -15,7 +15,6 @@ namespace de.brasavik.qualanor.renvizo.data.Models
 		/// <summary>
 		/// Parses case-insensitively; an unknown name throws.
 		/// </summary>
-		[NotMapped]
 		public string StatusString { get { return Status.ToString(); } set { Status = (AbholAdresseStatus)Enum.Parse(typeof(AbholAdresseStatus), value, true); } }
 		public AbholAdresseStatus Status { get; set; }
 		public string Bezeichnung { get; set; }

@@ -5,17 +5,15 @@ using System.ComponentModel.DataAnnotations.Schema;
 namespace de.brasavik.qualanor.renvizo.data.Models
 {
 	/// <summary>
-	/// Order header keyed by Bestellnummer. The String properties are unmapped wrappers around the
-	/// enum columns, and their setters throw on an unknown name.
+	/// Order header keyed by Bestellnummer. The String properties hold the enum columns by name,
+	/// and their setters throw on an unknown name.
 	/// </summary>
 	public class Bestellung : VersionedEntityBase
 	{
 		public string Bestellnummer { get; set; }
-		[NotMapped]
 		public string BestellstatusString { get { return Bestellstatus.ToString(); } set { Bestellstatus = (BestellungBestellstatus)Enum.Parse(typeof(BestellungBestellstatus), value, true); } }
 		public BestellungBestellstatus Bestellstatus { get; set; }
 		public DateTime Bestelldatum { get; set; }
-		[NotMapped]
 		public string BestellartString { get { return Bestellart.ToString(); } set { Bestellart = (BestellungBestellart)Enum.Parse(typeof(BestellungBestellart), value, true); } }
 		public BestellungBestellart Bestellart { get; set; }
 		/// <summary>

@@ -17,9 +17,8 @@ namespace de.brasavik.qualanor.renvizo.data.Models
 		public virtual Artikel Artikel { get; set; }
 		public int Bestellmenge { get; set; }
 		/// <summary>
-		/// Not stored; it converts to and from Status by enum name.
+		/// Stored in the Status column; it converts to and from Status by enum name.
 		/// </summary>
-		[NotMapped]
 		public string StatusString { get { return Status.ToString(); } set { Status = (BestellungBestellpositionStatus)Enum.Parse(typeof(BestellungBestellpositionStatus), value, true); } }
 		public BestellungBestellpositionStatus Status { get; set; }
 		public virtual System.Collections.Generic.ICollection<BestellungLieferposition> Lieferpositionen { get; set; }

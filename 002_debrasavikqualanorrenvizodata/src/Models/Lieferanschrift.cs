@@ -16,7 +16,6 @@ namespace de.brasavik.qualanor.renvizo.data.Models
 		/// <summary>
 		/// The setter throws on a name not in LieferanschriftStatus.
 		/// </summary>
-		[NotMapped]
 		public string StatusString { get { return Status.ToString(); } set { Status = (LieferanschriftStatus)Enum.Parse(typeof(LieferanschriftStatus), value, true); } }
 		public LieferanschriftStatus Status { get; set; }
 		public string Bezeichnung { get; set; }

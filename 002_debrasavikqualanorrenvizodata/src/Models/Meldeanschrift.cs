@@ -16,7 +16,6 @@ namespace de.brasavik.qualanor.renvizo.data.Models
 		/// The name parse ignores case, so "aktiv" sets Aktiv.
 		/// </summary>
 		public enum StatusEnum { Aktiv, Inaktiv }
-		[NotMapped]
 		public string StatusString { get { return Status.ToString(); } set { Status = (Meldeanschrift.StatusEnum)Enum.Parse(typeof(StatusEnum), value, true); } }
 		public Meldeanschrift.StatusEnum Status { get; set; }
 		public string Bezeichnung { get; set; }

@@ -11,12 +11,10 @@ namespace de.brasavik.qualanor.renvizo.data.Models
 		public int Quittung_ID { get; set; }
 		public QuittungParameterQuittungsreport Quittungsreport { get; set; }
 		/// <summary>
-		/// Unmapped name wrappers; their setters throw on an unknown enum name.
+		/// Name wrappers stored in the enum columns; their setters throw on an unknown enum name.
 		/// </summary>
-		[NotMapped]
 		public string QuittungsreportString { get { return Quittungsreport.ToString(); } set { Quittungsreport = (QuittungParameterQuittungsreport)Enum.Parse(typeof(QuittungParameterQuittungsreport), value, true); } }
 		public QuittungParameterRolle Rolle { get; set; }
-		[NotMapped]
 		public string RolleString { get { return Rolle.ToString(); } set { Rolle = (QuittungParameterRolle)Enum.Parse(typeof(QuittungParameterRolle), value, true); } }
 		public bool HideReferenzfeld1 { get; set; }
 		public bool HideReferenzfeld2 { get; set; }

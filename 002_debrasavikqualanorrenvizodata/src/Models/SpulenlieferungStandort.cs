@@ -20,9 +20,8 @@ namespace de.brasavik.qualanor.renvizo.data.Models
 		/// </summary>
 		public int? AbstandZumLetztenStandortInMeter { get; set; }
 		/// <summary>
-		/// Not stored; it parses case-insensitively and throws on an unknown system name.
+		/// Stored in the ErfassendesSystem column; it parses case-insensitively and throws on an unknown system name.
 		/// </summary>
-		[NotMapped]
 		public string ErfassendesSystemString { get { return ErfassendesSystem.ToString(); } set { ErfassendesSystem = (SpulenlieferungStandortErfassendesSystem)Enum.Parse(typeof(SpulenlieferungStandortErfassendesSystem), value, true); } }
 		public SpulenlieferungStandortErfassendesSystem ErfassendesSystem { get; set; }
 	}
