@@ -76,7 +76,7 @@ namespace de.brasavik.qualanor.aldaria.mobile.service.Controller
             serializerSettings.Converters.Add(new DateTimeOffsetConverter());
             serializerSettings.Converters.Add(new DateTimeConverter());
             serializerSettings.Converters.Add(new DateTimeNullConverter());
-            serializerSettings.ContractResolver = new IgnorePropertiesResolver(new[] { "SigningKey", "Deleted" });
+            serializerSettings.ContractResolver = new IgnorePropertiesResolver(new[] { "SigningKey", "Id", "Version", "UpdatedAt", "Deleted", "CreatedAt" });
 
             var message = Newtonsoft.Json.JsonConvert.SerializeObject(m, serializerSettings);
             var bytesMessage = System.Text.Encoding.UTF8.GetBytes(message);

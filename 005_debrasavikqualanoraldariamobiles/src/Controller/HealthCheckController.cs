@@ -32,16 +32,16 @@ namespace de.brasavik.qualanor.aldaria.mobile.service.Controller
     {
       public SettingsValidator()
       {
-        this.RuleFor(x => x["MS_SigningKey"]).NotEmpty();
-        this.RuleFor(x => x["EMA_RuntimeUrl"]).NotEmpty();
-        this.RuleFor(x => x["MS_NotificationHubName"]).NotEmpty();
-        this.RuleFor(x => x["SigningKey"]).NotEmpty();
-        this.RuleFor(x => x["ValidAudience"]).NotEmpty();
-        this.RuleFor(x => x["ValidIssuer"]).NotEmpty();
-        this.RuleFor(x => x["ClientApiKey"]).NotEmpty();
-        this.RuleFor(x => x["HealthCheckSecret"]).NotEmpty();
+        this.RuleFor(x => x["MS_SigningKey"]).NotEmpty().OverridePropertyName("MS_SigningKey");
+        this.RuleFor(x => x["EMA_RuntimeUrl"]).NotEmpty().OverridePropertyName("EMA_RuntimeUrl");
+        this.RuleFor(x => x["MS_NotificationHubName"]).NotEmpty().OverridePropertyName("MS_NotificationHubName");
+        this.RuleFor(x => x["SigningKey"]).NotEmpty().OverridePropertyName("SigningKey");
+        this.RuleFor(x => x["ValidAudience"]).NotEmpty().OverridePropertyName("ValidAudience");
+        this.RuleFor(x => x["ValidIssuer"]).NotEmpty().OverridePropertyName("ValidIssuer");
+        this.RuleFor(x => x["ClientApiKey"]).NotEmpty().OverridePropertyName("ClientApiKey");
+        this.RuleFor(x => x["HealthCheckSecret"]).NotEmpty().OverridePropertyName("HealthCheckSecret");
         // MinimumVersion must parse as a System.Version, for example "1.2.3".
-        this.RuleFor(x => x["MinimumVersion"]).NotEmpty().Must(x => Version.TryParse(x, out _)).WithMessage("Invalid version string.");
+        this.RuleFor(x => x["MinimumVersion"]).NotEmpty().Must(x => Version.TryParse(x, out _)).WithMessage("Invalid version string.").OverridePropertyName("MinimumVersion");
       }
     }
 

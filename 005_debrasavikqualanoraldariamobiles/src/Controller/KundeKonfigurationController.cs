@@ -1,6 +1,6 @@
 using de.brasavik.qualanor.aldaria.mobile.service.data;
 using de.brasavik.qualanor.aldaria.mobile.service.data.Models;
-using de.brasavik.qualanor.aldaria.mobile.service.Controllers;
+using de.brasavik.common.mobile.service;
 using Microsoft.Azure.Mobile.Server;
 using Microsoft.Azure.Mobile.Server.Tables;
 using System.Linq;
@@ -12,7 +12,7 @@ using System.Web.Http.OData;
 namespace de.brasavik.qualanor.aldaria.mobile.service.Controller
 {
     [Authorize]
-    public class KundeKonfigurationController : ReadOnlyTableControllerBase2<KundeKonfiguration>
+    public class KundeKonfigurationController : ReadOnlyTableControllerBase<KundeKonfiguration>
     {
         /// <summary>
         /// This context is separate from DataContext and is used only to read UserCredits.

@@ -1,6 +1,6 @@
 using de.brasavik.qualanor.aldaria.mobile.service.data;
 using de.brasavik.qualanor.aldaria.mobile.service.data.Models;
-using de.brasavik.qualanor.aldaria.mobile.service.Controllers;
+using de.brasavik.common.mobile.service;
 using Microsoft.Azure.Mobile.Server;
 using Microsoft.Azure.Mobile.Server.Tables;
 using System.Web.Http;
@@ -12,7 +12,7 @@ namespace de.brasavik.qualanor.aldaria.mobile.service.Controller
     /// Any signed-in user can read every country row, because no per-user filter is applied here.
     /// </summary>
     [Authorize]
-    public class LandKonfigurationController : ReadOnlyTableControllerBase2<LandKonfiguration>
+    public class LandKonfigurationController : ReadOnlyTableControllerBase<LandKonfiguration>
     {
         protected override void Initialize(HttpControllerContext controllerContext)
         {

@@ -18,6 +18,7 @@ using Newtonsoft.Json;
 using System.Text;
 using de.brasavik.qualanor.aldaria.mobile.service.Controller.Extensions;
 using Newtonsoft.Json.Serialization;
+using System.Web.Http.OData;
 
 namespace de.brasavik.qualanor.aldaria.mobile.service.Controller
 {
@@ -98,12 +99,12 @@ namespace de.brasavik.qualanor.aldaria.mobile.service.Controller
 
 
       var signedHash = Convert.FromBase64String(item.SigningKey);
-      // The signature covers the item's JSON without SigningKey and Deleted, using the custom date
+      // The signature covers the item's JSON without SigningKey and the system properties, using the custom date
       // converters. Any change to this serialization breaks every client signature.
       var message = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(item, new JsonSerializerSettings()
       {
         Converters = { new DateTimeOffsetConverter(), new DateTimeConverter()},
-        ContractResolver = new IgnorePropertiesResolver(new[] { "SigningKey", "Deleted" })
+        ContractResolver = new IgnorePropertiesResolver(new[] { "SigningKey", "Id", "Version", "UpdatedAt", "Deleted", "CreatedAt" })
       }));
 
       // Fails unless one of the remaining keys validates the signature. The client gets 400.

@@ -8,12 +8,12 @@ using Microsoft.Azure.Mobile.Server;
 using de.brasavik.common.mobile.service.helper;
 using de.brasavik.qualanor.aldaria.mobile.service.data;
 using de.brasavik.qualanor.aldaria.mobile.service.data.Models;
-using de.brasavik.qualanor.aldaria.mobile.service.Controllers;
+using de.brasavik.common.mobile.service;
 
 namespace de.brasavik.qualanor.aldaria.mobile.service.Controller
 {
     [Authorize]
-    public class ProjektController : ReadOnlyTableControllerBase2<Projekt>
+    public class ProjektController : ReadOnlyTableControllerBase<Projekt>
     {
         DataContext db;
 
@@ -57,7 +57,7 @@ namespace de.brasavik.qualanor.aldaria.mobile.service.Controller
     }
 
     [Authorize]
-    public class ProjektKonfigurationController : ReadOnlyTableControllerBase2<ProjektKonfiguration>
+    public class ProjektKonfigurationController : ReadOnlyTableControllerBase<ProjektKonfiguration>
     {
         DataContext db;
 

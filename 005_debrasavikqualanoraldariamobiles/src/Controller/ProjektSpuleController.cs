@@ -1,5 +1,5 @@
 using de.brasavik.common.mobile.service.helper;
-using de.brasavik.qualanor.aldaria.mobile.service.Controllers;
+using de.brasavik.common.mobile.service;
 using de.brasavik.qualanor.aldaria.mobile.service.data;
 using de.brasavik.qualanor.aldaria.mobile.service.data.Models;
 using Microsoft.Azure.Mobile.Server.Config;
@@ -18,7 +18,7 @@ namespace de.brasavik.qualanor.aldaria.mobile.service.Controller
     /// user.
     /// </summary>
     [Authorize]
-    public class ProjektSpuleController : ReadOnlyTableControllerBase2<ProjektSpule>
+    public class ProjektSpuleController : ReadOnlyTableControllerBase<ProjektSpule>
     {
         DataContext db;
         public ProjektSpuleController() : base()

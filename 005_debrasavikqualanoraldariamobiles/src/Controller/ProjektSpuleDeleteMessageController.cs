@@ -9,11 +9,7 @@ using System.Web.Http.Results;
 using Microsoft.Azure.Mobile.Server.Tables;
 using de.brasavik.qualanor.aldaria.mobile.service.Controller.Extensions;
 using System.Web.Http.Controllers;
-using Microsoft.Azure.NotificationHubs;
 using System.Collections.Generic;
-using de.brasavik.qualanor.aldaria.mobile.service.Controller.Helper;
-using Microsoft.Azure.Devices.Common;
-using de.brasavik.qualanor.aldaria.mobile.service.Helper.Converters;
 using Newtonsoft.Json;
 using System;
 using System.Security.Claims;
@@ -25,7 +21,6 @@ using System.Linq;
 using de.brasavik.common.mobile.service;
 using System.Data.SqlTypes;
 using de.brasavik.qualanor.renvizo.data.Models;
-using de.brasavik.qualanor.renvizo.data;
 
 namespace de.brasavik.qualanor.aldaria.mobile.service.Controller
 {

@@ -9,11 +9,7 @@ using System.Web.Http.Results;
 using Microsoft.Azure.Mobile.Server.Tables;
 using de.brasavik.qualanor.aldaria.mobile.service.Controller.Extensions;
 using System.Web.Http.Controllers;
-using Microsoft.Azure.NotificationHubs;
 using System.Collections.Generic;
-using de.brasavik.qualanor.aldaria.mobile.service.Controller.Helper;
-using Microsoft.Azure.Devices.Common;
-using de.brasavik.qualanor.aldaria.mobile.service.Helper.Converters;
 using Newtonsoft.Json;
 using System;
 using System.Security.Cryptography;
@@ -87,13 +83,13 @@ namespace de.brasavik.qualanor.aldaria.mobile.service.Controller
             DataContext.Set<UserPublicKey>().RemoveRange(oldKeys);
             DataContext.SaveChanges();
 
-            // The signature covers the JSON of the item without SigningKey and Deleted, using the
+            // The signature covers the JSON of the item without SigningKey and the system properties, using the
             // same date converters. The client must serialise the item identically, since any
             // change to the property set or the date format breaks every signature.
             var tmp = JsonConvert.SerializeObject(item, new JsonSerializerSettings()
             {
                 Converters = new List<JsonConverter>() { new DateTimeOffsetConverter(), new DateTimeConverter() },
-                ContractResolver = new IgnorePropertiesResolver(new[] { "SigningKey", "Deleted" })
+                ContractResolver = new IgnorePropertiesResolver(new[] { "SigningKey", "Id", "Version", "UpdatedAt", "Deleted", "CreatedAt" })
             });
 
 

@@ -8,13 +8,13 @@ using System.Web.Http;
 using System.Web.Http.Controllers;
 using System.Web.Http.OData;
 
-namespace de.brasavik.qualanor.aldaria.mobile.service.Controllers
+namespace de.brasavik.common.mobile.service
 {
   /// <summary>
   /// Base for tables the app may only read. Insert, update and delete all answer 403 Forbidden with
   /// a German message, so only the inherited reads reach the database.
   /// </summary>
-  public abstract class ReadOnlyTableControllerBase2<TData> : TableControllerBase<TData> where TData : SysPropsBase
+  public abstract class ReadOnlyTableControllerBase<TData> : TableControllerBase<TData> where TData : SysPropsBase
   {
     protected override Task<TData> InsertAsync(TData item)
     {

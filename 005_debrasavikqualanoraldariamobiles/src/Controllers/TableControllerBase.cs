@@ -13,7 +13,7 @@ using de.brasavik.qualanor.aldaria.mobile.service.data;
 using de.brasavik.qualanor.aldaria.mobile.service.Properties;
 using de.brasavik.common.mobile.service.data;
 
-namespace de.brasavik.qualanor.aldaria.mobile.service.Controllers
+namespace de.brasavik.common.mobile.service
 {
   /// <summary>
   /// Shared table controller. Every public action except Delete waits for the configured test delay

@@ -1,5 +1,6 @@
 using de.brasavik.common.mobile.service;
 using de.brasavik.qualanor.renvizo.data.Models;
+using de.brasavik.qualanor.renvizo.data.Models.RALRANOR;
 using de.brasavik.qualanor.aldaria.mobile.service.data;
 using de.brasavik.qualanor.aldaria.mobile.service.data.Models;
 using Newtonsoft.Json;
@@ -26,14 +27,42 @@ namespace de.brasavik.qualanor.aldaria.mobile.service.Controller.Extensions
 
             using (var webDb = new qualanor.renvizo.data.DataContext("ConnectionString", user_sid.Value.ToString()))
             {
-                Freimeldung freimeldung = webDb.Freimeldung.Create();
+                RALRANOR_Freimeldung freimeldung = webDb.RALRANOR_Freimeldung.Create();
 
-                freimeldung.Freimeldungsnummer = $"mobil - {Guid.NewGuid().ToString().ToUpper()}";
-                freimeldung.Projekt_ID = message.Projekt_ID;
-                freimeldung.Spulennummern = message.Spulennummern;
+                freimeldung.Freimeldedatum = message.Freimeldedatum;
+                freimeldung.Kundennummer = message.Kundennummer;
+                freimeldung.Herkunftssystem = "aldaRia";
+                freimeldung.Sprache = message.Sprache == "en" ? RALRANOR_Freimeldung.FreimeldungSprache.Englisch : RALRANOR_Freimeldung.FreimeldungSprache.Deutsch;
+                freimeldung.Freimelder = new RALRANOR_FreimeldungFreimelder { Name = message.FreimelderName, Email = message.FreimelderEmail, Telefon = message.FreimelderTelefon };
+                freimeldung.Abholdaten = new RALRANOR_FreimeldungAbholdaten
+                {
+                    AdresseName = message.AbholdatenAdresseName,
+                    AdresseNameZusatz = message.AbholdatenAdresseNameZusatz,
+                    Strasse = message.AbholdatenStrasse,
+                    Hausnummer = message.AbholdatenHausnummer,
+                    LKZ = message.AbholdatenLKZ,
+                    PLZ = message.AbholdatenPLZ,
+                    Ort = message.AbholdatenOrt,
+                    Bemerkung = message.AbholdatenBemerkung,
+                    AnsprechpartnerName = message.AbholdatenAnsprechpartnerName,
+                    AnsprechpartnerTelefon = message.AbholdatenAnsprechpartnerTelefon,
+                    AnsprechpartnerEmail = message.AbholdatenAnsprechpartnerEmail,
+                    AbholzeitMontagBisDonnerstagVon = message.AbholdatenAbholzeitMontagBisDonnerstagVon,
+                    AbholzeitMontagBisDonnerstagBis = message.AbholdatenAbholzeitMontagBisDonnerstagBis,
+                    AbholzeitFreitagVon = message.AbholdatenAbholzeitFreitagVon,
+                    AbholzeitFreitagBis = message.AbholdatenAbholzeitFreitagBis,
+                    SpaetesterAbholtermin = message.AbholdatenSpaetesterAbholtermin,
+                    Ladehilfen = new List<RALRANOR_FreimeldungLadehilfe>(),
+                };
+                if (!string.IsNullOrEmpty(message.Ladehilfe))
+                {
+                    freimeldung.Abholdaten.Ladehilfen.Add(new RALRANOR_FreimeldungLadehilfe { Ladehilfe = message.Ladehilfe });
+                }
+                // Positionen holds the app's JSON list of {Spulennummer, QUALANORType, Menge}.
+                freimeldung.Positionen = JsonConvert.DeserializeObject<List<RALRANOR_FreimeldungPosition>>(message.Positionen ?? "[]");
                 ((qualanor.renvizo.data.EntityBase)freimeldung).UserCreated = user_sid.Value.ToString();
 
-                webDb.Freimeldung.Add(freimeldung);
+                webDb.RALRANOR_Freimeldung.Add(freimeldung);
                 await webDb.SaveChangesAsync();
             }
         }
@@ -77,8 +106,11 @@ namespace de.brasavik.qualanor.aldaria.mobile.service.Controller.Extensions
             using (var webDb = new qualanor.renvizo.data.DataContext("ConnectionString", user_sid.Value.ToString()))
             {
                 var spuleDb = webDb.ProjektSpule.SingleOrDefault(x => x.Projekt_ID == message.Projekt_ID && x.Spulennummer == message.Spulennummer && x.Bewegungsnummer == message.Bewegungsnummer);
-                webDb.ProjektSpule.Remove(spuleDb);
-                await webDb.SaveChangesAsync();
+                if (spuleDb != null)
+                {
+                    webDb.ProjektSpule.Remove(spuleDb);
+                    await webDb.SaveChangesAsync();
+                }
             }
         }
 
@@ -174,11 +206,11 @@ namespace de.brasavik.qualanor.aldaria.mobile.service.Controller.Extensions
                     webDb.Adresse.Add(adresse);
 
                     var spulenlieferungStandort = webDb.SpulenlieferungStandort.Create();
-                    spulenlieferungStandort.Adresse_ID = adresse.ID;
+                    spulenlieferungStandort.Adresse = adresse;
                     spulenlieferungStandort.Bewegungsnummer = spulenlieferung.Bewegungsnummer;
                     spulenlieferungStandort.Spulennummer = spulenlieferung.Spulennummer;
                     spulenlieferungStandort.Datum = message.Datum;
-                    spulenlieferungStandort.ErfassendesSystem = SpulenlieferungStandortErfassendesSystem.AldaRia;
+                    spulenlieferungStandort.ErfassendesSystem = SpulenlieferungStandortErfassendesSystem.aldaRia;
                     GoogleApi.Entities.Common.Location koordinaten = null;
                     if (i < db.Count)
                     {
@@ -210,12 +242,12 @@ namespace de.brasavik.qualanor.aldaria.mobile.service.Controller.Extensions
             }
             LogoutMessage message = dataContext.LogoutMessage.Single(b => b.Message_ID == messageId);
 
-            var publicKey = dataContext.UserPublicKey.SingleOrDefault(x => x.User_SID == message.User_SID && x.Key == message.PublicKey);
-            if(publicKey != null)
+            // Every login adds a row, so the same key can have several.
+            foreach (var publicKey in dataContext.UserPublicKey.Where(x => x.User_SID == message.User_SID && x.Key == message.PublicKey).ToList())
             {
                 publicKey.LogoutDatum = message.Datum;
-                await dataContext.SaveChangesAsync();
             }
+            await dataContext.SaveChangesAsync();
         }
     }
 }
