@@ -56,6 +56,7 @@ namespace SqlServer.StandIn
 
             // R6: OFFSET n ROWS FETCH NEXT m ROWS ONLY -> LIMIT m OFFSET n   (manifest token 2012)
             s = Regex.Replace(s, @"OFFSET\s+(?<o>\S+?)\s+ROWS\s+FETCH\s+NEXT\s+(?<n>\S+?)\s+ROWS\s+ONLY", "LIMIT ${n} OFFSET ${o}", O);
+            s = Regex.Replace(s, @"OFFSET\s+(?<o>\S+?)\s+ROWS\b(?!\s+FETCH)", "LIMIT -1 OFFSET ${o}", O);
 
             // R7: SELECT [DISTINCT] TOP (n) ... -> SELECT [DISTINCT] ... LIMIT n   (at the end of the same SELECT)
             s = RewriteTop(s);
