@@ -4,9 +4,10 @@ using de.brasavik.qualanor.aldaria.mobile.ViewModels;
 
 public partial class AppShell : Shell
 {
-	public AppShell()
+	public AppShell(AppShellViewModel viewmodel)
 	{
-		// Sets no BindingContext; the XAML bindings expect an AppShellViewModel.
 		this.InitializeComponent();
+		BindingContext = viewmodel;
+		viewmodel.NavigationService.SetFlyoutItem(FlyoutItem);
 	}
 }

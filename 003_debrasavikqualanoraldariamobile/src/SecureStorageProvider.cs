@@ -32,6 +32,11 @@ namespace de.brasavik.qualanor.aldaria.mobile
                         }
                         i++;
                     } while (claimAR != null);
+                    string? friendlyName = await SecureStorage.Default.GetAsync("userclaim.friendly_name");
+                    if (friendlyName != null)
+                    {
+                        claims.Add(new UserClaim() { Type = "friendly_name", Value = friendlyName });
+                    }
                     // The stored userID must parse as a Guid. A failure here is caught and yields
                     // null.
                     return new MobileAppUser(Guid.Parse(await SecureStorage.Default.GetAsync("userID")), authToken, claims);
@@ -49,10 +54,10 @@ namespace de.brasavik.qualanor.aldaria.mobile
         {
             try
             {
-                await SecureStorage.Default.SetAsync("userID", user.UserId.ToString());
-                await SecureStorage.Default.SetAsync("token", user.AuthenticationToken);
                 if (user!=null)
                 {
+                    await SecureStorage.Default.SetAsync("userID", user.UserId.ToString());
+                    await SecureStorage.Default.SetAsync("token", user.AuthenticationToken);
                     foreach (var claim in user.UserClaims)
                     {
                         // The storage key is "userclaim." plus the claim type, so a later claim of

@@ -25,6 +25,7 @@ static class DeviceServices
         Hook(typeof(DeviceInfo), "SetCurrent", new DeviceInfoService(d));
         Hook(typeof(DeviceDisplay), "SetCurrent", new DeviceDisplayService(d));
         Hook(typeof(Browser), "SetDefault", new BrowserService(host));
+        DependencyService.Register<Microsoft.Maui.Controls.Internals.IFontNamedSizeService, FontNamedSizeService>();
         if (_patched) return;
         _patched = true;
         var harmony = new Harmony("MauiHost");
@@ -152,4 +153,12 @@ sealed class DeviceDisplayService(HeadlessDevice d) : IDeviceDisplay
 sealed class BrowserService(HeadlessHost host) : IBrowser
 {
     public Task<bool> OpenAsync(Uri uri, BrowserLaunchOptions options) { host.OpenedUris.Add(uri); return Task.FromResult(true); }
+}
+
+/// <summary>Named font sizes (FontSize="Medium") as a phone would answer them.</summary>
+#pragma warning disable CS0612, CS0618
+sealed class FontNamedSizeService : Microsoft.Maui.Controls.Internals.IFontNamedSizeService
+{
+    public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes)
+        => size switch { NamedSize.Micro => 10, NamedSize.Small => 14, NamedSize.Large => 22, _ => 17 };
 }

@@ -103,6 +103,10 @@ namespace de.brasavik.qualanor.aldaria.mobile.Models
         {
             public string SigningKey { get; set; }
         }
+
+        public interface IReadTable
+        {
+        }
     }
 
     /// <summary>

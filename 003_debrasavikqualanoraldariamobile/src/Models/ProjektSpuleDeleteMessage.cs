@@ -1,5 +1,3 @@
-using AppDbContext;
-
 namespace de.brasavik.qualanor.aldaria.mobile.Models;
 
 public class ProjektSpuleDeleteMessage : ServiceTableData

@@ -1,8 +1,6 @@
-using AppDbContext;
-
 namespace de.brasavik.qualanor.aldaria.mobile.Models;
 
-public class SpuleStandortMessage : ServiceTableData, IMessage
+public class SpuleStandortMessage : ServiceTableData, AppDbContext.IMessage
 {
 	public SpuleStandortMessage()
 	{
@@ -37,5 +35,21 @@ public class SpuleStandortMessage : ServiceTableData, IMessage
 	public Guid User_SID { get; set; }
 
 	// Security
+	public string SigningKey { get; set; }
+}
+
+public class OldSpuleStandortMessage : OldTableData
+{
+	public Guid Message_ID { get; set; }
+	public string Spulennummer { get; set; }
+	public DateTimeOffset Datum { get; set; }
+	public string Strasse { get; set; }
+	public string Hausnummer { get; set; }
+	public string PLZ { get; set; }
+	public string Ort { get; set; }
+	public string Land { get; set; }
+	public decimal Laengengrad { get; set; }
+	public decimal Breitengrad { get; set; }
+	public Guid User_SID { get; set; }
 	public string SigningKey { get; set; }
 }

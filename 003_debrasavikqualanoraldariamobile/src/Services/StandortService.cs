@@ -1,5 +1,6 @@
 using de.brasavik.qualanor.aldaria.mobile.DataObjects;
 using de.brasavik.qualanor.aldaria.mobile.Models;
+using CommunityToolkit.Datasync.Client.Offline;
 using qualanor.aldariaMaui.Services;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Maui.ApplicationModel;

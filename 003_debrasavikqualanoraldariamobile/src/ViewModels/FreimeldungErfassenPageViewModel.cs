@@ -142,7 +142,7 @@ namespace de.brasavik.qualanor.aldaria.mobile.ViewModels
                 {
                     { "page", PageEnum.Freimeldung }
                 };
-                await NavigationService.GoToModulaPageAsync("SpuleMultiScannenPage", animate: true, args: navigationParameter);
+                await NavigationService.GoToModulaPageAsync("SpuleMultiScannenPage", animate: true, parameters: navigationParameter);
             }
             else
             {
@@ -182,7 +182,7 @@ namespace de.brasavik.qualanor.aldaria.mobile.ViewModels
             {
                 { "page", PageEnum.Freimeldung }
             };
-            await NavigationService.GoToAsync("SpuleMultiAuswahlPage", animate: true, args: navigationParameter);
+            await NavigationService.GoToAsync("SpuleMultiAuswahlPage", animate: true, parameters: navigationParameter);
             _exclusiveAction.Release();
         }
 

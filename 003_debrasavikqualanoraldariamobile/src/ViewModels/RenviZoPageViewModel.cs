@@ -85,13 +85,18 @@ public partial class RenviZoPageViewModel : ViewModelBase
         if (!_exclusiveAction.Wait(0))
             return;
 
-        await tokenService.LogoutAsync();
+        try
+        {
+            await tokenService.LogoutAsync();
 
-        // A fresh login view model is resolved, and the login page replaces the whole shell as the
-        // window's root inside a new NavigationPage.
-        var loginpage = serviceProvider.GetRequiredService<LoginPageViewModel>();
-        App.Current!.Windows[0].Page = new NavigationPage(new LoginPage(loginpage));
-
-        _exclusiveAction.Release();
+            // A fresh login view model is resolved, and the login page replaces the whole shell as the
+            // window's root inside a new NavigationPage.
+            var loginpage = serviceProvider.GetRequiredService<LoginPageViewModel>();
+            App.Current!.Windows[0].Page = new NavigationPage(new LoginPage(loginpage));
+        }
+        finally
+        {
+            _exclusiveAction.Release();
+        }
     }
 }

@@ -10,7 +10,6 @@ namespace de.brasavik.qualanor.aldaria.mobile.ViewModels
     using CommunityToolkit.Mvvm.Messaging;
     using CommunityToolkit.Maui.Extensions;
     using de.brasavik.qualanor.aldaria.mobile.DataObjects.Messages;
-    using de.brasavik.qualanor.aldaria.mobile.Models.Core;
     using de.brasavik.qualanor.aldaria.mobile.Services;
     using de.brasavik.qualanor.aldaria.mobile.Utilities;
     using de.brasavik.qualanor.aldaria.mobile.ViewModels.Base;

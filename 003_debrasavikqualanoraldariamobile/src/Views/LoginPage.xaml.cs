@@ -3,7 +3,6 @@ using Microsoft.Maui.Platform;
 using System;
 using CommunityToolkit.Maui.Views;
 using de.brasavik.qualanor.aldaria.mobile.ViewModels;
-using de.brasavik.qualanor.aldaria.mobile.Views.Base;
 using de.brasavik.qualanor.aldaria.mobile.ViewModels.Base;
 using Microsoft.Maui.Controls.PlatformConfiguration.AndroidSpecific;
 

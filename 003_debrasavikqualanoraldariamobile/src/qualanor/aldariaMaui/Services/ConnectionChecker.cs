@@ -1,4 +1,4 @@
-using de.brasavik.common.mobile.service;
+using de.brasavik.qualanor.aldaria.mobile.Services;
 using Microsoft.Maui.Networking;
 
 namespace qualanor.aldariaMaui.Services
