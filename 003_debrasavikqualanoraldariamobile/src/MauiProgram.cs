@@ -57,6 +57,9 @@ public static class MauiProgram
         builder.Services.AddTransient<ImpressumPageViewModel>();
         builder.Services.AddTransient<UebersichtPageViewModel>();
         builder.Services.AddTransient<SpuleManuellPageViewModel>();
+        builder.Services.AddTransient<SpuleScannenPageViewModel>();
+        builder.Services.AddTransient<SpuleninfoPageViewModel>();
+        builder.Services.AddTransient<SpuleninfoVerbrauchPageViewModel>();
         builder.Services.AddTransient<FreimeldungErfassenPageViewModel>();
         builder.Services.AddTransient<FreimeldungAuftraggeberAnsprechpartnerPageViewModel>();
         builder.Services.AddTransient<FreimeldungOptionaleAngabenPageViewModel>();
@@ -70,6 +73,9 @@ public static class MauiProgram
         builder.Services.AddTransient<ImpressumPage>();
         builder.Services.AddTransient<UebersichtPage>();
         builder.Services.AddTransient<SpuleManuellPage>();
+        builder.Services.AddTransient<SpuleScannenPage>();
+        builder.Services.AddTransient<SpuleninfoPage>();
+        builder.Services.AddTransient<SpuleninfoVerbrauchPage>();
         builder.Services.AddTransient<FreimeldungErfassenPage>();
         builder.Services.AddTransient<FreimeldungAuftraggeberAnsprechpartnerPage>();
         builder.Services.AddTransient<ProjektePage>();
@@ -79,6 +85,9 @@ public static class MauiProgram
 
         // Pages pushed onto a tab; the tabs themselves are routes of the shell.
         Routing.RegisterRoute(nameof(FreimeldungAuftraggeberAnsprechpartnerPage), typeof(FreimeldungAuftraggeberAnsprechpartnerPage));
+        Routing.RegisterRoute(nameof(SpuleScannenPage), typeof(SpuleScannenPage));
+        Routing.RegisterRoute(nameof(SpuleninfoPage), typeof(SpuleninfoPage));
+        Routing.RegisterRoute(nameof(SpuleninfoVerbrauchPage), typeof(SpuleninfoVerbrauchPage));
 
         var app = builder.Build();
 

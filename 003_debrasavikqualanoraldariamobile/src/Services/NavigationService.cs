@@ -163,7 +163,7 @@ namespace de.brasavik.qualanor.aldaria.mobile.Services
 
         internal async Task OpenSpuleninfoPage(Dictionary<string, object> navParams)
         {
-            await Shell.Current.GoToAsync(nameof(Views.SpuleManuellPage), navParams);
+            await Shell.Current.GoToAsync(nameof(Views.SpuleninfoPage), navParams);
             await Task.CompletedTask;
         }
     }

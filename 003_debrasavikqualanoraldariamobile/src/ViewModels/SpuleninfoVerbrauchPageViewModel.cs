@@ -154,6 +154,7 @@ namespace de.brasavik.qualanor.aldaria.mobile.ViewModels
                 // The entry is added before the connection check, so the offline and online
                 // branches both work on the same local entry.
                 await this.context.MaterialverbrauchMessage.AddAsync(materialverbrauch);
+                await this.context.SaveChangesAsync();
 
                 if (!this.ConnectionChecker.IsConnected)
                 {
@@ -173,6 +174,7 @@ namespace de.brasavik.qualanor.aldaria.mobile.ViewModels
                     {
                     }
                 }
+                this.ShowLoadingView = false;
 
                 // "gebucht" is sent on both the offline and the online path, so the previous page
                 // learns of the booking either way.

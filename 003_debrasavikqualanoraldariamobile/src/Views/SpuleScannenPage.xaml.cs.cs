@@ -5,10 +5,11 @@ using ZXing.Net.Maui;
 
 public partial class SpuleScannenPage : ContentPage
 {
-    public SpuleScannenPage()
+    public SpuleScannenPage(SpuleScannenPageViewModel model)
     {
         // Must run first, because it creates ScannerView, which the options below are assigned to.
         InitializeComponent();
+        BindingContext = model;
 
         // Konfiguriere ZXing-Optionen
         ScannerView.Options = new BarcodeReaderOptions

@@ -1,0 +1,120 @@
+using CommunityToolkit.Mvvm.Input;
+using de.brasavik.qualanor.aldaria.mobile.Models;
+using de.brasavik.qualanor.aldaria.mobile.ViewModels;
+using de.brasavik.qualanor.aldaria.mobile.Views;
+using MauiHost;
+using Microsoft.Extensions.DependencyInjection;
+using ZXing.Net.Maui.Controls;
+
+namespace App.Tests;
+
+/// <summary>
+/// Jobs "look a drum up" (by number and by barcode) and "book consumption" on the drum tab, as spulen@ (Spulenstammdaten
+/// for customer 100001) with the demo drums 10000011 (500 m delivered, 320 m left, project Umspannwerk Nord) and
+/// 10005013 (1000 m, 650 m left, no project).
+/// </summary>
+[Collection("service")]
+public class SpuleTests(ServiceFixture service)
+{
+    [Fact]
+    public async Task Drum_number_shows_its_delivery_and_an_unknown_number_the_error()
+    {
+        using var s = await AppSession.LoggedInAsync("spulen@aldaria.example");
+        var manuell = await ManuellAsync(s);
+
+        manuell.Spulennummer = "99999999";
+        await manuell.UebernehmenCommand.ExecuteAsync(null);
+        var page = Assert.IsType<SpuleManuellPage>(s.Host.Realize());
+        Assert.Contains("Zu dieser Spulennummer wurde keine Spule gefunden.", HeadlessHost.Texts(page));
+
+        manuell.Spulennummer = "10000011";
+        await manuell.UebernehmenCommand.ExecuteAsync(null);
+        var texts = HeadlessHost.Texts(await InfoAsync(s)).ToList();
+        Assert.Superset(new HashSet<string> { "10000011", "Holztrommel", "NYY-J 4x150", "500 m", "320 m", "Umspannwerk Nord", "Verbrauch buchen" }, texts.ToHashSet());
+    }
+
+    [Fact]
+    public async Task Scanned_barcode_shows_the_drums_delivery()
+    {
+        using var s = await AppSession.LoggedInAsync("spulen@aldaria.example");
+        await (await ManuellAsync(s)).ScannenCommand.ExecuteAsync(null);
+        var page = Assert.IsType<SpuleScannenPage>(s.Host.Realize());
+        var scanner = (SpuleScannenPageViewModel)page.BindingContext;
+
+        var pixels = new ZXing.BarcodeWriterPixelData { Format = ZXing.BarcodeFormat.CODE_128, Options = new() { Width = 300, Height = 100, Margin = 10 } }.Write("10005013");
+        Assert.Single(page.FindByName<CameraBarcodeReaderView>("ScannerView").HandleFrame(pixels.Pixels, pixels.Width, pixels.Height));
+        await scanner.ScanCommand.ExecutionTask!;
+
+        var texts = HeadlessHost.Texts(await InfoAsync(s)).ToList();
+        Assert.Superset(new HashSet<string> { "10005013", "Stahltrommel", "NA2XS2Y 1x240", "1000 m", "650 m" }, texts.ToHashSet());
+    }
+
+    [Fact]
+    public async Task Consumption_is_checked_signed_stored_and_pushed()
+    {
+        using var s = await AppSession.LoggedInAsync("spulen@aldaria.example");
+        var verbrauch = await VerbrauchAsync(s, "10000011");
+
+        foreach (var (eingabe, fehler) in new[] { ("viel", "gültige Zahl"), ("321", "größer als die Restlänge") })
+        {
+            verbrauch.Verbrauch = eingabe;
+            await verbrauch.BuchenCommand.ExecuteAsync(null);
+            Assert.Contains(fehler, verbrauch.ErrorMessage);
+            Assert.IsType<SpuleninfoVerbrauchPage>(s.Host.Realize());
+        }
+        Assert.Empty(Journal("10000011"));
+
+        verbrauch.Verbrauch = "20";
+        await verbrauch.BuchenCommand.ExecuteAsync(null);
+        Assert.IsType<SpuleninfoPage>(s.Host.Realize());
+        Assert.Equal([20m], Journal("10000011"));
+        Assert.NotEmpty(service.Query("mobile", "SELECT SigningKey FROM aldaRia_MaterialverbrauchMessage WHERE Spulennummer = @p0", "10000011"));
+    }
+
+    [Fact]
+    public async Task Consumption_booked_offline_goes_with_the_next_sync()
+    {
+        using var s = await AppSession.LoggedInAsync("spulen@aldaria.example");
+        var verbrauch = await VerbrauchAsync(s, "10005013");
+
+        s.Host.Device.Online = false;
+        verbrauch.Verbrauch = "30";
+        await verbrauch.BuchenCommand.ExecuteAsync(null);
+        Assert.Contains(s.Host.Alerts, a => a.Title == "Keine Internetverbindung");
+        Assert.Empty(Journal("10005013"));
+
+        s.Host.Device.Online = true;
+        await s.Host.Services.GetRequiredService<AppDbContext>().SynchronizeAsync();
+        Assert.Equal([30m], Journal("10005013"));
+    }
+
+    List<decimal> Journal(string spulennummer)
+        => service.Query("dbo", "SELECT Verbrauch FROM MaterialverbrauchJournal WHERE Spulennummer = @p0", spulennummer).Select(Convert.ToDecimal).ToList();
+
+    /// <summary>The drum tab; waits out the entry's focus, which the page sets 500 ms after appearing through Shell.Current.</summary>
+    static async Task<SpuleManuellPageViewModel> ManuellAsync(AppSession s)
+    {
+        var page = Assert.IsType<SpuleManuellPage>(await s.Host.GoToAsync("///SpuleManuellPage"));
+        await Task.Delay(600);
+        return (SpuleManuellPageViewModel)page.BindingContext;
+    }
+
+    /// <summary>The info page shown, once it has read the drum.</summary>
+    static async Task<SpuleninfoPage> InfoAsync(AppSession s)
+    {
+        var page = Assert.IsType<SpuleninfoPage>(s.Host.Realize());
+        await (((SpuleninfoPageViewModel)page.BindingContext).AppearingCommand.ExecutionTask ?? Task.CompletedTask);
+        return page;
+    }
+
+    static async Task<SpuleninfoVerbrauchPageViewModel> VerbrauchAsync(AppSession s, string spulennummer)
+    {
+        var manuell = await ManuellAsync(s);
+        manuell.Spulennummer = spulennummer;
+        await manuell.UebernehmenCommand.ExecuteAsync(null);
+        await ((SpuleninfoPageViewModel)(await InfoAsync(s)).BindingContext).VerbrauchbuchenCommand.ExecuteAsync(null);
+        var verbrauch = (SpuleninfoVerbrauchPageViewModel)Assert.IsType<SpuleninfoVerbrauchPage>(s.Host.Realize()).BindingContext;
+        await (verbrauch.AppearingCommand.ExecutionTask ?? Task.CompletedTask);
+        return verbrauch;
+    }
+}
