@@ -59,8 +59,7 @@ public class SpuleTests(ServiceFixture service)
         {
             verbrauch.Verbrauch = eingabe;
             await verbrauch.BuchenCommand.ExecuteAsync(null);
-            Assert.Contains(fehler, verbrauch.ErrorMessage);
-            Assert.IsType<SpuleninfoVerbrauchPage>(s.Host.Realize());
+            Assert.Contains(HeadlessHost.Texts(Assert.IsType<SpuleninfoVerbrauchPage>(s.Host.Realize())), t => t.Contains(fehler));
         }
         Assert.Empty(Journal("10000011"));
 
