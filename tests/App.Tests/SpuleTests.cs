@@ -10,8 +10,8 @@ namespace App.Tests;
 
 /// <summary>
 /// Jobs "look a drum up" (by number and by barcode) and "book consumption" on the drum tab, as spulen@ (Spulenstammdaten
-/// for customer 100001) with the demo drums 10000011 (500 m delivered, 320 m left, project Umspannwerk Nord) and
-/// 10005013 (1000 m, 650 m left, no project).
+/// for customer 100001) with the demo drums 100000011 (500 m delivered, 320 m left, project Umspannwerk Nord) and
+/// 100005013 (1000 m, 650 m left, no project).
 /// </summary>
 [Collection("service")]
 public class SpuleTests(ServiceFixture service)
@@ -22,15 +22,15 @@ public class SpuleTests(ServiceFixture service)
         using var s = await AppSession.LoggedInAsync("spulen@aldaria.example");
         var manuell = await ManuellAsync(s);
 
-        manuell.Spulennummer = "99999999";
+        manuell.Spulennummer = "999999999";
         await manuell.UebernehmenCommand.ExecuteAsync(null);
         var page = Assert.IsType<SpuleManuellPage>(s.Host.Realize());
         Assert.Contains("Zu dieser Spulennummer wurde keine Spule gefunden.", HeadlessHost.Texts(page));
 
-        manuell.Spulennummer = "10000011";
+        manuell.Spulennummer = "100000011";
         await manuell.UebernehmenCommand.ExecuteAsync(null);
         var texts = HeadlessHost.Texts(await InfoAsync(s)).ToList();
-        Assert.Superset(new HashSet<string> { "10000011", "Holztrommel", "NYY-J 4x150", "500 m", "320 m", "Umspannwerk Nord", "Verbrauch buchen" }, texts.ToHashSet());
+        Assert.Superset(new HashSet<string> { "100000011", "Holztrommel", "NYY-J 4x150", "500 m", "320 m", "Umspannwerk Nord", "Verbrauch buchen" }, texts.ToHashSet());
     }
 
     [Fact]
@@ -41,19 +41,19 @@ public class SpuleTests(ServiceFixture service)
         var page = Assert.IsType<SpuleScannenPage>(s.Host.Realize());
         var scanner = (SpuleScannenPageViewModel)page.BindingContext;
 
-        var pixels = new ZXing.BarcodeWriterPixelData { Format = ZXing.BarcodeFormat.CODE_128, Options = new() { Width = 300, Height = 100, Margin = 10 } }.Write("10005013");
+        var pixels = new ZXing.BarcodeWriterPixelData { Format = ZXing.BarcodeFormat.CODE_128, Options = new() { Width = 300, Height = 100, Margin = 10 } }.Write("100005013");
         Assert.Single(page.FindByName<CameraBarcodeReaderView>("ScannerView").HandleFrame(pixels.Pixels, pixels.Width, pixels.Height));
         await scanner.ScanCommand.ExecutionTask!;
 
         var texts = HeadlessHost.Texts(await InfoAsync(s)).ToList();
-        Assert.Superset(new HashSet<string> { "10005013", "Stahltrommel", "NA2XS2Y 1x240", "1000 m", "650 m" }, texts.ToHashSet());
+        Assert.Superset(new HashSet<string> { "100005013", "Stahltrommel", "NA2XS2Y 1x240", "1000 m", "650 m" }, texts.ToHashSet());
     }
 
     [Fact]
     public async Task Consumption_is_checked_signed_stored_and_pushed()
     {
         using var s = await AppSession.LoggedInAsync("spulen@aldaria.example");
-        var verbrauch = await VerbrauchAsync(s, "10000011");
+        var verbrauch = await VerbrauchAsync(s, "100000011");
 
         foreach (var (eingabe, fehler) in new[] { ("viel", "gültige Zahl"), ("321", "größer als die Restlänge") })
         {
@@ -61,30 +61,30 @@ public class SpuleTests(ServiceFixture service)
             await verbrauch.BuchenCommand.ExecuteAsync(null);
             Assert.Contains(HeadlessHost.Texts(Assert.IsType<SpuleninfoVerbrauchPage>(s.Host.Realize())), t => t.Contains(fehler));
         }
-        Assert.Empty(Journal("10000011"));
+        Assert.Empty(Journal("100000011"));
 
         verbrauch.Verbrauch = "20";
         await verbrauch.BuchenCommand.ExecuteAsync(null);
         Assert.IsType<SpuleninfoPage>(s.Host.Realize());
-        Assert.Equal([20m], Journal("10000011"));
-        Assert.NotEmpty(service.Query("mobile", "SELECT SigningKey FROM aldaRia_MaterialverbrauchMessage WHERE Spulennummer = @p0", "10000011"));
+        Assert.Equal([20m], Journal("100000011"));
+        Assert.NotEmpty(service.Query("mobile", "SELECT SigningKey FROM aldaRia_MaterialverbrauchMessage WHERE Spulennummer = @p0", "100000011"));
     }
 
     [Fact]
     public async Task Consumption_booked_offline_goes_with_the_next_sync()
     {
         using var s = await AppSession.LoggedInAsync("spulen@aldaria.example");
-        var verbrauch = await VerbrauchAsync(s, "10005013");
+        var verbrauch = await VerbrauchAsync(s, "100005013");
 
         s.Host.Device.Online = false;
         verbrauch.Verbrauch = "30";
         await verbrauch.BuchenCommand.ExecuteAsync(null);
         Assert.Contains(s.Host.Alerts, a => a.Title == "Keine Internetverbindung");
-        Assert.Empty(Journal("10005013"));
+        Assert.Empty(Journal("100005013"));
 
         s.Host.Device.Online = true;
         await s.Host.Services.GetRequiredService<AppDbContext>().SynchronizeAsync();
-        Assert.Equal([30m], Journal("10005013"));
+        Assert.Equal([30m], Journal("100005013"));
     }
 
     List<decimal> Journal(string spulennummer)

@@ -53,7 +53,7 @@ public partial class SpuleManuellPageViewModel : ViewModelBase
     Task GoBack() => NavigationService.GoToAsync("///UebersichtPage");
 
     /// <summary>
-    /// The number must have eight digits (as the demo data's Seriennummer ranges) and lie in a range of a synced Seriennummer row.
+    /// The number must have nine digits and lie in a range of a synced Seriennummer row.
     /// </summary>
     [RelayCommand]
     async Task Uebernehmen()
@@ -72,7 +72,7 @@ public partial class SpuleManuellPageViewModel : ViewModelBase
                 ErrorMessage = Sprache.SpuleManuell_Error_EingabefehlerText;
                 return;
             }
-            if (nummer.Length != 8 || !nummer.All(char.IsDigit))
+            if (nummer.Length != 9 || !nummer.All(char.IsDigit))
             {
                 ErrorMessageTitle = Sprache.SpuleManuell_Error_UngueltigeSpulennummerTitel;
                 ErrorMessage = Sprache.SpuleManuell_Error_UngueltigeSpulennummerText;
