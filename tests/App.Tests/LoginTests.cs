@@ -1,9 +1,13 @@
 using de.brasavik.qualanor.aldaria.mobile;
+using de.brasavik.qualanor.aldaria.mobile.Models;
 using de.brasavik.qualanor.aldaria.mobile.ViewModels;
+using de.brasavik.qualanor.aldaria.mobile.Views;
+using MauiHost;
+using Microsoft.Extensions.DependencyInjection;
 
 namespace App.Tests;
 
-/// <summary>Job "log in" through the login page against the running service with its demo data.</summary>
+/// <summary>Jobs "log in" and "log out" through the login page and the menu against the running service with its demo data.</summary>
 [Collection("service")]
 public class LoginTests(ServiceFixture service)
 {
@@ -11,8 +15,62 @@ public class LoginTests(ServiceFixture service)
     public async Task Login_shows_the_shell_with_the_users_tabs_and_name()
     {
         using var session = await AppSession.LoggedInAsync("spulen@aldaria.example");
-        var shell = (AppShellViewModel)session.Host.Window.Page!.BindingContext;
-        Assert.False(string.IsNullOrEmpty(shell.UserFriendlyName));
-        Assert.NotNull(service.Url);
+        var shell = (AppShell)session.Host.Window.Page!;
+        Assert.Equal("Demo Spulen", ((AppShellViewModel)shell.BindingContext).UserFriendlyName);
+        Assert.Contains("Demo Spulen", HeadlessHost.Texts((Element)shell.FlyoutHeader));
+        var tabs = shell.Items[0].Items.Where(x => x.IsVisible).Select(x => x.Route).ToArray();
+        Assert.Equal(["UebersichtPage", "SpuleManuellPage", "StandortPage"], tabs);
+        Assert.IsType<UebersichtPage>(session.Host.CurrentPage);
+
+        // The first login filled the offline tables and fetched the postcode file.
+        using var scope = session.Host.Services.CreateScope();
+        Assert.NotEmpty(scope.ServiceProvider.GetRequiredService<AppDbContext>().Artikel.ToList());
+        Assert.NotEmpty(scope.ServiceProvider.GetRequiredService<AppDbContext>().LandKonfiguration.ToList());
+        Assert.NotEmpty(scope.ServiceProvider.GetRequiredService<PostleitzahlDbContext>().Postleitzahl.ToList());
+        Assert.Equal("100001", Assert.Single(scope.ServiceProvider.GetRequiredService<UserSpecificAppDbContext>().KundeKonfiguration.ToList()).Kundennummer);
+    }
+
+    [Fact]
+    public async Task Login_with_empty_or_wrong_password_shows_its_error()
+    {
+        using var session = new AppSession();
+        var login = (LoginPageViewModel)session.Host.CurrentPage!.BindingContext;
+        var keys = service.Query("mobile", "SELECT COUNT(*) FROM aldaRia_UserPublicKey")[0];
+
+        await session.LoginAsync(login, "spulen@aldaria.example", "");
+        Assert.Equal("E-Mail-Adresse oder Passwort ungültig.", login.ErrorMessage);
+        Assert.Contains(login.ErrorMessage, HeadlessHost.Texts(session.Host.CurrentPage!));
+        Assert.Empty(session.Host.Device.SecureStorage);
+
+        await session.LoginAsync(login, "spulen@aldaria.example", "falsch");
+        Assert.Equal("E-Mail-Adresse oder Passwort ungültig.", login.ErrorMessage);
+        Assert.IsType<LoginPage>(session.Host.CurrentPage);
+        Assert.Equal(keys, service.Query("mobile", "SELECT COUNT(*) FROM aldaRia_UserPublicKey")[0]);
+    }
+
+    [Fact]
+    public async Task Logout_from_the_account_page_and_from_the_menu_footer_signs_off_at_the_service()
+    {
+        using var session = await AppSession.LoggedInAsync("projektadmin@aldaria.example");
+        const string sid = "00000000-0000-4000-8000-000000000003";
+
+        var konto = (RenviZoPageViewModel)(await MenuTests.OpenAsync(session, "renviZo")).BindingContext;
+        Assert.Equal("Demo Projektadministration", konto.Name);
+        await konto.LogoutCommand.ExecuteAsync(null);
+        AssertLoggedOut(1);
+
+        var login = (LoginPageViewModel)session.Host.CurrentPage!.BindingContext;
+        await session.LoginAsync(login, "projektadmin@aldaria.example", ServiceFixture.Password);
+        var footer = (TapGestureRecognizer)((View)((AppShell)session.Host.Window.Page!).FlyoutFooter!).GestureRecognizers[0];
+        await ((CommunityToolkit.Mvvm.Input.IAsyncRelayCommand)footer.Command!).ExecuteAsync(footer.CommandParameter);
+        AssertLoggedOut(2);
+
+        void AssertLoggedOut(int messages)
+        {
+            Assert.IsType<LoginPage>(session.Host.CurrentPage);
+            Assert.Equal((long)messages, service.Query("mobile", "SELECT COUNT(*) FROM aldaRia_LogoutMessage WHERE User_SID = @p0", sid)[0]);
+            Assert.DoesNotContain(null, service.Query("mobile", "SELECT LogoutDatum FROM aldaRia_UserPublicKey WHERE User_SID = @p0", sid));
+            Assert.Empty(session.Host.Device.SecureStorage);
+        }
     }
 }

@@ -190,12 +190,14 @@ public partial class LoginPageViewModel : ViewModelBase
             GlobalData.CurrentUserClaims = currentUser.UserClaims;
             GlobalData.SaveProperties();
 
-            // A full sync plus the postal-code pull runs when nothing has been synced yet or the
-            // stored version is below the minimum. The loading hint covers this longer path.
+            // A full sync (the user's tables too) plus the postal-code pull runs when nothing has been
+            // synced yet or the stored version is below the minimum. The loading hint covers this longer path.
             if (GlobalData.LastSyncedVersion == null || GlobalData.LastSyncedVersion < Values.MinimumSyncVersion)
             {
                 ShowLadehinweis = true;
                 await context.SynchronizeAsync();
+                using (var scope = serviceScopeFactory.CreateScope())
+                    await scope.ServiceProvider.GetRequiredService<UserSpecificAppDbContext>().SynchronizeAsync();
                 await postcontext.PullPostleitzahl();
                 ShowLadehinweis = false;
             }

@@ -1,0 +1,96 @@
+using de.brasavik.qualanor.aldaria.mobile;
+using de.brasavik.qualanor.aldaria.mobile.Models;
+using de.brasavik.qualanor.aldaria.mobile.ViewModels;
+using de.brasavik.qualanor.aldaria.mobile.Views;
+using MauiHost;
+using Microsoft.Extensions.DependencyInjection;
+using Syncfusion.Maui.ListView;
+
+namespace App.Tests;
+
+/// <summary>Jobs of the overview and the menu: tiles, settings, imprint, privacy, and the update page of an old app.</summary>
+[Collection("service")]
+public class MenuTests(ServiceFixture service)
+{
+    /// <summary>Opens the menu entry with the given (German) title, as a tap in the flyout does.</summary>
+    public static async Task<Page> OpenAsync(AppSession session, string title)
+    {
+        var item = ((Shell)session.Host.Window.Page!).Items.First(x => x.Title == title);
+        return (await session.Host.GoToAsync("//" + item.Route))!;
+    }
+
+    [Fact]
+    public async Task Overview_settings_imprint_and_privacy()
+    {
+        using var session = await AppSession.LoggedInAsync("demo@aldaria.example");
+        var host = session.Host;
+
+        // A tile opens its section.
+        var uebersicht = Assert.IsType<UebersichtPage>(host.CurrentPage);
+        var tiles = ((UebersichtPageViewModel)uebersicht.BindingContext).Items;
+        Assert.Equal(5, tiles.Count);
+        var list = uebersicht.GetVisualTreeDescendants().OfType<SfListView>().Single();
+        list.Tap(tiles.First(x => x.Route == "ProjektePage"));
+        await ((CommunityToolkit.Mvvm.Input.IAsyncRelayCommand)list.TapCommand!).ExecutionTask!;
+        Assert.IsType<ProjektePage>(host.Realize());
+
+        // Settings: English at once, and back.
+        var einstellungen = await OpenAsync(session, "Einstellungen");
+        var vm = (EinstellungenPageViewModel)einstellungen.BindingContext;
+        vm.SpracheSelected = vm.SprachenListe.Single(x => x.Code == "en");
+        Assert.Equal("Settings", einstellungen.Title);
+        Assert.Contains("Book material consumption", ((Shell)host.Window.Page!).Items.Select(x => x.Title));
+        vm.SpracheSelected = vm.SprachenListe.Single(x => x.Code == "de");
+        Assert.Contains("Offline-Daten synchronisieren", HeadlessHost.Texts(einstellungen));
+
+        // The offline sync fetches what the service has new.
+        service.Query("mobile", "INSERT INTO aldaRia_Artikel (Id, QUALANORType, Typ, Durchmesser, Deleted) VALUES ('artikel-QK0900', 'QK0900', 'Testtrommel', 900, 0)");
+        try
+        {
+            await vm.OfflineSyncCommand.ExecuteAsync(null);
+        }
+        finally
+        {
+            service.Query("mobile", "DELETE FROM aldaRia_Artikel WHERE Id = 'artikel-QK0900'");
+        }
+        using (var scope = host.Services.CreateScope())
+            Assert.Contains(scope.ServiceProvider.GetRequiredService<AppDbContext>().Artikel.ToList(), x => x.Id == "artikel-QK0900");
+
+        // Camera: after two refusals the system asks no more, the switch offers the settings.
+        host.Device.PermissionAnswers["Camera"] = PermissionStatus.Denied;
+        host.Device.AlertAnswers.Enqueue(true);
+        for (var i = 0; i < 3; i++)
+            await vm.KameraSwitchCommand.ExecuteAsync(true);
+        Assert.Equal(2, host.Device.PermissionRequests.Count(x => x == "Camera"));
+        Assert.Equal(1, host.Device.SettingsShown);
+        Assert.False(vm.Kamera);
+
+        // Imprint, and the privacy link of the current language.
+        var impressum = await OpenAsync(session, "Impressum");
+        Assert.Contains("Impressum", HeadlessHost.Texts(impressum));
+        Assert.Contains(HeadlessHost.Texts(impressum), x => x.StartsWith("renviZo ist die App"));
+        var shell = (AppShellViewModel)host.Window.Page!.BindingContext;
+        await shell.OpenDatenschutzCommand.ExecuteAsync(null);
+        vm.SpracheSelected = vm.SprachenListe.Single(x => x.Code == "en");
+        await shell.OpenDatenschutzCommand.ExecuteAsync(null);
+        vm.SpracheSelected = vm.SprachenListe.Single(x => x.Code == "de");
+        Assert.Equal(["https://www.qualanor.de/datenschutz", "https://www.qualanor.de/en/privacy"], host.OpenedUris.Select(x => x.ToString()));
+    }
+
+    [Fact]
+    public async Task An_app_older_than_the_minimum_version_shows_the_update_page()
+    {
+        using var session = new AppSession(new HeadlessDevice { AppVersion = new Version(0, 9) });
+        for (var i = 0; i < 100 && session.Host.CurrentPage is not UpdatePage; i++)
+            await Task.Delay(50);
+        var page = Assert.IsType<UpdatePage>(session.Host.CurrentPage);
+        Assert.True(de.brasavik.qualanor.aldaria.mobile.App.LockUpdatePage);
+        var vm = (UpdatePageViewModel)page.BindingContext;
+        await vm.AppearingCommand.ExecuteAsync(null);
+        Assert.False(string.IsNullOrEmpty(vm.VersionText));
+        Assert.Contains(vm.VersionText, HeadlessHost.Texts(page));
+
+        await vm.OpenStoreCommand.ExecuteAsync(null);
+        Assert.StartsWith("https://play.google.com/store/apps/details?id=", Assert.Single(session.Host.OpenedUris).ToString());
+    }
+}
