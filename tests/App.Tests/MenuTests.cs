@@ -86,9 +86,8 @@ public class MenuTests(ServiceFixture service)
         var page = Assert.IsType<UpdatePage>(session.Host.CurrentPage);
         Assert.True(de.brasavik.qualanor.aldaria.mobile.App.LockUpdatePage);
         var vm = (UpdatePageViewModel)page.BindingContext;
-        await vm.AppearingCommand.ExecuteAsync(null);
-        Assert.False(string.IsNullOrEmpty(vm.VersionText));
-        Assert.Contains(vm.VersionText, HeadlessHost.Texts(page));
+        await (vm.AppearingCommand.ExecutionTask ?? Task.CompletedTask);
+        Assert.Equal(["Neue Version verfügbar", "Bitte installieren Sie die neueste Version von aldaRia, um die App weiter zu nutzen.", "App aktualisieren"], HeadlessHost.Texts(page));
 
         await vm.OpenStoreCommand.ExecuteAsync(null);
         Assert.StartsWith("https://play.google.com/store/apps/details?id=", Assert.Single(session.Host.OpenedUris).ToString());
