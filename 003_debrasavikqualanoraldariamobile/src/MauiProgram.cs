@@ -62,6 +62,7 @@ public static class MauiProgram
         builder.Services.AddTransient<FreimeldungOptionaleAngabenPageViewModel>();
         builder.Services.AddTransient<ProjektePageViewModel>();
         builder.Services.AddTransient<StandortPageViewModel>();
+        builder.Services.AddTransient<SpuleMultiScannenStandortPageViewModel>();
         builder.Services.AddTransient<EinstellungenPageViewModel>();
         builder.Services.AddTransient<UpdatePageViewModel>();
 
@@ -74,11 +75,13 @@ public static class MauiProgram
         builder.Services.AddTransient<FreimeldungAuftraggeberAnsprechpartnerPage>();
         builder.Services.AddTransient<ProjektePage>();
         builder.Services.AddTransient<StandortPage>();
+        builder.Services.AddTransient<SpuleMultiScannenStandortPage>();
         builder.Services.AddTransient<EinstellungenPage>();
         builder.Services.AddTransient<UpdatePage>();
 
         // Pages pushed onto a tab; the tabs themselves are routes of the shell.
         Routing.RegisterRoute(nameof(FreimeldungAuftraggeberAnsprechpartnerPage), typeof(FreimeldungAuftraggeberAnsprechpartnerPage));
+        Routing.RegisterRoute(nameof(SpuleMultiScannenStandortPage), typeof(SpuleMultiScannenStandortPage));
 
         var app = builder.Build();
 

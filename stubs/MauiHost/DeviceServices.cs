@@ -1,5 +1,5 @@
 // Stand-in for the phone's platform implementations of the Essentials services the app calls: installed through
-// the facades' non-public SetDefault/SetCurrent; Permissions and Page alerts have no hook and are patched (Harmony).
+// the facades' non-public SetDefault/SetCurrent; Permissions, Page alerts and the network (offline) have no hook and are patched (Harmony).
 using System.Reflection;
 using HarmonyLib;
 using Microsoft.Maui.Devices.Sensors;
@@ -35,6 +35,7 @@ static class DeviceServices
         harmony.Patch(AccessTools.Method(permission, nameof(Permissions.BasePermission.ShouldShowRationale)), new HarmonyMethod(typeof(DeviceServices), nameof(ShouldShowRationale)));
         harmony.Patch(AccessTools.Method(typeof(Page), nameof(Page.DisplayAlertAsync), [typeof(string), typeof(string), typeof(string), typeof(string), typeof(FlowDirection)]),
             new HarmonyMethod(typeof(DeviceServices), nameof(DisplayAlert)));
+        harmony.Patch(AccessTools.Method(typeof(SocketsHttpHandler), "SendAsync", [typeof(HttpRequestMessage), typeof(CancellationToken)]), new HarmonyMethod(typeof(DeviceServices), nameof(Send)));
     }
 
     static void Hook(Type facade, string method, object service)
@@ -54,6 +55,14 @@ static class DeviceServices
         var name = __instance.GetType().Name;
         d.PermissionRequests.Add(name);
         __result = Task.FromResult(d.Permissions[name] = d.PermissionAnswers.GetValueOrDefault(name, PermissionStatus.Granted));
+        return false;
+    }
+
+    /// <summary>Offline, a request fails as on a phone without network.</summary>
+    static bool Send(ref Task<HttpResponseMessage> __result)
+    {
+        if (HeadlessHost.Current?.Device.Online != false) return true;
+        __result = Task.FromException<HttpResponseMessage>(new HttpRequestException("HeadlessDevice.Online = false"));
         return false;
     }
 

@@ -10,7 +10,7 @@ public sealed class HeadlessDevice
 {
     bool _online = true;
 
-    /// <summary>Connectivity: Internet when true, none when false; a change raises ConnectivityChanged.</summary>
+    /// <summary>Connectivity: Internet when true, none when false (HTTP requests then fail); a change raises ConnectivityChanged.</summary>
     public bool Online
     {
         get => _online;

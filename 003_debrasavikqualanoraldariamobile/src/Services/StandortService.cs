@@ -15,6 +15,7 @@ namespace de.brasavik.qualanor.aldaria.mobile.Services
     {
         private AppDbContext context;
         private GlobalData GlobalData;
+        private ISecureStorageProvider secureStorageProvider;
         /// <summary>
         /// A cached position stays valid for two minutes. For example, a position fetched at
         /// 10:00:00 is used until 10:02:00.
@@ -30,10 +31,11 @@ namespace de.brasavik.qualanor.aldaria.mobile.Services
         }
 
 
-        public StandortService(AppDbContext context, GlobalData GlobalData)
+        public StandortService(AppDbContext context, GlobalData GlobalData, ISecureStorageProvider secureStorageProvider)
         {
             this.context = context;
             this.GlobalData = GlobalData;
+            this.secureStorageProvider = secureStorageProvider;
         }
 
         public async Task<PermissionStatus> CheckAndRequestLocationPermission()
@@ -115,7 +117,7 @@ namespace de.brasavik.qualanor.aldaria.mobile.Services
                     Land = placemark.CountryCode,
                     Laengengrad = Convert.ToDecimal(location.Longitude),
                     Breitengrad = Convert.ToDecimal(location.Latitude),
-                    User_SID = GlobalData.CurrentUserDetails.User_SID,
+                    User_SID = GlobalData.CurrentUserDetails?.User_SID ?? (await secureStorageProvider.RetrieveTokenFromSecureStorageAsync()).UserId,
                 };
                 // Signed once every field except SigningKey is set. Fields changed after this
                 // would not match the stored signature.

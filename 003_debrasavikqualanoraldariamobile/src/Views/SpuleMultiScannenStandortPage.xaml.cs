@@ -8,9 +8,10 @@ using ZXing.Net.Maui;
 [XamlCompilation(XamlCompilationOptions.Compile)]
 public partial class SpuleMultiScannenStandortPage : ContentPage
 {
-    public SpuleMultiScannenStandortPage()
+    public SpuleMultiScannenStandortPage(SpuleMultiScannenStandortPageViewModel model)
     {
         InitializeComponent();
+        BindingContext = model;
 
         // Only Code128 and ITF barcodes are decoded; other symbologies raise no event.
         ScannerView.Options = new BarcodeReaderOptions
