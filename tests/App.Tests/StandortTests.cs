@@ -17,13 +17,12 @@ public class StandortTests(ServiceFixture service)
     const string Benutzer = "spulen@aldaria.example";
     static string T(string key) => LocalizationResourceManager.GetString(key);
 
-    /// <summary>A phone in Köln (Domkloster 4) whose location permission is, and is answered, as given.</summary>
-    static HeadlessDevice Phone(PermissionStatus berechtigung)
+    /// <summary>A phone in Köln (Domkloster 4) with the location permission granted.</summary>
+    static HeadlessDevice Phone()
     {
         var device = new HeadlessDevice { Location = new Location(50.9413, 6.9583) };
         device.Placemarks.Add(new Placemark { Thoroughfare = "Domkloster", SubThoroughfare = "4", PostalCode = "50667", Locality = "Köln", CountryCode = "DE", CountryName = "Deutschland", Location = device.Location });
-        device.Permissions["LocationWhenInUse"] = berechtigung;
-        device.PermissionAnswers["LocationWhenInUse"] = berechtigung;
+        device.Permissions["LocationWhenInUse"] = PermissionStatus.Granted;
         return device;
     }
 
@@ -53,7 +52,7 @@ public class StandortTests(ServiceFixture service)
     {
         string[] spulen = ["10000011", "10000012"];
         var vorher = spulen.Select(Messages).ToList();
-        using var s = await AppSession.LoggedInAsync(Benutzer, Phone(PermissionStatus.Granted));
+        using var s = await AppSession.LoggedInAsync(Benutzer, Phone());
         var page = await OpenScannerAsync(s);
         var vm = (SpuleMultiScannenStandortPageViewModel)page.BindingContext;
         Assert.Equal("Domkloster 4, 50667 Köln", vm.Standort);
@@ -81,7 +80,7 @@ public class StandortTests(ServiceFixture service)
     {
         const string spule = "10005013";
         var vorher = Messages(spule);
-        var device = Phone(PermissionStatus.Granted);
+        var device = Phone();
         using var s = await AppSession.LoggedInAsync(Benutzer, device);
         var page = await OpenScannerAsync(s);
         var vm = (SpuleMultiScannenStandortPageViewModel)page.BindingContext;
@@ -106,7 +105,7 @@ public class StandortTests(ServiceFixture service)
     {
         string[] spulen = ["10000011", "10005013"];
         var vorher = spulen.Select(Messages).ToList();
-        var device = Phone(PermissionStatus.Granted);
+        var device = Phone();
         using var s = await AppSession.LoggedInAsync(Benutzer, device);
         var page = await OpenScannerAsync(s);
         var vm = (SpuleMultiScannenStandortPageViewModel)page.BindingContext;

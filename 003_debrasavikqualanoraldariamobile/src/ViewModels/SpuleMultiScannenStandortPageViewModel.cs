@@ -55,15 +55,20 @@ public partial class SpuleMultiScannenStandortPageViewModel : ViewModelBase
         ShowFertig = false;
         ErrorMessageTitle = Sprache.Standort_Error_StandortermittlungTitel;
         ErrorMessage = "";
+        Standort = null;
         try
         {
+            if (await standortService.CheckAndRequestLocationPermission() != PermissionStatus.Granted)
+            {
+                ErrorMessage = Sprache.Standort_Error_StandortermittlungKeineBerechtigung;
+                return;
+            }
             // The position the location tab found is used while it is valid.
             await standortService.GetCurrentStandortAsync();
             Standort = standortService.GetStandortAsString();
         }
         catch (Exception)
         {
-            Standort = null;
         }
         if (Standort == null)
             ErrorMessage = Sprache.Standort_Error_StandortermittlungStandortNichtErmittelt;
