@@ -65,6 +65,7 @@ public static class MauiProgram
         builder.Services.AddTransient<FreimeldungOptionaleAngabenPageViewModel>();
         builder.Services.AddTransient<ProjektePageViewModel>();
         builder.Services.AddTransient<StandortPageViewModel>();
+        builder.Services.AddTransient<SpuleMultiScannenStandortPageViewModel>();
         builder.Services.AddTransient<EinstellungenPageViewModel>();
         builder.Services.AddTransient<UpdatePageViewModel>();
 
@@ -80,6 +81,7 @@ public static class MauiProgram
         builder.Services.AddTransient<FreimeldungAuftraggeberAnsprechpartnerPage>();
         builder.Services.AddTransient<ProjektePage>();
         builder.Services.AddTransient<StandortPage>();
+        builder.Services.AddTransient<SpuleMultiScannenStandortPage>();
         builder.Services.AddTransient<EinstellungenPage>();
         builder.Services.AddTransient<UpdatePage>();
 
@@ -88,6 +90,7 @@ public static class MauiProgram
         Routing.RegisterRoute(nameof(SpuleScannenPage), typeof(SpuleScannenPage));
         Routing.RegisterRoute(nameof(SpuleninfoPage), typeof(SpuleninfoPage));
         Routing.RegisterRoute(nameof(SpuleninfoVerbrauchPage), typeof(SpuleninfoVerbrauchPage));
+        Routing.RegisterRoute(nameof(SpuleMultiScannenStandortPage), typeof(SpuleMultiScannenStandortPage));
 
         var app = builder.Build();
 
