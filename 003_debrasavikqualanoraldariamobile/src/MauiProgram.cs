@@ -65,6 +65,7 @@ public static class MauiProgram
         builder.Services.AddTransient<EinstellungenPageViewModel>();
         builder.Services.AddTransient<UpdatePageViewModel>();
         builder.Services.AddTransient<SpuleMultiScannenPageViewModel>();
+        builder.Services.AddTransient<ProjekteDetailsPageViewModel>();
 
         builder.Services.AddTransient<LoginPage>();
         builder.Services.AddTransient<RenviZoPage>();
@@ -78,10 +79,12 @@ public static class MauiProgram
         builder.Services.AddTransient<EinstellungenPage>();
         builder.Services.AddTransient<UpdatePage>();
         builder.Services.AddTransient<SpuleMultiScannenPage>();
+        builder.Services.AddTransient<ProjekteDetailsPage>();
 
         // Pages pushed onto a tab; the tabs themselves are routes of the shell.
         Routing.RegisterRoute(nameof(FreimeldungAuftraggeberAnsprechpartnerPage), typeof(FreimeldungAuftraggeberAnsprechpartnerPage));
         Routing.RegisterRoute(nameof(SpuleMultiScannenPage), typeof(SpuleMultiScannenPage));
+        Routing.RegisterRoute(nameof(ProjekteDetailsPage), typeof(ProjekteDetailsPage));
 
         var app = builder.Build();
 

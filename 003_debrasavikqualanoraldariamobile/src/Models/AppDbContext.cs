@@ -29,6 +29,8 @@ namespace de.brasavik.qualanor.aldaria.mobile.Models
         public DbSet<MaterialverbrauchMessage> MaterialverbrauchMessage => Set<MaterialverbrauchMessage>();
         public DbSet<SpuleStandortMessage> SpuleStandortMessage => Set<SpuleStandortMessage>();
         public DbSet<LogoutMessage> LogoutMessage => Set<LogoutMessage>();
+        public DbSet<ProjektSpuleAddMessage> ProjektSpuleAddMessage => Set<ProjektSpuleAddMessage>();
+        public DbSet<ProjektSpuleDeleteMessage> ProjektSpuleDeleteMessage => Set<ProjektSpuleDeleteMessage>();
 
         protected override void OnModelCreating(ModelBuilder modelBuilder)
         {

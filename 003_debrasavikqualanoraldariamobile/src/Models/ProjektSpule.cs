@@ -22,4 +22,9 @@ public class ProjektSpule : ServiceTableData
 	public Guid? Projekt_ID { get; set; }
 	public string QUALANORType { get; set; }
 	public Guid? User_SID { get; set; }
+
+	public bool ShowMaterial => !string.IsNullOrEmpty(Material);
+	public bool ShowMaterialIndBez => !string.IsNullOrEmpty(MaterialIndBez);
+	public bool ShowLieferlaenge => Lieferlaenge.HasValue;
+	public bool ShowRestlaenge => Restlaenge.HasValue;
 }

@@ -1,6 +1,6 @@
 namespace de.brasavik.qualanor.aldaria.mobile.Models;
 
-public class ProjektSpuleAddMessage : ServiceTableData
+public class ProjektSpuleAddMessage : ServiceTableData, AppDbContext.IMessage
 {
 	public ProjektSpuleAddMessage()
 	{

@@ -1,6 +1,6 @@
 namespace de.brasavik.qualanor.aldaria.mobile.Models;
 
-public class ProjektSpuleDeleteMessage : ServiceTableData
+public class ProjektSpuleDeleteMessage : ServiceTableData, AppDbContext.IMessage
 {
 	public ProjektSpuleDeleteMessage()
 	{

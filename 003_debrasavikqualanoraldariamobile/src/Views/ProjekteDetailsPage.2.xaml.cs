@@ -1,3 +1,4 @@
+using de.brasavik.qualanor.aldaria.mobile.Models;
 using de.brasavik.qualanor.aldaria.mobile.ViewModels;
 using Microsoft.Maui;
 using Microsoft.Maui.Controls;

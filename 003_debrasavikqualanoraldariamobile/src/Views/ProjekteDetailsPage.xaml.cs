@@ -8,6 +8,14 @@ namespace de.brasavik.qualanor.aldaria.mobile.Views;
 
 public partial class ProjekteDetailsPage : ContentPage
 {
+    public ProjekteDetailsPage(ProjekteDetailsPageViewModel viewModel)
+    {
+        InitializeComponent();
+        BindingContext = viewModel;
+        ProjektSpulenListe.ItemTemplate = new DataTemplate(CreateProjektSpuleCell);
+        ProjektSpulenListe.LoadMoreTemplate = CreateLoadMoreTemplate();
+    }
+
     private DataTemplate CreateLoadMoreTemplate()
     {
         return new DataTemplate(() =>

@@ -1,0 +1,100 @@
+using CommunityToolkit.Mvvm.Input;
+using de.brasavik.qualanor.aldaria.mobile.ViewModels;
+using de.brasavik.qualanor.aldaria.mobile.Views;
+using MauiHost;
+using Syncfusion.Maui.ListView;
+using ZXing.Net.Maui.Controls;
+
+namespace App.Tests;
+
+/// <summary>Jobs of the project details: open a demo project, add drums by scanning, remove a drum.</summary>
+[Collection("service")]
+public class ProjektTests(ServiceFixture service)
+{
+    const string Projekt = "00000000-0000-4000-8000-000000000401";
+
+    static async Task<ProjekteDetailsPageViewModel> OpenAsync(AppSession s)
+    {
+        await s.Host.GoToAsync("//ProjektePage");
+        var projekte = (ProjektePageViewModel)s.Host.CurrentPage!.BindingContext;
+        await (projekte.AppearingCommand.ExecutionTask ?? projekte.AppearingCommand.ExecuteAsync(null));
+        s.Host.CurrentPage.FindByName<SfListView>("ProjekteListe").Tap(projekte.ProjektItems.Single(x => x.Bezeichnung == "Umspannwerk Nord"));
+        await projekte.ItemTappedCommand.ExecutionTask!;
+        var details = (ProjekteDetailsPageViewModel)s.Host.Realize()!.BindingContext;
+        await details.AppearingCommand.ExecutionTask!;
+        return details;
+    }
+
+    List<string?> SpulenDesProjekts() => service.Query("dbo", "SELECT Spulennummer FROM ProjektSpule WHERE lower(Projekt_ID) = @p0 ORDER BY Spulennummer", Projekt)
+        .Select(x => x as string).ToList();
+
+    static async Task ScanAsync(SpuleMultiScannenPage page, string nummer)
+    {
+        var view = page.FindByName<CameraBarcodeReaderView>("ScannerView");
+        var vm = (SpuleMultiScannenPageViewModel)page.BindingContext;
+        for (var i = 0; !view.IsDetecting && i < 200; i++) await Task.Delay(10);
+        var bild = new ZXing.BarcodeWriterPixelData { Format = ZXing.BarcodeFormat.CODE_128, Options = new() { Width = 300, Height = 80, Margin = 10 } }.Write(nummer);
+        Assert.Equal(nummer, Assert.Single(view.HandleFrame(bild.Pixels, bild.Width, bild.Height)).Value);
+        await vm.ScanCommand.ExecutionTask!;
+    }
+
+    [Fact]
+    public async Task A_project_shows_its_master_data_and_drums_with_delivered_and_remaining_length()
+    {
+        using var s = await AppSession.LoggedInAsync("projektadmin@aldaria.example");
+        await OpenAsync(s);
+        var texts = HeadlessHost.Texts(s.Host.CurrentPage!).ToList();
+        foreach (var text in new[] { "Projektdetails", "Projektstammdaten", "P-2024-001", "Umspannwerk Nord", "Muster Kabelbau GmbH", "Erika Muster", "10000011", "NYY-J 4x150", "LL 500 m", "RL 320 m" })
+            Assert.Contains(text, texts);
+    }
+
+    [Fact]
+    public async Task Scanned_drums_are_added_to_the_project_and_a_drum_of_another_customer_is_refused()
+    {
+        using var s = await AppSession.LoggedInAsync("demo@aldaria.example");
+        var details = await OpenAsync(s);
+        await details.SpulenHinzufuegenCommand.ExecuteAsync(null);
+        var page = (SpuleMultiScannenPage)s.Host.Realize()!;
+        var scanner = (SpuleMultiScannenPageViewModel)page.BindingContext;
+
+        await ScanAsync(page, "10005014");
+        Assert.Equal("Sie haben keine Berechtigung für diese Spule.", scanner.ErrorMessage);
+        await ScanAsync(page, "10000012");
+        await ScanAsync(page, "10005013");
+        await ScanAsync(page, "10005013");
+        Assert.Equal("Diese Spule ist bereits dem Projekt zugeordnet.", scanner.ErrorMessage);
+        Assert.Equal(2, scanner.AnzahlSpulen);
+
+        await scanner.FertigCommand.ExecuteAsync(null);
+        Assert.Same(details, s.Host.Realize()!.BindingContext);
+        await details.AppearingCommand.ExecutionTask!;
+        Assert.Subset(SpulenDesProjekts().ToHashSet(), new HashSet<string?> { "10000012", "10005013" });
+        Assert.DoesNotContain("10005014", SpulenDesProjekts());
+        var texts = HeadlessHost.Texts(s.Host.CurrentPage!).ToList();
+        Assert.Contains("10000012", texts);
+        Assert.Contains("RL 650 m", texts);
+        Assert.DoesNotContain("10005014", texts);
+    }
+
+    [Fact]
+    public async Task A_drum_is_removed_only_after_the_confirmation()
+    {
+        using var s = await AppSession.LoggedInAsync("projektverwaltung@aldaria.example");
+        var details = await OpenAsync(s);
+        var liste = s.Host.CurrentPage!.FindByName<SfListView>("ProjektSpulenListe");
+        var loeschen = liste.GetVisualTreeDescendants().OfType<ImageButton>().Single(x => (x.CommandParameter as de.brasavik.qualanor.aldaria.mobile.Models.ProjektSpule)?.Spulennummer == "10000011");
+
+        s.Host.Device.AlertAnswers.Enqueue(false);
+        loeschen.Command.Execute(loeschen.CommandParameter);
+        await details.ItemDeleteCommand.ExecutionTask!;
+        Assert.Equal("Möchten Sie die Spule wirklich aus dem Projekt löschen?", s.Host.Alerts.Last().Message);
+        Assert.Contains("10000011", SpulenDesProjekts());
+        Assert.Contains(details.ProjektSpulen, x => x.Spulennummer == "10000011");
+
+        s.Host.Device.AlertAnswers.Enqueue(true);
+        loeschen.Command.Execute(loeschen.CommandParameter);
+        await details.ItemDeleteCommand.ExecutionTask!;
+        Assert.DoesNotContain("10000011", SpulenDesProjekts());
+        Assert.DoesNotContain("10000011", HeadlessHost.Texts(s.Host.CurrentPage!));
+    }
+}
