@@ -97,4 +97,26 @@ public class ProjektTests(ServiceFixture service)
         Assert.DoesNotContain("10000011", SpulenDesProjekts());
         Assert.DoesNotContain("10000011", HeadlessHost.Texts(s.Host.CurrentPage!));
     }
+
+    [Fact]
+    public async Task Without_the_project_right_for_the_customer_the_service_refuses_the_drums_with_its_text()
+    {
+        using var s = await AppSession.LoggedInAsync("projektverwaltung@aldaria.example");
+        var details = await OpenAsync(s);
+        await details.SpulenHinzufuegenCommand.ExecuteAsync(null);
+        var page = (SpuleMultiScannenPage)s.Host.Realize()!;
+        await ScanAsync(page, "10000012");
+        const string Recht = "00000000-0000-4000-8000-000000000113";
+        service.Query("dbo", "UPDATE UserCredits SET Kundennummer = '100002' WHERE lower(ID) = @p0", Recht);
+        try
+        {
+            await ((SpuleMultiScannenPageViewModel)page.BindingContext).FertigCommand.ExecuteAsync(null);
+            s.Host.Realize();
+            await details.AppearingCommand.ExecutionTask!;
+        }
+        finally { service.Query("dbo", "UPDATE UserCredits SET Kundennummer = '100001' WHERE lower(ID) = @p0", Recht); }
+        Assert.Equal("Für das Hinzufügen von Spulen zu einem Projekt benötigt der Benutzer entsprechende Rechte.", details.ErrorMessage);
+        Assert.Contains(details.ErrorMessage, HeadlessHost.Texts(s.Host.CurrentPage!));
+        Assert.DoesNotContain(details.ProjektSpulen, x => x.Spulennummer == "10000012");
+    }
 }

@@ -228,7 +228,7 @@ public partial class ProjekteDetailsPageViewModel : ViewModelBase, IQueryAttribu
             return true;
         var response = result.FailedRequests.Values.First();
         ErrorMessageTitle = response.StatusCode == System.Net.HttpStatusCode.Unauthorized ? Sprache.ProjekteDetails_Error_KeineRechte : Sprache.ProjekteDetails_Error_UnerwarteterFehler;
-        ErrorMessage = response.ReasonPhrase;
+        ErrorMessage = await response.Content.ReadAsStringAsync();
         return false;
     }
 }
