@@ -68,6 +68,8 @@ public static class MauiProgram
         builder.Services.AddTransient<SpuleMultiScannenStandortPageViewModel>();
         builder.Services.AddTransient<EinstellungenPageViewModel>();
         builder.Services.AddTransient<UpdatePageViewModel>();
+        builder.Services.AddTransient<SpuleMultiScannenPageViewModel>();
+        builder.Services.AddTransient<ProjekteDetailsPageViewModel>();
 
         builder.Services.AddTransient<LoginPage>();
         builder.Services.AddTransient<RenviZoPage>();
@@ -84,6 +86,8 @@ public static class MauiProgram
         builder.Services.AddTransient<SpuleMultiScannenStandortPage>();
         builder.Services.AddTransient<EinstellungenPage>();
         builder.Services.AddTransient<UpdatePage>();
+        builder.Services.AddTransient<SpuleMultiScannenPage>();
+        builder.Services.AddTransient<ProjekteDetailsPage>();
 
         // Pages pushed onto a tab; the tabs themselves are routes of the shell.
         Routing.RegisterRoute(nameof(FreimeldungAuftraggeberAnsprechpartnerPage), typeof(FreimeldungAuftraggeberAnsprechpartnerPage));
@@ -91,6 +95,8 @@ public static class MauiProgram
         Routing.RegisterRoute(nameof(SpuleninfoPage), typeof(SpuleninfoPage));
         Routing.RegisterRoute(nameof(SpuleninfoVerbrauchPage), typeof(SpuleninfoVerbrauchPage));
         Routing.RegisterRoute(nameof(SpuleMultiScannenStandortPage), typeof(SpuleMultiScannenStandortPage));
+        Routing.RegisterRoute(nameof(SpuleMultiScannenPage), typeof(SpuleMultiScannenPage));
+        Routing.RegisterRoute(nameof(ProjekteDetailsPage), typeof(ProjekteDetailsPage));
 
         var app = builder.Build();
 

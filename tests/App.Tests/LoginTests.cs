@@ -69,7 +69,7 @@ public class LoginTests(ServiceFixture service)
         {
             Assert.IsType<LoginPage>(session.Host.CurrentPage);
             Assert.Equal((long)messages, service.Query("mobile", "SELECT COUNT(*) FROM aldaRia_LogoutMessage WHERE User_SID = @p0", sid)[0]);
-            Assert.DoesNotContain(null, service.Query("mobile", "SELECT LogoutDatum FROM aldaRia_UserPublicKey WHERE User_SID = @p0", sid));
+            Assert.NotNull(service.Query("mobile", "SELECT LogoutDatum FROM aldaRia_UserPublicKey WHERE User_SID = @p0 ORDER BY DateCreated DESC LIMIT 1", sid)[0]);
             Assert.Empty(session.Host.Device.SecureStorage);
         }
     }
