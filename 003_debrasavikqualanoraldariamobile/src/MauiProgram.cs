@@ -60,6 +60,12 @@ public static class MauiProgram
         builder.Services.AddTransient<FreimeldungErfassenPageViewModel>();
         builder.Services.AddTransient<FreimeldungAuftraggeberAnsprechpartnerPageViewModel>();
         builder.Services.AddTransient<FreimeldungOptionaleAngabenPageViewModel>();
+        builder.Services.AddTransient<FreimeldungAbholanschriftPageViewModel>();
+        builder.Services.AddTransient<FreimeldungAbholzeitenPageViewModel>();
+        builder.Services.AddTransient<FreimeldungAbschliessenPageViewModel>();
+        builder.Services.AddTransient<SpuleMultiAuswahlPageViewModel>();
+        builder.Services.AddTransient<SpuleMultiManuellPageViewModel>();
+        builder.Services.AddTransient<SpuleMultiKunststoffPageViewModel>();
         builder.Services.AddTransient<ProjektePageViewModel>();
         builder.Services.AddTransient<StandortPageViewModel>();
         builder.Services.AddTransient<EinstellungenPageViewModel>();
@@ -72,6 +78,13 @@ public static class MauiProgram
         builder.Services.AddTransient<SpuleManuellPage>();
         builder.Services.AddTransient<FreimeldungErfassenPage>();
         builder.Services.AddTransient<FreimeldungAuftraggeberAnsprechpartnerPage>();
+        builder.Services.AddTransient<FreimeldungAbholanschriftPage>();
+        builder.Services.AddTransient<FreimeldungAbholzeitenPage>();
+        builder.Services.AddTransient<FreimeldungOptionaleAngabenPage>();
+        builder.Services.AddTransient<FreimeldungAbschliessenPage>();
+        builder.Services.AddTransient<SpuleMultiAuswahlPage>();
+        builder.Services.AddTransient<SpuleMultiManuellPage>();
+        builder.Services.AddTransient<SpuleMultiKunststoffPage>();
         builder.Services.AddTransient<ProjektePage>();
         builder.Services.AddTransient<StandortPage>();
         builder.Services.AddTransient<EinstellungenPage>();
@@ -79,6 +92,13 @@ public static class MauiProgram
 
         // Pages pushed onto a tab; the tabs themselves are routes of the shell.
         Routing.RegisterRoute(nameof(FreimeldungAuftraggeberAnsprechpartnerPage), typeof(FreimeldungAuftraggeberAnsprechpartnerPage));
+        Routing.RegisterRoute(nameof(FreimeldungAbholanschriftPage), typeof(FreimeldungAbholanschriftPage));
+        Routing.RegisterRoute(nameof(FreimeldungAbholzeitenPage), typeof(FreimeldungAbholzeitenPage));
+        Routing.RegisterRoute(nameof(FreimeldungOptionaleAngabenPage), typeof(FreimeldungOptionaleAngabenPage));
+        Routing.RegisterRoute(nameof(FreimeldungAbschliessenPage), typeof(FreimeldungAbschliessenPage));
+        Routing.RegisterRoute(nameof(SpuleMultiAuswahlPage), typeof(SpuleMultiAuswahlPage));
+        Routing.RegisterRoute(nameof(SpuleMultiManuellPage), typeof(SpuleMultiManuellPage));
+        Routing.RegisterRoute(nameof(SpuleMultiKunststoffPage), typeof(SpuleMultiKunststoffPage));
 
         var app = builder.Build();
 

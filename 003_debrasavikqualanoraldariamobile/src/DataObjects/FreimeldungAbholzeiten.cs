@@ -11,6 +11,7 @@ namespace de.brasavik.qualanor.aldaria.mobile.DataObjects
 		public TimeSpan FrBis { get; set; }
 		public bool Ladehilfen { get; set; }
 		public bool Gabelstapler { get; set; }
+		public bool Hubwagen { get; set; }
 		public bool Kran { get; set; }
 	}
 }

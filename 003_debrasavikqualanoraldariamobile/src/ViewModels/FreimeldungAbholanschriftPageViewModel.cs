@@ -11,6 +11,7 @@ using de.brasavik.qualanor.aldaria.mobile.Models;
 using de.brasavik.qualanor.aldaria.mobile.Services;
 using de.brasavik.qualanor.aldaria.mobile.Utilities;
 using de.brasavik.qualanor.aldaria.mobile.ViewModels.Base;
+using de.brasavik.qualanor.aldaria.mobile.Views;
 
 namespace de.brasavik.qualanor.aldaria.mobile.ViewModels
 {
@@ -239,8 +240,8 @@ namespace de.brasavik.qualanor.aldaria.mobile.ViewModels
         private void InitializationFlags_Laender()
         {
             var lst = LandKonfigurationItems.OrderBy(x => x.Bezeichnung).ToList();
-            // Sorted by Bezeichnung and appended to whatever Laender already holds.
-            Laender.AddRange(lst, NotifyCollectionChangedAction.Add);
+            // Sorted by Bezeichnung, in place of whatever Laender held.
+            Laender.ReplaceRange(lst);
         }
         private void InitAbholadressen() // nur die Abholadressen mit der Kundennummer des Auftraggebers übernehmen und deren Abholzeiten umrechnen
         {
@@ -551,19 +552,19 @@ namespace de.brasavik.qualanor.aldaria.mobile.ViewModels
                 errormessage = $"{errormessage}- {Services.LanguageService.Sprache.FreimeldungAbholanschrift_Validation_PLZErforderlich}";
                 PLZValidationError = true;
             }
-            else if (Land?.Id == "DE" && PLZ.Length > 5)
+            else if (Land?.Item_ID == "DE" && PLZ.Length > 5)
             {
                 if (errormessage.Length > 0) errormessage += "\n";
                 errormessage = $"{errormessage}- {Services.LanguageService.Sprache.FreimeldungAbholanschrift_Validation_PLZZuLangDe}";
                 PLZValidationError = true;
             }
-            else if (Land?.Id != "DE" && PLZ.Length > 10)
+            else if (Land?.Item_ID != "DE" && PLZ.Length > 10)
             {
                 if (errormessage.Length > 0) errormessage += "\n";
                 errormessage = $"{errormessage}- {Services.LanguageService.Sprache.FreimeldungAbholanschrift_Validation_PLZZuLang}";
                 PLZValidationError = true;
             }
-            else if (Land?.Id == "DE" && !PLZ!.All(char.IsDigit))
+            else if (Land?.Item_ID == "DE" && !PLZ!.All(char.IsDigit))
             {
                 if (errormessage.Length > 0) errormessage += "\n";
                 errormessage = $"{errormessage}- {Services.LanguageService.Sprache.FreimeldungAbholanschrift_Validation_PLZNumerisch}";

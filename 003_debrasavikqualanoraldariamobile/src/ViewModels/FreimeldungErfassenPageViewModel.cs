@@ -192,18 +192,14 @@ namespace de.brasavik.qualanor.aldaria.mobile.ViewModels
             if (!_exclusiveAction.Wait(0))
                 return;
 
-            if (GlobalData.FreimeldungSpulen != null && GlobalData.FreimeldungSpulen.Count > 0)
+            // Any numbered spool is enough to continue. Otherwise unnumbered spools must total
+            // at least 25: 10 + 15 passes, 24 fails; a null or empty list gets the same alert.
+            if (GlobalData.FreimeldungSpulen != null && (GlobalData.FreimeldungSpulen.Any(x => x.Spulennummer != null) || GlobalData.FreimeldungSpulen.Where(x => x.Spulennummer == null).Sum(x => x.Menge) >= 25))
             {
-                // Any numbered spool is enough to continue. Otherwise unnumbered spools must total
-                // at least 25: 10 + 15 passes, 24 fails. A null or empty list does nothing and
-                // shows no alert.
-                if (GlobalData.FreimeldungSpulen.Any(x => x.Spulennummer != null) || GlobalData.FreimeldungSpulen.Where(x => x.Spulennummer == null).Sum(x => x.Menge) >= 25)
-                {
-                    await NavigationService.GoToAsync("FreimeldungAuftraggeberAnsprechpartnerPage");
-                }
-                else
-                    alertService.ShowAlert(LanguageService.Sprache.Validation_Fehler, LanguageService.Sprache.FreimeldungErfassen_Validation_Kunststoffspulen, LanguageService.Sprache.OK);
+                await NavigationService.GoToAsync("FreimeldungAuftraggeberAnsprechpartnerPage");
             }
+            else
+                alertService.ShowAlert(LanguageService.Sprache.Validation_Fehler, LanguageService.Sprache.FreimeldungErfassen_Validation_Kunststoffspulen, LanguageService.Sprache.OK);
 
             _exclusiveAction.Release();
         }

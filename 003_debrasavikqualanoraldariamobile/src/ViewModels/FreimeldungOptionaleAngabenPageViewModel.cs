@@ -120,6 +120,9 @@ namespace de.brasavik.qualanor.aldaria.mobile.ViewModels
             return true;
         }
 
+        [RelayCommand]
+        Task Appearing() => InitializeAsync();
+
         protected Task InitializeAsync()
         {
             // Stored remarks take precedence. Without them, the pickup address remark is used.

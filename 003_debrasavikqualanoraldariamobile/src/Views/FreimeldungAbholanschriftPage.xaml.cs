@@ -8,9 +8,11 @@ namespace de.brasavik.qualanor.aldaria.mobile.Views;
 
 public partial class FreimeldungAbholanschriftPage : ContentPage
 {
-    public FreimeldungAbholanschriftPage()
+    public FreimeldungAbholanschriftPage(FreimeldungAbholanschriftPageViewModel model)
 	{
 		InitializeComponent();
+
+        BindingContext = model;
 
         // Below Android 9.0 the cards drop their shadow and get a thin gray outline instead, so
         // they stay visibly separated from the background.

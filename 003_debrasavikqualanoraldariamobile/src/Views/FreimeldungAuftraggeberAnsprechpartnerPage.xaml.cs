@@ -6,9 +6,11 @@ namespace de.brasavik.qualanor.aldaria.mobile.Views;
 
 public partial class FreimeldungAuftraggeberAnsprechpartnerPage : ContentPage
 {
-    public FreimeldungAuftraggeberAnsprechpartnerPage()
+    public FreimeldungAuftraggeberAnsprechpartnerPage(FreimeldungAuftraggeberAnsprechpartnerPageViewModel model)
     {
         InitializeComponent();
+
+        BindingContext = model;
 
         //Manuell auf alten Androiden das Shadow-Property entfernen
         if((DeviceInfo.Platform == DevicePlatform.Android) && (DeviceInfo.Version < Version.Parse("9.0")))

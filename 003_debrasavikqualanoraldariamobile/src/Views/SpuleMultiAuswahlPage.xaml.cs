@@ -8,9 +8,11 @@ public partial class SpuleMultiAuswahlPage : ContentPage
     /// Page for choosing how coils are entered: NumerischCard and KunststoffCard, each tapping into
     /// its own view-model command.
     /// </summary>
-    public SpuleMultiAuswahlPage()
+    public SpuleMultiAuswahlPage(ViewModels.SpuleMultiAuswahlPageViewModel model)
     {
         InitializeComponent();
+
+        BindingContext = model;
 
         // On Android below 9.0 the XAML shadow is dropped and replaced by a 1-unit gray stroke to
         // keep card edges visible.

@@ -4,9 +4,11 @@ namespace de.brasavik.qualanor.aldaria.mobile.Views;
 
 public partial class SpuleMultiKunststoffPage : ContentPage
 {
-    public SpuleMultiKunststoffPage()
+    public SpuleMultiKunststoffPage(ViewModels.SpuleMultiKunststoffPageViewModel model)
     {
         InitializeComponent();
+
+        BindingContext = model;
 
         // On Android below 9.0 the card's XAML shadow is removed and a thin gray border outlines
         // it instead.

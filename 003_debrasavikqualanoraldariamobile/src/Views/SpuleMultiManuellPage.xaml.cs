@@ -13,9 +13,11 @@ public partial class SpuleMultiManuellPage : ContentPage
     /// Code-behind for manual spool number entry; the view model handles commands, this class only
     /// manages focus and the keyboard.
     /// </summary>
-    public SpuleMultiManuellPage()
+    public SpuleMultiManuellPage(SpuleMultiManuellPageViewModel model)
     {
         InitializeComponent();
+
+        BindingContext = model;
 
         // Android below 9.0 gets a gray one-pixel stroke in place of the card shadow.
         if (DeviceInfo.Platform == DevicePlatform.Android && DeviceInfo.Version < Version.Parse("9.0"))

@@ -67,7 +67,7 @@ public class GlobalData{
         CameraDenyCount = pe.ReadProperty("CameraDenyCount", 0);
         Sprache = pe.ReadProperty("Sprache", "de");
         LastSyncedVersion = pe.ReadProperty<Version>("LastSyncedVersion", null);
-        PostleitzahlHash = pe.ReadProperty<string>("PostleitzahlHash", null);
+        PostleitzahlHash = pe.ReadProperty("PostleitzahlHash", null);
     }
 
     /// <summary>

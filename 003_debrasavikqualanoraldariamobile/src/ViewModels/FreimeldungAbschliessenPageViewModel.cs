@@ -1,0 +1,178 @@
+using CommunityToolkit.Datasync.Client.Offline;
+using CommunityToolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.Input;
+using de.brasavik.qualanor.aldaria.mobile.Models;
+using de.brasavik.qualanor.aldaria.mobile.Services;
+using de.brasavik.qualanor.aldaria.mobile.Services.LanguageService;
+using de.brasavik.qualanor.aldaria.mobile.Utilities;
+using de.brasavik.qualanor.aldaria.mobile.ViewModels.Base;
+using Newtonsoft.Json;
+using qualanor.aldariaMaui.Services;
+
+namespace de.brasavik.qualanor.aldaria.mobile.ViewModels;
+
+/// <summary>
+/// Last step of the Freimeldung: a summary of the wizard's data, then the signed FreimeldungMessage, stored offline
+/// and pushed (or only stored without a connection, for the next sync); the wizard's data is cleared afterwards.
+/// </summary>
+public partial class FreimeldungAbschliessenPageViewModel : ViewModelBase
+{
+    [ObservableProperty]
+    string spulen;
+
+    [ObservableProperty]
+    string auftraggeber;
+
+    [ObservableProperty]
+    string abholadresse;
+
+    [ObservableProperty]
+    string abholzeiten;
+
+    [ObservableProperty]
+    string optionaleAngaben;
+
+    /// <summary>
+    /// Shows the choice between trying again and storing the message for the next sync.
+    /// </summary>
+    [ObservableProperty]
+    bool keineInternetverbindung;
+
+    public LocalizedString SpulenText => LocalizedString.Set(Sprache.FreimeldungErfassen_FreizumeldendeSpulen, "Sprache.FreimeldungErfassen_FreizumeldendeSpulen");
+    public LocalizedString AuftraggeberText => LocalizedString.Set(Sprache.FreimeldungAuftraggeberAnsprechpartner_Titel, "Sprache.FreimeldungAuftraggeberAnsprechpartner_Titel");
+    public LocalizedString AbholadresseText => LocalizedString.Set(Sprache.FreimeldungAbholanschrift_Abholadresse, "Sprache.FreimeldungAbholanschrift_Abholadresse");
+    public LocalizedString AbholzeitenText => LocalizedString.Set(Sprache.FreimeldungAbholzeiten_Abholzeiten, "Sprache.FreimeldungAbholzeiten_Abholzeiten");
+    public LocalizedString OptionaleAngabenText => LocalizedString.Set(Sprache.FreimeldungOptionaleAngaben_Titel, "Sprache.FreimeldungOptionaleAngaben_Titel");
+    public LocalizedString AbschickenText => LocalizedString.Set(Sprache.FreimeldungOptionaleAngaben_Freimeldungabschicken, "Sprache.FreimeldungOptionaleAngaben_Freimeldungabschicken");
+    public LocalizedString KeineInternetverbindungText => LocalizedString.Set(Sprache.FreimeldungAbschliessen_KeineInternetverbindung, "Sprache.FreimeldungAbschliessen_KeineInternetverbindung");
+    public LocalizedString KeineInternetverbindungTextText => LocalizedString.Set(Sprache.FreimeldungAbschliessen_KeineInternetverbindungText, "Sprache.FreimeldungAbschliessen_KeineInternetverbindungText");
+    public LocalizedString AlternativSpeichernText => LocalizedString.Set(Sprache.FreimeldungAbschliessen_AlternativSpeichern, "Sprache.FreimeldungAbschliessen_AlternativSpeichern");
+    public LocalizedString ErneutVersuchenText => LocalizedString.Set(Sprache.FreimeldungAbschliessen_ErneutVersuchen, "Sprache.FreimeldungAbschliessen_ErneutVersuchen");
+    public LocalizedString SpeichernText => LocalizedString.Set(Sprache.FreimeldungAbschliessen_Speichern, "Sprache.FreimeldungAbschliessen_Speichern");
+
+    private readonly AppDbContext context;
+    private readonly IAlertService alertService;
+
+    public FreimeldungAbschliessenPageViewModel(AppDbContext context, IAlertService alertService, NavigationService navigationService, IConnectionChecker connectionChecker, GlobalData globalData)
+        : base(navigationService, connectionChecker, globalData)
+    {
+        Title = new LocalizedString(() => LocalizationResourceManager.GetString("FreimeldungAbschliessen_Titel"));
+        this.context = context;
+        this.alertService = alertService;
+    }
+
+    [RelayCommand]
+    void Appearing()
+    {
+        var a = GlobalData.FreimeldungAuftraggeberAnsprechpartner;
+        var adr = GlobalData.FreimeldungAbholadresse;
+        var z = GlobalData.FreimeldungAbholzeiten;
+        var o = GlobalData.FreimeldungOptionaleAngaben;
+        Spulen = string.Join("\n", GlobalData.FreimeldungSpulen?.Select(x => x.Spulennummer ?? x.Menge + "x " + x.QUALANORType) ?? []);
+        Auftraggeber = a == null ? "" : $"{a.AuftraggeberFirma} ({a.AuftraggeberKundennummer})\n{a.AnsprechpartnerName}\n{a.AnsprechpartnerTelefon}\n{a.AnsprechpartnerEmail}";
+        Abholadresse = adr == null ? "" : string.Join("\n", new[] { adr.Firma1, adr.Firma2, $"{adr.Strasse} {adr.Hausnr}", $"{adr.PLZ} {adr.Ort}", adr.Land?.Bezeichnung }.Where(x => !string.IsNullOrWhiteSpace(x)));
+        Abholzeiten = z == null ? "" : $"{Sprache.FreimeldungAbholzeiten_MontagDonnerstag}: {z.MoDoVon:hh\\:mm} - {z.MoDoBis:hh\\:mm}\n{Sprache.FreimeldungAbholzeiten_Freitag}: {z.FrVon:hh\\:mm} - {z.FrBis:hh\\:mm}"
+            + (z.Ladehilfen ? "\n" + Ladehilfe(z) : "");
+        OptionaleAngaben = string.Join("\n", new[] { o?.Bemerkungen, o?.SpaetesterAbholtermin?.ToShortDateString() }.Where(x => !string.IsNullOrWhiteSpace(x)));
+    }
+
+    /// <summary>
+    /// The loading aids by their German names, as the service keeps them.
+    /// </summary>
+    static string Ladehilfe(DataObjects.FreimeldungAbholzeiten z)
+        => string.Join(", ", new[] { (z.Gabelstapler, "Gabelstapler"), (z.Hubwagen, "Hubwagen"), (z.Kran, "Kran") }.Where(x => x.Item1).Select(x => x.Item2));
+
+    [RelayCommand]
+    Task Abschicken() => AbschliessenAsync(true);
+
+    [RelayCommand]
+    Task Speichern() => AbschliessenAsync(false);
+
+    async Task AbschliessenAsync(bool senden)
+    {
+        if (!await _exclusiveAction.WaitAsync(0))
+            return;
+
+        ShowLoadingView = true;
+        try
+        {
+            if (senden && !ConnectionChecker.IsConnected)
+            {
+                KeineInternetverbindung = true;
+                return;
+            }
+
+            var message = await ErstelleMessageAsync();
+            await context.FreimeldungMessage.AddAsync(message);
+            await context.SaveChangesAsync();
+
+            GlobalData.FreimeldungSpulen = null;
+            GlobalData.FreimeldungAuftraggeberAnsprechpartner = null;
+            GlobalData.FreimeldungAbholadresse = null;
+            GlobalData.FreimeldungAbholzeiten = null;
+            GlobalData.FreimeldungOptionaleAngaben = null;
+            GlobalData.SaveProperties();
+
+            if (senden)
+            {
+                // A refused push leaves the message queued for the next sync.
+                var result = await context.FreimeldungMessage.PushAsync();
+                if (result.IsSuccessful)
+                    await alertService.ShowAlertAsync(Sprache.FreimeldungAbschliessen_FreimeldungAbgeschlossen, Sprache.FreimeldungAbschliessen_FreimeldungAbgeschlossenText, Sprache.OK);
+                else
+                    await alertService.ShowAlertAsync(Sprache.FreimeldungAbschliessen_Titel, result.FailedRequests.Values.FirstOrDefault()?.ReasonPhrase, Sprache.OK);
+            }
+            KeineInternetverbindung = false;
+            await NavigationService.GoToAsync("///UebersichtPage");
+        }
+        finally
+        {
+            ShowLoadingView = false;
+            _exclusiveAction.Release();
+        }
+    }
+
+    /// <summary>
+    /// The message from the wizard's GlobalData, signed once every field but SigningKey is set. The pickup contact is
+    /// the saved address's, else the contact person of step 2; times of day lie on 2000-01-01.
+    /// </summary>
+    async Task<FreimeldungMessage> ErstelleMessageAsync()
+    {
+        var a = GlobalData.FreimeldungAuftraggeberAnsprechpartner;
+        var adr = GlobalData.FreimeldungAbholadresse;
+        var z = GlobalData.FreimeldungAbholzeiten;
+        var o = GlobalData.FreimeldungOptionaleAngaben;
+        var tag = new DateTime(2000, 1, 1);
+        var message = new FreimeldungMessage(Guid.NewGuid())
+        {
+            User_SID = GlobalData.CurrentUserDetails.User_SID,
+            Freimeldedatum = DateTime.Now,
+            Kundennummer = a.AuftraggeberKundennummer,
+            FreimelderName = a.AnsprechpartnerName,
+            FreimelderEmail = a.AnsprechpartnerEmail,
+            FreimelderTelefon = a.AnsprechpartnerTelefon,
+            AbholdatenAdresseName = adr.Firma1,
+            AbholdatenAdresseNameZusatz = adr.Firma2,
+            AbholdatenStrasse = adr.Strasse,
+            AbholdatenHausnummer = adr.Hausnr,
+            AbholdatenLKZ = adr.Land?.ID,
+            AbholdatenPLZ = adr.PLZ,
+            AbholdatenOrt = adr.Ort,
+            AbholdatenBemerkung = o?.Bemerkungen,
+            AbholdatenAnsprechpartnerName = adr.AnsprechpartnerName ?? a.AnsprechpartnerName,
+            AbholdatenAnsprechpartnerTelefon = adr.AnsprechpartnerTelefon ?? a.AnsprechpartnerTelefon,
+            AbholdatenAnsprechpartnerEmail = adr.AnsprechpartnerEmail ?? a.AnsprechpartnerEmail,
+            AbholdatenAbholzeitMontagBisDonnerstagVon = tag.Add(z.MoDoVon),
+            AbholdatenAbholzeitMontagBisDonnerstagBis = tag.Add(z.MoDoBis),
+            AbholdatenAbholzeitFreitagVon = tag.Add(z.FrVon),
+            AbholdatenAbholzeitFreitagBis = tag.Add(z.FrBis),
+            AbholdatenSpaetesterAbholtermin = o?.SpaetesterAbholtermin,
+            Ladehilfe = z.Ladehilfen ? Ladehilfe(z) : null,
+            Positionen = JsonConvert.SerializeObject(GlobalData.FreimeldungSpulen.Select(x => new FreimeldungPositionMessage { Spulennummer = x.Spulennummer, QUALANORType = x.QUALANORType, Menge = x.Menge })),
+            Sprache = GlobalData.Sprache,
+            AbholadresseSpeichern = adr.AbholadresseSpeichern
+        };
+        message.SigningKey = Convert.ToBase64String(await SigningKeyHelper.GetSignatureAsync(message));
+        return message;
+    }
+}

@@ -1,0 +1,97 @@
+using CommunityToolkit.Mvvm.Input;
+using de.brasavik.qualanor.aldaria.mobile.ViewModels;
+using MauiHost;
+using Microsoft.Maui.Devices.Sensors;
+
+namespace App.Tests;
+
+/// <summary>Jobs of the Freimeldung wizard: capture the drums, walk the steps, complete online and offline.</summary>
+[Collection("service")]
+public class FreimeldungTests(ServiceFixture service)
+{
+    /// <summary>The view model of the page shown, once its Appearing command has finished.</summary>
+    static async Task<T> Vm<T>(AppSession s)
+    {
+        var vm = s.Host.CurrentPage!.BindingContext;
+        if (vm.GetType().GetProperty("AppearingCommand")?.GetValue(vm) is IAsyncRelayCommand { ExecutionTask: { } task }) await task;
+        return Assert.IsType<T>(vm);
+    }
+
+    static async Task<FreimeldungErfassenPageViewModel> ErfassenAsync(AppSession s)
+    {
+        await s.Host.GoToAsync("///FreimeldungErfassenPage");
+        return await Vm<FreimeldungErfassenPageViewModel>(s);
+    }
+
+    static async Task NummerAsync(AppSession s, string nummer)
+    {
+        await (await ErfassenAsync(s)).ManuelleEingabeCommand.ExecuteAsync(null);
+        await (await Vm<SpuleMultiAuswahlPageViewModel>(s)).NumerischCommand.ExecuteAsync(null);
+        var manuell = await Vm<SpuleMultiManuellPageViewModel>(s);
+        manuell.Spulennummer = nummer;
+        await manuell.UebernehmenCommand.ExecuteAsync(null);
+        Assert.Equal("", manuell.ErrorMessage);
+    }
+
+    static async Task KunststoffAsync(AppSession s, string type, string stueckzahl)
+    {
+        await (await ErfassenAsync(s)).ManuelleEingabeCommand.ExecuteAsync(null);
+        await (await Vm<SpuleMultiAuswahlPageViewModel>(s)).KunststoffspuleCommand.ExecuteAsync(null);
+        var kunststoff = await Vm<SpuleMultiKunststoffPageViewModel>(s);
+        kunststoff.Artikel = kunststoff.ArtikelItems.Single(x => x.QUALANORType == type);
+        kunststoff.Stueckzahl = stueckzahl;
+        await kunststoff.UebernehmenCommand.ExecuteAsync(null);
+        Assert.Equal("", kunststoff.ErrorMessage);
+    }
+
+    /// <summary>From the captured drums through customer, address (saved, or from the position), times and remarks to the last step.</summary>
+    static async Task<FreimeldungAbschliessenPageViewModel> BisAbschliessenAsync(AppSession s, string bemerkung, bool standort)
+    {
+        await (await ErfassenAsync(s)).WeiterCommand.ExecuteAsync(null);
+        await (await Vm<FreimeldungAuftraggeberAnsprechpartnerPageViewModel>(s)).WeiterCommand.ExecuteAsync(null);
+        var anschrift = await Vm<FreimeldungAbholanschriftPageViewModel>(s);
+        if (standort)
+            await anschrift.StandortCommand.ExecuteAsync(null);
+        else
+        {
+            anschrift.AbholadresseSelected = anschrift.Abholadressen.Single(x => x.Bezeichnung == "Lager Köln");
+            if (anschrift.SyncAdressenCommand.ExecutionTask is { } sync) await sync;
+        }
+        await anschrift.WeiterCommand.ExecuteAsync(null);
+        Assert.Equal("", anschrift.ErrorMessage);
+        var zeiten = await Vm<FreimeldungAbholzeitenPageViewModel>(s);
+        (zeiten.MoDoVon, zeiten.MoDoBis, zeiten.FrVon, zeiten.FrBis) = (new(7, 0, 0), new(16, 0, 0), new(7, 30, 0), new(12, 0, 0));
+        (zeiten.Ladehilfen, zeiten.Kran) = (true, true);
+        await zeiten.WeiterCommand.ExecuteAsync(null);
+        var optional = await Vm<FreimeldungOptionaleAngabenPageViewModel>(s);
+        (optional.Bemerkungen, optional.SpaetesterAbholtermin) = (bemerkung, DateTime.Today.AddDays(30));
+        await optional.FreimeldungAbschließenButtonCommand.ExecuteAsync(null);
+        return await Vm<FreimeldungAbschliessenPageViewModel>(s);
+    }
+
+    List<object?> Positionen(string bemerkung) => service.Query("ralranor",
+        "SELECT COALESCE(p.Spulennummer, '') || '/' || p.QUALANORType || '/' || p.Menge FROM FreimeldungPosition p JOIN Freimeldung f ON p.Freimeldung_ID = f.ID " +
+        "JOIN FreimeldungAbholdaten a ON f.Abholdaten_ID = a.ID WHERE a.Bemerkung = @p0 ORDER BY 1", bemerkung);
+
+    [Fact]
+    public async Task A_complete_Freimeldung_reaches_the_service_and_the_main_database()
+    {
+        using var s = await AppSession.LoggedInAsync("freimeldung@aldaria.example");
+        var bemerkung = "Job1 " + Guid.NewGuid().ToString("N")[..8];
+        await NummerAsync(s, "100000120");
+        await KunststoffAsync(s, "QK1000", "30");
+        var abschliessen = await BisAbschliessenAsync(s, bemerkung, standort: false);
+        Assert.Contains("100000120", abschliessen.Spulen);
+        await abschliessen.AbschickenCommand.ExecuteAsync(null);
+
+        Assert.Equal("Freimeldung abgeschlossen", s.Host.Alerts.Last().Title);
+        Assert.IsType<UebersichtPageViewModel>(s.Host.CurrentPage!.BindingContext);
+        Assert.Equal("100001", Assert.Single(service.Query("mobile", "SELECT Kundennummer FROM aldaRia_FreimeldungMessage WHERE AbholdatenBemerkung = @p0", bemerkung)));
+        Assert.Equal(["/QK1000/30", "100000120/QK1000/1"], Positionen(bemerkung));
+        Assert.Equal("Muster Kabelbau GmbH|50667|Köln|DE|Max Lager|Demo Freimeldung|Gabelstapler, Kran", Assert.Single(service.Query("ralranor",
+            "SELECT a.AdresseName || '|' || a.PLZ || '|' || a.Ort || '|' || a.LKZ || '|' || a.AnsprechpartnerName || '|' || m.Name || '|' || l.Ladehilfe FROM Freimeldung f " +
+            "JOIN FreimeldungAbholdaten a ON f.Abholdaten_ID = a.ID JOIN FreimeldungFreimelder m ON f.Freimelder_ID = m.ID JOIN FreimeldungLadehilfe l ON l.Abholdaten_ID = a.ID " +
+            "WHERE a.Bemerkung = @p0", bemerkung)));
+        Assert.Null((await ErfassenAsync(s)).GlobalData.FreimeldungSpulen);
+    }
+}
