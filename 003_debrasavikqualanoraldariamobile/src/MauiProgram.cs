@@ -70,6 +70,7 @@ public static class MauiProgram
         builder.Services.AddTransient<StandortPageViewModel>();
         builder.Services.AddTransient<EinstellungenPageViewModel>();
         builder.Services.AddTransient<UpdatePageViewModel>();
+        builder.Services.AddTransient<SpuleMultiScannenPageViewModel>();
 
         builder.Services.AddTransient<LoginPage>();
         builder.Services.AddTransient<RenviZoPage>();
@@ -89,9 +90,11 @@ public static class MauiProgram
         builder.Services.AddTransient<StandortPage>();
         builder.Services.AddTransient<EinstellungenPage>();
         builder.Services.AddTransient<UpdatePage>();
+        builder.Services.AddTransient<SpuleMultiScannenPage>();
 
         // Pages pushed onto a tab; the tabs themselves are routes of the shell.
         Routing.RegisterRoute(nameof(FreimeldungAuftraggeberAnsprechpartnerPage), typeof(FreimeldungAuftraggeberAnsprechpartnerPage));
+        Routing.RegisterRoute(nameof(SpuleMultiScannenPage), typeof(SpuleMultiScannenPage));
         Routing.RegisterRoute(nameof(FreimeldungAbholanschriftPage), typeof(FreimeldungAbholanschriftPage));
         Routing.RegisterRoute(nameof(FreimeldungAbholzeitenPage), typeof(FreimeldungAbholzeitenPage));
         Routing.RegisterRoute(nameof(FreimeldungOptionaleAngabenPage), typeof(FreimeldungOptionaleAngabenPage));

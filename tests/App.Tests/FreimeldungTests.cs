@@ -2,6 +2,7 @@ using CommunityToolkit.Mvvm.Input;
 using de.brasavik.qualanor.aldaria.mobile.ViewModels;
 using MauiHost;
 using Microsoft.Maui.Devices.Sensors;
+using ZXing.Net.Maui.Controls;
 
 namespace App.Tests;
 
@@ -31,6 +32,23 @@ public class FreimeldungTests(ServiceFixture service)
         manuell.Spulennummer = nummer;
         await manuell.UebernehmenCommand.ExecuteAsync(null);
         Assert.Equal("", manuell.ErrorMessage);
+    }
+
+    /// <summary>Opens the scanner from the first step and hands its camera view one Code 128 image per drum number.</summary>
+    static async Task ScannenAsync(AppSession s, params string[] nummern)
+    {
+        await (await ErfassenAsync(s)).ScannenCommand.ExecuteAsync(null);
+        var scannen = await Vm<SpuleMultiScannenPageViewModel>(s);
+        var view = s.Host.CurrentPage!.FindByName<CameraBarcodeReaderView>("ScannerView");
+        foreach (var nummer in nummern)
+        {
+            var bild = new ZXing.BarcodeWriterPixelData { Format = ZXing.BarcodeFormat.CODE_128, Options = new() { Width = 400, Height = 120, Margin = 20 } }.Write(nummer);
+            Assert.Single(view.HandleFrame(bild.Pixels, bild.Width, bild.Height));
+            if (scannen.ScanCommand.ExecutionTask is { } scan) await scan;
+            Assert.Equal("", scannen.ErrorMessage);
+        }
+        Assert.Equal(nummern.Length, scannen.AnzahlSpulen);
+        await scannen.FertigCommand.ExecuteAsync(null);
     }
 
     static async Task KunststoffAsync(AppSession s, string type, string stueckzahl)
@@ -78,16 +96,17 @@ public class FreimeldungTests(ServiceFixture service)
     {
         using var s = await AppSession.LoggedInAsync("freimeldung@aldaria.example");
         var bemerkung = "Job1 " + Guid.NewGuid().ToString("N")[..8];
-        await NummerAsync(s, "100000120");
+        await ScannenAsync(s, "10000011", "10005013");
+        await NummerAsync(s, "10000012");
         await KunststoffAsync(s, "QK1000", "30");
         var abschliessen = await BisAbschliessenAsync(s, bemerkung, standort: false);
-        Assert.Contains("100000120", abschliessen.Spulen);
+        Assert.Equal("10000011\n10005013\n10000012\n30x QK1000", abschliessen.Spulen);
         await abschliessen.AbschickenCommand.ExecuteAsync(null);
 
         Assert.Equal("Freimeldung abgeschlossen", s.Host.Alerts.Last().Title);
         Assert.IsType<UebersichtPageViewModel>(s.Host.CurrentPage!.BindingContext);
         Assert.Equal("100001", Assert.Single(service.Query("mobile", "SELECT Kundennummer FROM aldaRia_FreimeldungMessage WHERE AbholdatenBemerkung = @p0", bemerkung)));
-        Assert.Equal(["/QK1000/30", "100000120/QK1000/1"], Positionen(bemerkung));
+        Assert.Equal(["/QK1000/30", "10000011/QK1000/1", "10000012/QK1000/1", "10005013/QK1400/1"], Positionen(bemerkung));
         Assert.Equal("Muster Kabelbau GmbH|50667|Köln|DE|Max Lager|Demo Freimeldung|Gabelstapler, Kran", Assert.Single(service.Query("ralranor",
             "SELECT a.AdresseName || '|' || a.PLZ || '|' || a.Ort || '|' || a.LKZ || '|' || a.AnsprechpartnerName || '|' || m.Name || '|' || l.Ladehilfe FROM Freimeldung f " +
             "JOIN FreimeldungAbholdaten a ON f.Abholdaten_ID = a.ID JOIN FreimeldungFreimelder m ON f.Freimelder_ID = m.ID JOIN FreimeldungLadehilfe l ON l.Abholdaten_ID = a.ID " +

@@ -55,7 +55,7 @@ public partial class SpuleMultiManuellPageViewModel : ViewModelBase, IQueryAttri
     Task Abbrechen() => NavigationService.GoToAsync("..");
 
     /// <summary>
-    /// Nine digits inside a synced Seriennummer range, not yet collected; then back to the page that collects.
+    /// Digits inside a synced Seriennummer range, not yet collected; then back to the page that collects.
     /// </summary>
     [RelayCommand]
     async Task Uebernehmen()
@@ -74,7 +74,7 @@ public partial class SpuleMultiManuellPageViewModel : ViewModelBase, IQueryAttri
                 ErrorMessage = Sprache.SpuleMultiManuell_Error_EingabefehlerText;
                 return;
             }
-            if (nummer.Length != 9 || !nummer.All(char.IsDigit))
+            if (!nummer.All(char.IsDigit))
             {
                 ErrorMessageTitle = Sprache.SpuleMultiManuell_Error_UngueltigeSpulennummerTitel;
                 ErrorMessage = Sprache.SpuleMultiManuell_Error_UngueltigeSpulennummerText;
@@ -86,9 +86,9 @@ public partial class SpuleMultiManuellPageViewModel : ViewModelBase, IQueryAttri
                 ErrorMessage = page == PageEnum.Freimeldung ? Sprache.SpuleMultiManuell_Error_SpulebereitserfasstFreimeldung : Sprache.SpuleMultiManuell_Error_SpulebereitserfasstProjekt;
                 return;
             }
-            // Nine-digit numbers compare as text the same way as numbers.
+            // Numbers of one range have the same length, so they compare as text the same way as numbers (as the scanner does).
             var seriennummer = await context.Seriennummer
-                .Where(x => string.Compare(x.SpulenNrVon, nummer) <= 0 && string.Compare(x.SpulenNrBis, nummer) >= 0)
+                .Where(x => x.SpulenNrVon.Length == nummer.Length && string.Compare(x.SpulenNrVon, nummer) <= 0 && string.Compare(x.SpulenNrBis, nummer) >= 0)
                 .FirstOrDefaultAsync();
             if (seriennummer == null)
             {

@@ -15,9 +15,10 @@ public partial class SpuleMultiScannenPage : ContentPage
     /// <summary>
     /// constructor <c>SpuleMultiScannenPage</c> initializes the page content
     /// </summary>
-    public SpuleMultiScannenPage()
+    public SpuleMultiScannenPage(SpuleMultiScannenPageViewModel viewModel)
     {
         InitializeComponent();
+        BindingContext = viewModel;
         ScannerView.Options = new() { Formats = BarcodeFormat.Code128 | BarcodeFormat.Itf, Multiple = false, TryHarder = true };
     }
 
