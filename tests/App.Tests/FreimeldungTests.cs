@@ -1,4 +1,5 @@
 using CommunityToolkit.Mvvm.Input;
+using de.brasavik.qualanor.aldaria.mobile.Services.LanguageService;
 using de.brasavik.qualanor.aldaria.mobile.ViewModels;
 using MauiHost;
 using Microsoft.Maui.Devices.Sensors;
@@ -112,5 +113,50 @@ public class FreimeldungTests(ServiceFixture service)
             "JOIN FreimeldungAbholdaten a ON f.Abholdaten_ID = a.ID JOIN FreimeldungFreimelder m ON f.Freimelder_ID = m.ID JOIN FreimeldungLadehilfe l ON l.Abholdaten_ID = a.ID " +
             "WHERE a.Bemerkung = @p0", bemerkung)));
         Assert.Null((await ErfassenAsync(s)).GlobalData.FreimeldungSpulen);
+    }
+
+    static string Text(string key) => LocalizationResourceManager.GetString(key);
+
+    [Fact]
+    public async Task The_wizards_checks_show_their_texts_and_keep_the_page()
+    {
+        using var s = await AppSession.LoggedInAsync("freimeldung@aldaria.example");
+        await (await ErfassenAsync(s)).WeiterCommand.ExecuteAsync(null);
+        await KunststoffAsync(s, "QK1000", "24");
+        await (await ErfassenAsync(s)).WeiterCommand.ExecuteAsync(null);
+        Assert.Equal([Text("FreimeldungErfassen_Validation_Kunststoffspulen"), Text("FreimeldungErfassen_Validation_Kunststoffspulen")], s.Host.Alerts.Select(x => x.Message));
+        Assert.IsType<FreimeldungErfassenPageViewModel>(s.Host.CurrentPage!.BindingContext);
+        await KunststoffAsync(s, "QK1400", "1");
+        await (await ErfassenAsync(s)).WeiterCommand.ExecuteAsync(null);
+
+        var auftraggeber = await Vm<FreimeldungAuftraggeberAnsprechpartnerPageViewModel>(s);
+        auftraggeber.AnsprechpartnerEmail = "kein.mail@";
+        await auftraggeber.WeiterCommand.ExecuteAsync(null);
+        Assert.Equal("- " + Text("FreimeldungAuftraggeberAnsprechpartner_Validation_AnsprechpartnerEmailUngueltig"), auftraggeber.ErrorMessage);
+        Assert.Same(auftraggeber, s.Host.CurrentPage!.BindingContext);
+        auftraggeber.AnsprechpartnerEmail = "lager@muster-kabelbau.example";
+        await auftraggeber.WeiterCommand.ExecuteAsync(null);
+
+        var anschrift = await Vm<FreimeldungAbholanschriftPageViewModel>(s);
+        (anschrift.Firma1, anschrift.Strasse, anschrift.PLZ) = ("Muster Kabelbau GmbH", "Industriestraße 12", "50667");
+        Assert.Equal(("Köln", "DE"), (anschrift.LocalOrt, anschrift.Land?.Item_ID));
+        anschrift.PLZ = "99999";
+        await anschrift.WeiterCommand.ExecuteAsync(null);
+        Assert.Equal("- " + Text("FreimeldungAbholanschrift_Validation_LandErforderlich") + "\n- " + Text("FreimeldungAbholanschrift_Validation_OrtErforderlich"), anschrift.ErrorMessage);
+        Assert.Same(anschrift, s.Host.CurrentPage!.BindingContext);
+        anschrift.PLZ = "50667";
+        await anschrift.WeiterCommand.ExecuteAsync(null);
+
+        var zeiten = await Vm<FreimeldungAbholzeitenPageViewModel>(s);
+        (zeiten.MoDoVon, zeiten.MoDoBis, zeiten.FrVon, zeiten.FrBis) = (new(7, 0, 0), new(16, 0, 0), new(7, 0, 0), new(12, 0, 0));
+        await zeiten.WeiterCommand.ExecuteAsync(null);
+        var optional = await Vm<FreimeldungOptionaleAngabenPageViewModel>(s);
+        optional.SpaetesterAbholtermin = DateTime.Today.AddDays(20);
+        await optional.FreimeldungAbschließenButtonCommand.ExecuteAsync(null);
+        Assert.Equal("- " + Text("FreimeldungOptionaleAngaben_Validation_AbholterminZuFrueh"), optional.ErrorMessage);
+        Assert.Same(optional, s.Host.CurrentPage!.BindingContext);
+        optional.SpaetesterAbholtermin = DateTime.Today.AddDays(21);
+        await optional.FreimeldungAbschließenButtonCommand.ExecuteAsync(null);
+        Assert.IsType<FreimeldungAbschliessenPageViewModel>(s.Host.CurrentPage!.BindingContext);
     }
 }
