@@ -2,6 +2,7 @@ using CommunityToolkit.Mvvm.Input;
 using de.brasavik.qualanor.aldaria.mobile.Services.LanguageService;
 using de.brasavik.qualanor.aldaria.mobile.ViewModels;
 using MauiHost;
+using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Maui.Devices.Sensors;
 using ZXing.Net.Maui.Controls;
 
@@ -70,7 +71,10 @@ public class FreimeldungTests(ServiceFixture service)
         await (await Vm<FreimeldungAuftraggeberAnsprechpartnerPageViewModel>(s)).WeiterCommand.ExecuteAsync(null);
         var anschrift = await Vm<FreimeldungAbholanschriftPageViewModel>(s);
         if (standort)
+        {
             await anschrift.StandortCommand.ExecuteAsync(null);
+            anschrift.Firma1 = "Baustelle Nord";
+        }
         else
         {
             anschrift.AbholadresseSelected = anschrift.Abholadressen.Single(x => x.Bezeichnung == "Lager Köln");
@@ -158,5 +162,32 @@ public class FreimeldungTests(ServiceFixture service)
         optional.SpaetesterAbholtermin = DateTime.Today.AddDays(21);
         await optional.FreimeldungAbschließenButtonCommand.ExecuteAsync(null);
         Assert.IsType<FreimeldungAbschliessenPageViewModel>(s.Host.CurrentPage!.BindingContext);
+    }
+
+    [Fact]
+    public async Task Completed_offline_the_message_waits_for_the_next_sync()
+    {
+        var device = new HeadlessDevice
+        {
+            Location = new Location(52.5318, 13.3845),
+            Placemarks = [new Placemark { Thoroughfare = "Invalidenstraße", SubThoroughfare = "117", PostalCode = "10115", Locality = "Berlin", CountryCode = "DE" }]
+        };
+        using var s = await AppSession.LoggedInAsync("demo@aldaria.example", device);
+        var bemerkung = "Job3 " + Guid.NewGuid().ToString("N")[..8];
+        await NummerAsync(s, "10000012");
+        var abschliessen = await BisAbschliessenAsync(s, bemerkung, standort: true);
+        device.Online = false;
+        await abschliessen.AbschickenCommand.ExecuteAsync(null);
+        Assert.True(abschliessen.KeineInternetverbindung);
+        await abschliessen.SpeichernCommand.ExecuteAsync(null);
+        Assert.IsType<UebersichtPageViewModel>(s.Host.CurrentPage!.BindingContext);
+        Assert.Empty(service.Query("mobile", "SELECT Id FROM aldaRia_FreimeldungMessage WHERE AbholdatenBemerkung = @p0", bemerkung));
+
+        device.Online = true;
+        await s.Host.Services.GetRequiredService<EinstellungenPageViewModel>().OfflineSyncCommand.ExecuteAsync(null);
+        Assert.Single(service.Query("mobile", "SELECT Id FROM aldaRia_FreimeldungMessage WHERE AbholdatenBemerkung = @p0", bemerkung));
+        Assert.Equal("Baustelle Nord|Invalidenstraße|117|10115|Berlin|DE", Assert.Single(service.Query("ralranor",
+            "SELECT AdresseName || '|' || Strasse || '|' || Hausnummer || '|' || PLZ || '|' || Ort || '|' || LKZ FROM FreimeldungAbholdaten WHERE Bemerkung = @p0", bemerkung)));
+        Assert.Equal(["10000012/QK1000/1"], Positionen(bemerkung));
     }
 }
