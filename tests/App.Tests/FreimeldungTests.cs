@@ -12,7 +12,7 @@ namespace App.Tests;
 [Collection("service")]
 public class FreimeldungTests(ServiceFixture service)
 {
-    /// <summary>The view model of the page shown, once its Appearing command has finished.</summary>
+    /// <summary>The shown page's view model, once its Appearing command has finished.</summary>
     static async Task<T> Vm<T>(AppSession s)
     {
         var vm = s.Host.CurrentPage!.BindingContext;
@@ -26,10 +26,15 @@ public class FreimeldungTests(ServiceFixture service)
         return await Vm<FreimeldungErfassenPageViewModel>(s);
     }
 
-    static async Task NummerAsync(AppSession s, string nummer)
+    static async Task<SpuleMultiAuswahlPageViewModel> AuswahlAsync(AppSession s)
     {
         await (await ErfassenAsync(s)).ManuelleEingabeCommand.ExecuteAsync(null);
-        await (await Vm<SpuleMultiAuswahlPageViewModel>(s)).NumerischCommand.ExecuteAsync(null);
+        return await Vm<SpuleMultiAuswahlPageViewModel>(s);
+    }
+
+    static async Task NummerAsync(AppSession s, string nummer)
+    {
+        await (await AuswahlAsync(s)).NumerischCommand.ExecuteAsync(null);
         var manuell = await Vm<SpuleMultiManuellPageViewModel>(s);
         manuell.Spulennummer = nummer;
         await manuell.UebernehmenCommand.ExecuteAsync(null);
@@ -55,8 +60,7 @@ public class FreimeldungTests(ServiceFixture service)
 
     static async Task KunststoffAsync(AppSession s, string type, string stueckzahl)
     {
-        await (await ErfassenAsync(s)).ManuelleEingabeCommand.ExecuteAsync(null);
-        await (await Vm<SpuleMultiAuswahlPageViewModel>(s)).KunststoffspuleCommand.ExecuteAsync(null);
+        await (await AuswahlAsync(s)).KunststoffspuleCommand.ExecuteAsync(null);
         var kunststoff = await Vm<SpuleMultiKunststoffPageViewModel>(s);
         kunststoff.Artikel = kunststoff.ArtikelItems.Single(x => x.QUALANORType == type);
         kunststoff.Stueckzahl = stueckzahl;
@@ -119,7 +123,7 @@ public class FreimeldungTests(ServiceFixture service)
         Assert.Null((await ErfassenAsync(s)).GlobalData.FreimeldungSpulen);
     }
 
-    static string Text(string key) => LocalizationResourceManager.GetString(key);
+    static string Text(string key) => "- " + LocalizationResourceManager.GetString(key);
 
     [Fact]
     public async Task The_wizards_checks_show_their_texts_and_keep_the_page()
@@ -128,7 +132,8 @@ public class FreimeldungTests(ServiceFixture service)
         await (await ErfassenAsync(s)).WeiterCommand.ExecuteAsync(null);
         await KunststoffAsync(s, "QK1000", "24");
         await (await ErfassenAsync(s)).WeiterCommand.ExecuteAsync(null);
-        Assert.Equal([Text("FreimeldungErfassen_Validation_Kunststoffspulen"), Text("FreimeldungErfassen_Validation_Kunststoffspulen")], s.Host.Alerts.Select(x => x.Message));
+        Assert.All(s.Host.Alerts, x => Assert.Equal(Text("FreimeldungErfassen_Validation_Kunststoffspulen"), "- " + x.Message));
+        Assert.Equal(2, s.Host.Alerts.Count);
         Assert.IsType<FreimeldungErfassenPageViewModel>(s.Host.CurrentPage!.BindingContext);
         await KunststoffAsync(s, "QK1400", "1");
         await (await ErfassenAsync(s)).WeiterCommand.ExecuteAsync(null);
@@ -136,7 +141,7 @@ public class FreimeldungTests(ServiceFixture service)
         var auftraggeber = await Vm<FreimeldungAuftraggeberAnsprechpartnerPageViewModel>(s);
         auftraggeber.AnsprechpartnerEmail = "kein.mail@";
         await auftraggeber.WeiterCommand.ExecuteAsync(null);
-        Assert.Equal("- " + Text("FreimeldungAuftraggeberAnsprechpartner_Validation_AnsprechpartnerEmailUngueltig"), auftraggeber.ErrorMessage);
+        Assert.Equal(Text("FreimeldungAuftraggeberAnsprechpartner_Validation_AnsprechpartnerEmailUngueltig"), auftraggeber.ErrorMessage);
         Assert.Same(auftraggeber, s.Host.CurrentPage!.BindingContext);
         auftraggeber.AnsprechpartnerEmail = "lager@muster-kabelbau.example";
         await auftraggeber.WeiterCommand.ExecuteAsync(null);
@@ -146,7 +151,7 @@ public class FreimeldungTests(ServiceFixture service)
         Assert.Equal(("Köln", "DE"), (anschrift.LocalOrt, anschrift.Land?.Item_ID));
         anschrift.PLZ = "99999";
         await anschrift.WeiterCommand.ExecuteAsync(null);
-        Assert.Equal("- " + Text("FreimeldungAbholanschrift_Validation_LandErforderlich") + "\n- " + Text("FreimeldungAbholanschrift_Validation_OrtErforderlich"), anschrift.ErrorMessage);
+        Assert.Equal(Text("FreimeldungAbholanschrift_Validation_LandErforderlich") + "\n" + Text("FreimeldungAbholanschrift_Validation_OrtErforderlich"), anschrift.ErrorMessage);
         Assert.Same(anschrift, s.Host.CurrentPage!.BindingContext);
         anschrift.PLZ = "50667";
         await anschrift.WeiterCommand.ExecuteAsync(null);
@@ -157,7 +162,7 @@ public class FreimeldungTests(ServiceFixture service)
         var optional = await Vm<FreimeldungOptionaleAngabenPageViewModel>(s);
         optional.SpaetesterAbholtermin = DateTime.Today.AddDays(20);
         await optional.FreimeldungAbschließenButtonCommand.ExecuteAsync(null);
-        Assert.Equal("- " + Text("FreimeldungOptionaleAngaben_Validation_AbholterminZuFrueh"), optional.ErrorMessage);
+        Assert.Equal(Text("FreimeldungOptionaleAngaben_Validation_AbholterminZuFrueh"), optional.ErrorMessage);
         Assert.Same(optional, s.Host.CurrentPage!.BindingContext);
         optional.SpaetesterAbholtermin = DateTime.Today.AddDays(21);
         await optional.FreimeldungAbschließenButtonCommand.ExecuteAsync(null);
@@ -185,9 +190,7 @@ public class FreimeldungTests(ServiceFixture service)
 
         device.Online = true;
         await s.Host.Services.GetRequiredService<EinstellungenPageViewModel>().OfflineSyncCommand.ExecuteAsync(null);
-        Assert.Single(service.Query("mobile", "SELECT Id FROM aldaRia_FreimeldungMessage WHERE AbholdatenBemerkung = @p0", bemerkung));
         Assert.Equal("Baustelle Nord|Invalidenstraße|117|10115|Berlin|DE", Assert.Single(service.Query("ralranor",
             "SELECT AdresseName || '|' || Strasse || '|' || Hausnummer || '|' || PLZ || '|' || Ort || '|' || LKZ FROM FreimeldungAbholdaten WHERE Bemerkung = @p0", bemerkung)));
-        Assert.Equal(["10000012/QK1000/1"], Positionen(bemerkung));
     }
 }

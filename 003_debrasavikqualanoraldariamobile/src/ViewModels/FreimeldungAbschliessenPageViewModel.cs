@@ -45,7 +45,7 @@ public partial class FreimeldungAbschliessenPageViewModel : ViewModelBase
     public LocalizedString OptionaleAngabenText => LocalizedString.Set(Sprache.FreimeldungOptionaleAngaben_Titel, "Sprache.FreimeldungOptionaleAngaben_Titel");
     public LocalizedString AbschickenText => LocalizedString.Set(Sprache.FreimeldungOptionaleAngaben_Freimeldungabschicken, "Sprache.FreimeldungOptionaleAngaben_Freimeldungabschicken");
     public LocalizedString KeineInternetverbindungText => LocalizedString.Set(Sprache.FreimeldungAbschliessen_KeineInternetverbindung, "Sprache.FreimeldungAbschliessen_KeineInternetverbindung");
-    public LocalizedString KeineInternetverbindungTextText => LocalizedString.Set(Sprache.FreimeldungAbschliessen_KeineInternetverbindungText, "Sprache.FreimeldungAbschliessen_KeineInternetverbindungText");
+    public LocalizedString KeineInternetverbindungHinweisText => LocalizedString.Set(Sprache.FreimeldungAbschliessen_KeineInternetverbindungText, "Sprache.FreimeldungAbschliessen_KeineInternetverbindungText");
     public LocalizedString AlternativSpeichernText => LocalizedString.Set(Sprache.FreimeldungAbschliessen_AlternativSpeichern, "Sprache.FreimeldungAbschliessen_AlternativSpeichern");
     public LocalizedString ErneutVersuchenText => LocalizedString.Set(Sprache.FreimeldungAbschliessen_ErneutVersuchen, "Sprache.FreimeldungAbschliessen_ErneutVersuchen");
     public LocalizedString SpeichernText => LocalizedString.Set(Sprache.FreimeldungAbschliessen_Speichern, "Sprache.FreimeldungAbschliessen_Speichern");
