@@ -28,12 +28,11 @@ public partial class SpuleMultiScannenPageViewModel : ViewModelBase, IQueryAttri
     [ObservableProperty]
     int anzahlSpulen;
 
-    public PageEnum Page { get; private set; }
-
     public LocalizedString GescannteSpulenText => new(() => LocalizationResourceManager.GetString("SpuleMultiScannen_GescannteSpulen"));
     public LocalizedString ManuelleEingabeText => new(() => LocalizationResourceManager.GetString("SpuleMultiScannen_ManuelleEingabe"));
     public LocalizedString FertigText => new(() => LocalizationResourceManager.GetString("SpuleMultiScannen_Fertig"));
 
+    private PageEnum page;
     private ProjektKonfiguration projekt;
     private readonly AppDbContext context;
     private readonly IHttpClientFactory httpClientFactory;
@@ -47,10 +46,10 @@ public partial class SpuleMultiScannenPageViewModel : ViewModelBase, IQueryAttri
 
     public void ApplyQueryAttributes(IDictionary<string, object> query)
     {
-        if (query.TryGetValue("page", out var page))
-            Page = (PageEnum)page;
-        if (query.TryGetValue("projekt", out var p))
-            projekt = p as ProjektKonfiguration;
+        if (query.TryGetValue("page", out var p))
+            page = (PageEnum)p;
+        if (query.TryGetValue("projekt", out var k))
+            projekt = k as ProjektKonfiguration;
     }
 
     [RelayCommand]
@@ -95,7 +94,7 @@ public partial class SpuleMultiScannenPageViewModel : ViewModelBase, IQueryAttri
                 return;
             }
 
-            if (Page == PageEnum.Freimeldung)
+            if (page == PageEnum.Freimeldung)
             {
                 if (GlobalData.FreimeldungSpulen?.Any(x => x.Spulennummer == nummer) == true)
                 {
@@ -147,7 +146,7 @@ public partial class SpuleMultiScannenPageViewModel : ViewModelBase, IQueryAttri
     }
 
     [RelayCommand]
-    Task ManuelleEingabe() => NavigationService.GoToAsync("SpuleMultiManuellPage", new Dictionary<string, object> { { "page", Page } });
+    Task ManuelleEingabe() => NavigationService.GoToAsync("SpuleMultiManuellPage", new Dictionary<string, object> { { "page", page } });
 
     [RelayCommand]
     Task Fertig() => NavigationService.GoToAsync("..");
@@ -158,7 +157,7 @@ public partial class SpuleMultiScannenPageViewModel : ViewModelBase, IQueryAttri
     [RelayCommand]
     Task Cancel()
     {
-        if (Page == PageEnum.Projekte)
+        if (page == PageEnum.Projekte)
         {
             GlobalData.ProjekteSpulen = null;
             GlobalData.SaveProperties();
