@@ -3,7 +3,9 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
+using System.Text;
 using System.Threading;
 using System.Web;
 
@@ -147,6 +149,12 @@ namespace WebHost
       {
         _context.Response.StatusCode = statusCode;
         _context.Response.StatusDescription = statusDescription;
+        if (statusDescription != null && statusDescription.Any(c => c > 127))
+        {
+          // Mono writes the status line in the response's encoding (UTF-8 by default); HTTP clients read a
+          // reason phrase as Latin-1, as IIS sends it.
+          _context.Response.ContentEncoding = Encoding.GetEncoding(28591);
+        }
       }
     }
 
