@@ -22,7 +22,7 @@ static class DeviceServices
         Hook(typeof(Geocoding), "SetCurrent", new GeocodingService(d));
         Hook(typeof(FileSystem), "SetCurrent", new FileSystemService(dataDir));
         Hook(typeof(AppInfo), "SetCurrent", new AppInfoService(d));
-        Hook(typeof(DeviceInfo), "SetCurrent", new DeviceInfoService(d));
+        Hook(typeof(DeviceInfo), "SetCurrent", new DeviceInfoService());
         Hook(typeof(DeviceDisplay), "SetCurrent", new DeviceDisplayService(d));
         Hook(typeof(Browser), "SetDefault", new BrowserService(host));
         DependencyService.Register<Microsoft.Maui.Controls.Internals.IFontNamedSizeService, FontNamedSizeService>();
@@ -140,14 +140,14 @@ sealed class AppInfoService(HeadlessDevice d) : IAppInfo
     public LayoutDirection RequestedLayoutDirection => LayoutDirection.LeftToRight;
 }
 
-sealed class DeviceInfoService(HeadlessDevice d) : IDeviceInfo
+sealed class DeviceInfoService : IDeviceInfo
 {
     public string Model => "headless";
     public string Manufacturer => "MauiHost";
     public string Name => "headless";
-    public string VersionString => d.OsVersion.ToString();
-    public Version Version => d.OsVersion;
-    public DevicePlatform Platform => d.Platform;
+    public string VersionString => "14.0";
+    public Version Version => new(14, 0);
+    public DevicePlatform Platform => DevicePlatform.Android;
     public DeviceIdiom Idiom => DeviceIdiom.Phone;
     public DeviceType DeviceType => DeviceType.Virtual;
 }

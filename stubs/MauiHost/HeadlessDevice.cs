@@ -44,8 +44,6 @@ public sealed class HeadlessDevice
     /// <summary>How often the app opened its settings (AppInfo.ShowSettingsUI).</summary>
     public int SettingsShown { get; set; }
 
-    public DevicePlatform Platform { get; set; } = DevicePlatform.Android;
-    public Version OsVersion { get; set; } = new(14, 0);
     public bool KeepScreenOn { get; set; }
 
     /// <summary>Contents of Preferences (key, or sharedName/key) and SecureStorage; kept for a restart on the same device.</summary>

@@ -19,22 +19,16 @@ namespace Microsoft.Azure.Mobile.Server
   [TableControllerConfig, SingleResultFilter]
   public abstract class TableController<TData> : ApiController where TData : class, ITableData
   {
-    private IDomainManager<TData> _domainManager;
-
     protected TableController()
     {
     }
 
     protected TableController(IDomainManager<TData> domainManager)
     {
-      _domainManager = domainManager;
+      DomainManager = domainManager;
     }
 
-    protected IDomainManager<TData> DomainManager
-    {
-      get => _domainManager ?? throw new InvalidOperationException("DomainManager ist nicht gesetzt.");
-      set => _domainManager = value;
-    }
+    protected IDomainManager<TData> DomainManager { get; set; }
 
     protected virtual IQueryable<TData> Query()
     {
@@ -47,17 +41,13 @@ namespace Microsoft.Azure.Mobile.Server
     }
 
     /// <summary>
-    /// A missing item or one that did not bind is a 400.
+    /// A missing item is a 400.
     /// </summary>
     protected virtual Task<TData> InsertAsync(TData item)
     {
       if (item == null)
       {
         throw new HttpResponseException(Request.CreateErrorResponse(HttpStatusCode.BadRequest, "Der Datensatz fehlt."));
-      }
-      if (!ModelState.IsValid)
-      {
-        throw new HttpResponseException(Request.CreateErrorResponse(HttpStatusCode.BadRequest, ModelState));
       }
       return DomainManager.InsertAsync(item);
     }

@@ -97,12 +97,6 @@ namespace SqlServer.StandIn
         public override DbParameter CreateParameter() => new SqliteParameter();
     }
 
-    static class Log
-    {
-        static readonly bool On = Environment.GetEnvironmentVariable("SQLSERVER_STANDIN_LOG") == "1";
-        public static void Write(string s) { if (On) Console.Error.WriteLine(s); }
-    }
-
     /// <summary>
     /// Takes a SqlClient connection string. The database is named by AttachDbFilename, else Initial Catalog
     /// (a path; |DataDirectory| and relative paths resolve against the DataDirectory / the app base directory;
@@ -159,12 +153,11 @@ namespace SqlServer.StandIn
         internal void AttachSchema(string schema)
         {
             if (!Schemas.Add(schema)) return;
-            Exec($"ATTACH DATABASE '{(FilePath + "." + schema + ".db").Replace("'", "''")}' AS [{schema}]");
+            using (var c = Inner.CreateCommand()) { c.CommandText = $"ATTACH DATABASE @file AS [{schema}]"; c.Parameters.Add(new SqliteParameter("@file", FilePath + "." + schema + ".db")); c.ExecuteNonQuery(); }
         }
 
         internal void Exec(string sql)
         {
-            Log.Write("-- SQLite: " + sql);
             using (var c = Inner.CreateCommand()) { c.CommandText = sql; c.ExecuteNonQuery(); }
         }
 
@@ -230,7 +223,6 @@ namespace SqlServer.StandIn
                 cmd.Parameters.Add(new SqliteParameter(p.ParameterName.StartsWith("@") ? p.ParameterName : "@" + p.ParameterName,
                     v is byte[] ? DbType.Binary : v is long ? DbType.Int64 : v is double ? DbType.Double : DbType.String) { Value = v });
             }
-            Log.Write("-- T-SQL:\n" + CommandText + "\n-- SQLite:\n" + cmd.CommandText + "\n-- " + string.Join(", ", cmd.Parameters.Cast<SqliteParameter>().Select(p => p.ParameterName + "=" + p.Value)));
             return cmd;
         }
 

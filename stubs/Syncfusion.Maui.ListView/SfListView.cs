@@ -36,7 +36,6 @@ namespace Syncfusion.Maui.ListView
         public static readonly BindableProperty LoadMoreOptionProperty = BindableProperty.Create(nameof(LoadMoreOption), typeof(LoadMoreOption), typeof(SfListView), LoadMoreOption.None, propertyChanged: Refresh);
         public static readonly BindableProperty LoadMoreTemplateProperty = BindableProperty.Create(nameof(LoadMoreTemplate), typeof(DataTemplate), typeof(SfListView), propertyChanged: Refresh);
         public static readonly BindableProperty LoadMoreCommandProperty = BindableProperty.Create(nameof(LoadMoreCommand), typeof(ICommand), typeof(SfListView));
-        public static readonly BindableProperty LoadMoreCommandParameterProperty = BindableProperty.Create(nameof(LoadMoreCommandParameter), typeof(object), typeof(SfListView));
 
         public IEnumerable? ItemsSource { get => (IEnumerable?)GetValue(ItemsSourceProperty); set => SetValue(ItemsSourceProperty, value); }
         public DataTemplate? ItemTemplate { get => (DataTemplate?)GetValue(ItemTemplateProperty); set => SetValue(ItemTemplateProperty, value); }
@@ -47,7 +46,6 @@ namespace Syncfusion.Maui.ListView
         public LoadMoreOption LoadMoreOption { get => (LoadMoreOption)GetValue(LoadMoreOptionProperty); set => SetValue(LoadMoreOptionProperty, value); }
         public DataTemplate? LoadMoreTemplate { get => (DataTemplate?)GetValue(LoadMoreTemplateProperty); set => SetValue(LoadMoreTemplateProperty, value); }
         public ICommand? LoadMoreCommand { get => (ICommand?)GetValue(LoadMoreCommandProperty); set => SetValue(LoadMoreCommandProperty, value); }
-        public object? LoadMoreCommandParameter { get => GetValue(LoadMoreCommandParameterProperty); set => SetValue(LoadMoreCommandParameterProperty, value); }
 
         public DataSource DataSource { get; } = new();
 
@@ -65,7 +63,7 @@ namespace Syncfusion.Maui.ListView
         /// <summary>What reaching the end of the list does on a phone: runs LoadMoreCommand.</summary>
         public void LoadMore()
         {
-            if (LoadMoreCommand?.CanExecute(LoadMoreCommandParameter) == true) LoadMoreCommand.Execute(LoadMoreCommandParameter);
+            if (LoadMoreCommand?.CanExecute(null) == true) LoadMoreCommand.Execute(null);
         }
 
         static void OnItemsSourceChanged(BindableObject bindable, object? oldValue, object? newValue)

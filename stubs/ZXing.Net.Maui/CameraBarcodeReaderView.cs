@@ -1,7 +1,6 @@
 // Stand-in for ZXing.Net.Maui's CameraBarcodeReaderView (not served here): there is no camera, so the host hands the
 // view frames (HandleFrame); it decodes them with ZXing.Net under its Options and, while IsDetecting, raises
 // BarcodesDetected as the real view does for camera frames.
-using StbImageSharp;
 using ZXing;
 using ZXing.Common;
 
@@ -45,16 +44,6 @@ namespace ZXing.Net.Maui.Controls
         public bool IsTorchOn { get => (bool)GetValue(IsTorchOnProperty); set => SetValue(IsTorchOnProperty, value); }
 
         public event EventHandler<BarcodeDetectionEventArgs>? BarcodesDetected;
-
-        /// <summary>A camera frame from an image file (PNG, JPEG, BMP).</summary>
-        public BarcodeResult[] HandleFrame(string imageFile) => HandleFrame(File.ReadAllBytes(imageFile));
-
-        /// <summary>A camera frame as an encoded image (PNG, JPEG, BMP).</summary>
-        public BarcodeResult[] HandleFrame(byte[] image)
-        {
-            var decoded = ImageResult.FromMemory(image, ColorComponents.RedGreenBlueAlpha);
-            return HandleFrame(decoded.Data, decoded.Width, decoded.Height);
-        }
 
         /// <summary>A camera frame as RGBA32 pixels. Returns what was found; nothing while not detecting.</summary>
         public BarcodeResult[] HandleFrame(byte[] rgba32, int width, int height)

@@ -140,7 +140,8 @@ namespace Service.Tests
                 using (var command = connection.CreateCommand())
                 {
                     connection.Open();
-                    command.CommandText = "SELECT Ort FROM Postleitzahl WHERE Id = 't-plz' AND PLZ = '99999' AND Land_ID = 'DE' AND Deleted = 0";
+                    command.CommandText = "SELECT Ort FROM Postleitzahl WHERE Id = @id AND PLZ = @plz AND Land_ID = @land AND Deleted = 0";
+                    command.Parameters.AddWithValue("@id", "t-plz"); command.Parameters.AddWithValue("@plz", "99999"); command.Parameters.AddWithValue("@land", "DE");
                     Assert.Equal("Teststadt", command.ExecuteScalar());
                 }
             }

@@ -182,7 +182,7 @@ public partial class ProjekteDetailsPageViewModel : ViewModelBase, IQueryAttribu
     [RelayCommand]
     async Task ItemDelete(ProjektSpule spule)
     {
-        if (spule == null || !await _exclusiveAction.WaitAsync(0))
+        if (!await _exclusiveAction.WaitAsync(0))
             return;
 
         try
