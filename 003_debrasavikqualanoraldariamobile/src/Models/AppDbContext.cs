@@ -69,6 +69,15 @@ namespace de.brasavik.qualanor.aldaria.mobile.Models
             }
         }
 
+        /// <summary>
+        /// The synced Seriennummer range that holds the drum number, or null. Numbers of one range have the same
+        /// length, so they compare as text the same way as numbers.
+        /// </summary>
+        public Task<Seriennummer> FindSeriennummerAsync(string spulennummer) =>
+            Seriennummer
+                .Where(x => x.SpulenNrVon.Length == spulennummer.Length && string.Compare(x.SpulenNrVon, spulennummer) <= 0 && string.Compare(x.SpulenNrBis, spulennummer) >= 0)
+                .FirstOrDefaultAsync();
+
         public async Task SynchronizeAsync(CancellationToken cancellationToken = default)
         {
             // Message types are pushed and read tables pulled; a new entity is synced only if it

@@ -78,10 +78,7 @@ public partial class SpuleManuellPageViewModel : ViewModelBase
                 ErrorMessage = Sprache.SpuleManuell_Error_UngueltigeSpulennummerText;
                 return;
             }
-            // Nine-digit numbers compare as text the same way as numbers.
-            var seriennummer = await context.Seriennummer
-                .Where(x => string.Compare(x.SpulenNrVon, nummer) <= 0 && string.Compare(x.SpulenNrBis, nummer) >= 0)
-                .FirstOrDefaultAsync();
+            var seriennummer = await context.FindSeriennummerAsync(nummer);
             if (seriennummer == null)
             {
                 ErrorMessageTitle = Sprache.SpuleManuell_Error_UngueltigeSpuleTitel;

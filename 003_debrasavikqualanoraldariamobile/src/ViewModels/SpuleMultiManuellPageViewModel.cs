@@ -86,10 +86,7 @@ public partial class SpuleMultiManuellPageViewModel : ViewModelBase, IQueryAttri
                 ErrorMessage = page == PageEnum.Freimeldung ? Sprache.SpuleMultiManuell_Error_SpulebereitserfasstFreimeldung : Sprache.SpuleMultiManuell_Error_SpulebereitserfasstProjekt;
                 return;
             }
-            // Numbers of one range have the same length, so they compare as text the same way as numbers (as the scanner does).
-            var seriennummer = await context.Seriennummer
-                .Where(x => x.SpulenNrVon.Length == nummer.Length && string.Compare(x.SpulenNrVon, nummer) <= 0 && string.Compare(x.SpulenNrBis, nummer) >= 0)
-                .FirstOrDefaultAsync();
+            var seriennummer = await context.FindSeriennummerAsync(nummer);
             if (seriennummer == null)
             {
                 ErrorMessageTitle = Sprache.SpuleMultiManuell_Error_UngueltigeSpuleTitel;

@@ -83,10 +83,7 @@ public partial class SpuleMultiScannenPageViewModel : ViewModelBase, IQueryAttri
         }
         try
         {
-            // Numbers of one range have the same length, so they compare as text the same way as numbers.
-            var seriennummer = nummer.All(char.IsDigit) ? await context.Seriennummer
-                .Where(x => x.SpulenNrVon.Length == nummer.Length && string.Compare(x.SpulenNrVon, nummer) <= 0 && string.Compare(x.SpulenNrBis, nummer) >= 0)
-                .FirstOrDefaultAsync() : null;
+            var seriennummer = nummer.All(char.IsDigit) ? await context.FindSeriennummerAsync(nummer) : null;
             if (seriennummer == null)
             {
                 ErrorMessageTitle = Sprache.SpuleMultiScannen_Error_KeineGueltigeSpuleTitel;

@@ -63,10 +63,8 @@ public partial class SpuleScannenPageViewModel : ViewModelBase
             ErrorMessageTitle = "";
             ErrorMessage = "";
             var nummer = result?.Value?.Trim() ?? "";
-            var seriennummer = await context.Seriennummer
-                .Where(x => string.Compare(x.SpulenNrVon, nummer) <= 0 && string.Compare(x.SpulenNrBis, nummer) >= 0)
-                .FirstOrDefaultAsync();
-            if (seriennummer == null || nummer.Length != seriennummer.SpulenNrVon.Length)
+            var seriennummer = await context.FindSeriennummerAsync(nummer);
+            if (seriennummer == null)
             {
                 ErrorMessageTitle = Sprache.SpuleScannen_Error_UngueltigeSpuleTitel;
                 ErrorMessage = Sprache.SpuleScannen_Error_UngueltigeSpuleText;

@@ -89,9 +89,7 @@ public partial class SpuleninfoPageViewModel : ViewModelBase, IQueryAttributable
         try
         {
             var nummer = Spulennummer;
-            Seriennummer = await context.Seriennummer
-                .Where(x => string.Compare(x.SpulenNrVon, nummer) <= 0 && string.Compare(x.SpulenNrBis, nummer) >= 0)
-                .FirstOrDefaultAsync();
+            Seriennummer = await context.FindSeriennummerAsync(nummer);
             Artikel = Seriennummer == null ? null : await context.Artikel.FirstOrDefaultAsync(x => x.QUALANORType == Seriennummer.QUALANORType);
             Spulenlieferung = null;
             if (ConnectionChecker.IsConnected)
