@@ -7,7 +7,8 @@
 --   freimeldung@aldaria.example        Freimeldung
 -- All rights are for customer 100001; demo@ also has them for customer 100002.
 -- Password = Base64(SHA-256(UTF-8(salt + password))), PasswordSalt = Base64(UTF-16 salt), as Helper/PasswordHelper.cs.
--- The mobile.aldaRia_* tables stand for the per-user views of the main database and repeat its rows per user.
+-- The mobile.aldaRia_* tables stand for the per-user views of the main database and repeat its rows per user; those
+-- that the jobs change are views (views.sql). DateModified gives the views' UpdatedAt.
 INSERT INTO [auth].[User] ([SID], [Username], [EMail], [Password], [PasswordSalt], [Status]) VALUES
   ('00000000-0000-4000-8000-000000000001', 'demo@aldaria.example', 'demo@aldaria.example', 'uFLtduU+JqR6No+KB/QQm6mEQ0mCd881t/8QrEvo5AQ=', 'cwBhAGwAdAAtAGQAZQBtAG8A', 'Aktiv'),
   ('00000000-0000-4000-8000-000000000002', 'spulen@aldaria.example', 'spulen@aldaria.example', 'DMdZS8Et9AeXckrujCBnsuQ8KIooU57lB8+Gq/ZlI5I=', 'cwBhAGwAdAAtAHMAcAB1AGwAZQBuAA==', 'Aktiv'),
@@ -60,17 +61,17 @@ INSERT INTO [dbo].[Spule] ([Spulennummer], [QUALANORType], [Typ]) VALUES
   ('100000012', 'QK1000', 'QK1000'),
   ('100005013', 'QK1400', 'QK1400'),
   ('100005014', 'QK1400', 'QK1400');
-INSERT INTO [dbo].[SpulenlieferungPlusMaterialBezeichnungKunde] ([Spulennummer], [Bewegungsnummer], [KundennummerKunde], [LieferscheinnummerKunde], [MaterialBezeichnungKunde], [Lieferdatum], [LiegezeitInMonaten], [Status], [BeginnKurzVorAblaufLeihzeit], [BeginnMietzeit], [Mietzins], [Menge], [Einheit], [Restlaenge]) VALUES
-  ('100000011', '1', '100001', 'LS-100000011', 'NYY-J 4x150', '2024-01-15 00:00:00.0000000', 12, 'Leihzeit', '2024-12-15 00:00:00.0000000', '2025-01-15 00:00:00.0000000', 0, 500, 'm', 320),
-  ('100000012', '1', '100001', 'LS-100000012', 'NA2XY 4x240', '2024-01-15 00:00:00.0000000', 12, 'Leihzeit', '2024-12-15 00:00:00.0000000', '2025-01-15 00:00:00.0000000', 0, 800, 'm', 800),
-  ('100005013', '1', '100001', 'LS-100005013', 'NA2XS2Y 1x240', '2024-01-15 00:00:00.0000000', 12, 'Leihzeit', '2024-12-15 00:00:00.0000000', '2025-01-15 00:00:00.0000000', 0, 1000, 'm', 650),
-  ('100005014', '1', '100002', 'LS-100005014', 'N2XS2Y 3x1x150', '2024-01-15 00:00:00.0000000', 12, 'Leihzeit', '2024-12-15 00:00:00.0000000', '2025-01-15 00:00:00.0000000', 0, 750, 'm', 750);
-INSERT INTO [dbo].[Projekt] ([ID], [Projektnummer], [Bezeichnung], [Kundennummer], [ProjektleiterVorname], [ProjektleiterNachname], [Erstelldatum], [ErstelltVon], [Status]) VALUES
-  ('00000000-0000-4000-8000-000000000401', 'P-2024-001', 'Umspannwerk Nord', '100001', 'Erika', 'Muster', '2024-01-10 00:00:00.0000000', 'Demo', 'Aktiv'),
-  ('00000000-0000-4000-8000-000000000402', 'P-2024-002', 'Netzausbau Süd', '100002', 'Erika', 'Muster', '2024-01-10 00:00:00.0000000', 'Demo', 'Aktiv');
-INSERT INTO [dbo].[ProjektSpule] ([ID], [Projekt_ID], [Spulennummer], [Bewegungsnummer]) VALUES
-  ('00000000-0000-4000-8000-000000000501', '00000000-0000-4000-8000-000000000401', '100000011', '1'),
-  ('00000000-0000-4000-8000-000000000502', '00000000-0000-4000-8000-000000000402', '100005014', '1');
+INSERT INTO [dbo].[SpulenlieferungPlusMaterialBezeichnungKunde] ([Spulennummer], [Bewegungsnummer], [KundennummerKunde], [LieferscheinnummerKunde], [MaterialBezeichnungKunde], [Lieferdatum], [LiegezeitInMonaten], [Status], [BeginnKurzVorAblaufLeihzeit], [BeginnMietzeit], [Mietzins], [Menge], [Einheit], [Restlaenge], [WickelgutBezeichnung1], [DateCreated], [DateModified]) VALUES
+  ('100000011', '1', '100001', 'LS-100000011', 'NYY-J 4x150', '2024-01-15 00:00:00.0000000', 12, 'Leihzeit', '2024-12-15 00:00:00.0000000', '2025-01-15 00:00:00.0000000', 0, 500, 'm', 320, 'NYY-J 4x150', '2024-01-15 00:00:00.0000000+00:00', '2024-01-15 00:00:00.0000000+00:00'),
+  ('100000012', '1', '100001', 'LS-100000012', 'NA2XY 4x240', '2024-01-15 00:00:00.0000000', 12, 'Leihzeit', '2024-12-15 00:00:00.0000000', '2025-01-15 00:00:00.0000000', 0, 800, 'm', 800, 'NA2XY 4x240', '2024-01-15 00:00:00.0000000+00:00', '2024-01-15 00:00:00.0000000+00:00'),
+  ('100005013', '1', '100001', 'LS-100005013', 'NA2XS2Y 1x240', '2024-01-15 00:00:00.0000000', 12, 'Leihzeit', '2024-12-15 00:00:00.0000000', '2025-01-15 00:00:00.0000000', 0, 1000, 'm', 650, 'NA2XS2Y 1x240', '2024-01-15 00:00:00.0000000+00:00', '2024-01-15 00:00:00.0000000+00:00'),
+  ('100005014', '1', '100002', 'LS-100005014', 'N2XS2Y 3x1x150', '2024-01-15 00:00:00.0000000', 12, 'Leihzeit', '2024-12-15 00:00:00.0000000', '2025-01-15 00:00:00.0000000', 0, 750, 'm', 750, 'N2XS2Y 3x1x150', '2024-01-15 00:00:00.0000000+00:00', '2024-01-15 00:00:00.0000000+00:00');
+INSERT INTO [dbo].[Projekt] ([ID], [Projektnummer], [Bezeichnung], [Kundennummer], [ProjektleiterVorname], [ProjektleiterNachname], [Erstelldatum], [ErstelltVon], [Status], [DateCreated], [DateModified]) VALUES
+  ('00000000-0000-4000-8000-000000000401', 'P-2024-001', 'Umspannwerk Nord', '100001', 'Erika', 'Muster', '2024-01-10 00:00:00.0000000', 'Demo', 'Aktiv', '2024-01-15 00:00:00.0000000+00:00', '2024-01-15 00:00:00.0000000+00:00'),
+  ('00000000-0000-4000-8000-000000000402', 'P-2024-002', 'Netzausbau Süd', '100002', 'Erika', 'Muster', '2024-01-10 00:00:00.0000000', 'Demo', 'Aktiv', '2024-01-15 00:00:00.0000000+00:00', '2024-01-15 00:00:00.0000000+00:00');
+INSERT INTO [dbo].[ProjektSpule] ([ID], [Projekt_ID], [Spulennummer], [Bewegungsnummer], [DateCreated], [DateModified]) VALUES
+  ('00000000-0000-4000-8000-000000000501', '00000000-0000-4000-8000-000000000401', '100000011', '1', '2024-01-15 00:00:00.0000000+00:00', '2024-01-15 00:00:00.0000000+00:00'),
+  ('00000000-0000-4000-8000-000000000502', '00000000-0000-4000-8000-000000000402', '100005014', '1', '2024-01-15 00:00:00.0000000+00:00', '2024-01-15 00:00:00.0000000+00:00');
 INSERT INTO [mobile].[aldaRia_LandKonfiguration] ([Id], [Item_ID], [Bezeichnung], [Deleted]) VALUES
   ('land-DE', 'DE', 'Deutschland', 0),
   ('land-AT', 'AT', 'Österreich', 0);
@@ -105,23 +106,6 @@ INSERT INTO [mobile].[aldaRia_KundeKonfiguration] ([Id], [Kundennummer], [Firma]
   ('kk-3-100001', '100001', 'Muster Kabelbau GmbH', 'Kunde 100001', '00000000-0000-4000-8000-000000000003', 0),
   ('kk-4-100001', '100001', 'Muster Kabelbau GmbH', 'Kunde 100001', '00000000-0000-4000-8000-000000000004', 0),
   ('kk-5-100001', '100001', 'Muster Kabelbau GmbH', 'Kunde 100001', '00000000-0000-4000-8000-000000000005', 0);
-INSERT INTO [mobile].[aldaRia_Spulenlieferung] ([Id], [Spulennummer], [Bewegungsnummer], [Kundennummer], [Lieferscheinnummer], [BstZeichen], [Lieferdatum], [Status], [Material], [Lieferlaenge], [LaengeEinheit], [Restlaenge], [MaterialIndBez], [IsFreigemeldet], [Projekt_ID], [ProjektBezeichnung], [User_SID], [Deleted]) VALUES
-  ('sl-1-100000011', '100000011', '1', '100001', 'LS-100000011', NULL, '2024-01-15 00:00:00.0000000', 'Leihzeit', 'NYY-J 4x150', 500, 'm', 320, 'NYY-J 4x150', 0, '00000000-0000-4000-8000-000000000401', 'Umspannwerk Nord', '00000000-0000-4000-8000-000000000001', 0),
-  ('sl-1-100000012', '100000012', '1', '100001', 'LS-100000012', NULL, '2024-01-15 00:00:00.0000000', 'Leihzeit', 'NA2XY 4x240', 800, 'm', 800, 'NA2XY 4x240', 0, NULL, NULL, '00000000-0000-4000-8000-000000000001', 0),
-  ('sl-1-100005013', '100005013', '1', '100001', 'LS-100005013', NULL, '2024-01-15 00:00:00.0000000', 'Leihzeit', 'NA2XS2Y 1x240', 1000, 'm', 650, 'NA2XS2Y 1x240', 0, NULL, NULL, '00000000-0000-4000-8000-000000000001', 0),
-  ('sl-1-100005014', '100005014', '1', '100002', 'LS-100005014', NULL, '2024-01-15 00:00:00.0000000', 'Leihzeit', 'N2XS2Y 3x1x150', 750, 'm', 750, 'N2XS2Y 3x1x150', 0, '00000000-0000-4000-8000-000000000402', 'Netzausbau Süd', '00000000-0000-4000-8000-000000000001', 0),
-  ('sl-2-100000011', '100000011', '1', '100001', 'LS-100000011', NULL, '2024-01-15 00:00:00.0000000', 'Leihzeit', 'NYY-J 4x150', 500, 'm', 320, 'NYY-J 4x150', 0, '00000000-0000-4000-8000-000000000401', 'Umspannwerk Nord', '00000000-0000-4000-8000-000000000002', 0),
-  ('sl-2-100000012', '100000012', '1', '100001', 'LS-100000012', NULL, '2024-01-15 00:00:00.0000000', 'Leihzeit', 'NA2XY 4x240', 800, 'm', 800, 'NA2XY 4x240', 0, NULL, NULL, '00000000-0000-4000-8000-000000000002', 0),
-  ('sl-2-100005013', '100005013', '1', '100001', 'LS-100005013', NULL, '2024-01-15 00:00:00.0000000', 'Leihzeit', 'NA2XS2Y 1x240', 1000, 'm', 650, 'NA2XS2Y 1x240', 0, NULL, NULL, '00000000-0000-4000-8000-000000000002', 0),
-  ('sl-3-100000011', '100000011', '1', '100001', 'LS-100000011', NULL, '2024-01-15 00:00:00.0000000', 'Leihzeit', 'NYY-J 4x150', 500, 'm', 320, 'NYY-J 4x150', 0, '00000000-0000-4000-8000-000000000401', 'Umspannwerk Nord', '00000000-0000-4000-8000-000000000003', 0),
-  ('sl-3-100000012', '100000012', '1', '100001', 'LS-100000012', NULL, '2024-01-15 00:00:00.0000000', 'Leihzeit', 'NA2XY 4x240', 800, 'm', 800, 'NA2XY 4x240', 0, NULL, NULL, '00000000-0000-4000-8000-000000000003', 0),
-  ('sl-3-100005013', '100005013', '1', '100001', 'LS-100005013', NULL, '2024-01-15 00:00:00.0000000', 'Leihzeit', 'NA2XS2Y 1x240', 1000, 'm', 650, 'NA2XS2Y 1x240', 0, NULL, NULL, '00000000-0000-4000-8000-000000000003', 0),
-  ('sl-4-100000011', '100000011', '1', '100001', 'LS-100000011', NULL, '2024-01-15 00:00:00.0000000', 'Leihzeit', 'NYY-J 4x150', 500, 'm', 320, 'NYY-J 4x150', 0, '00000000-0000-4000-8000-000000000401', 'Umspannwerk Nord', '00000000-0000-4000-8000-000000000004', 0),
-  ('sl-4-100000012', '100000012', '1', '100001', 'LS-100000012', NULL, '2024-01-15 00:00:00.0000000', 'Leihzeit', 'NA2XY 4x240', 800, 'm', 800, 'NA2XY 4x240', 0, NULL, NULL, '00000000-0000-4000-8000-000000000004', 0),
-  ('sl-4-100005013', '100005013', '1', '100001', 'LS-100005013', NULL, '2024-01-15 00:00:00.0000000', 'Leihzeit', 'NA2XS2Y 1x240', 1000, 'm', 650, 'NA2XS2Y 1x240', 0, NULL, NULL, '00000000-0000-4000-8000-000000000004', 0),
-  ('sl-5-100000011', '100000011', '1', '100001', 'LS-100000011', NULL, '2024-01-15 00:00:00.0000000', 'Leihzeit', 'NYY-J 4x150', 500, 'm', 320, 'NYY-J 4x150', 0, '00000000-0000-4000-8000-000000000401', 'Umspannwerk Nord', '00000000-0000-4000-8000-000000000005', 0),
-  ('sl-5-100000012', '100000012', '1', '100001', 'LS-100000012', NULL, '2024-01-15 00:00:00.0000000', 'Leihzeit', 'NA2XY 4x240', 800, 'm', 800, 'NA2XY 4x240', 0, NULL, NULL, '00000000-0000-4000-8000-000000000005', 0),
-  ('sl-5-100005013', '100005013', '1', '100001', 'LS-100005013', NULL, '2024-01-15 00:00:00.0000000', 'Leihzeit', 'NA2XS2Y 1x240', 1000, 'm', 650, 'NA2XS2Y 1x240', 0, NULL, NULL, '00000000-0000-4000-8000-000000000005', 0);
 INSERT INTO [mobile].[aldaRia_Projekt] ([Id], [Item_ID], [Projektnummer], [Bezeichnung], [Firma], [ProjektleiterVorname], [ProjektleiterNachname], [User_SID], [Deleted]) VALUES
   ('pr-1-P-2024-001', '00000000-0000-4000-8000-000000000401', 'P-2024-001', 'Umspannwerk Nord', 'Muster Kabelbau GmbH', 'Erika', 'Muster', '00000000-0000-4000-8000-000000000001', 0),
   ('pr-1-P-2024-002', '00000000-0000-4000-8000-000000000402', 'P-2024-002', 'Netzausbau Süd', 'Beispiel Netze AG', 'Erika', 'Muster', '00000000-0000-4000-8000-000000000001', 0),
@@ -129,17 +113,3 @@ INSERT INTO [mobile].[aldaRia_Projekt] ([Id], [Item_ID], [Projektnummer], [Bezei
   ('pr-3-P-2024-001', '00000000-0000-4000-8000-000000000401', 'P-2024-001', 'Umspannwerk Nord', 'Muster Kabelbau GmbH', 'Erika', 'Muster', '00000000-0000-4000-8000-000000000003', 0),
   ('pr-4-P-2024-001', '00000000-0000-4000-8000-000000000401', 'P-2024-001', 'Umspannwerk Nord', 'Muster Kabelbau GmbH', 'Erika', 'Muster', '00000000-0000-4000-8000-000000000004', 0),
   ('pr-5-P-2024-001', '00000000-0000-4000-8000-000000000401', 'P-2024-001', 'Umspannwerk Nord', 'Muster Kabelbau GmbH', 'Erika', 'Muster', '00000000-0000-4000-8000-000000000005', 0);
-INSERT INTO [mobile].[aldaRia_ProjektKonfiguration] ([Id], [Item_ID], [Bezeichnung], [Firma], [SpulenCount], [Kundennummer], [User_SID], [Deleted]) VALUES
-  ('pk-1-P-2024-001', '00000000-0000-4000-8000-000000000401', 'Umspannwerk Nord', 'Muster Kabelbau GmbH', 1, '100001', '00000000-0000-4000-8000-000000000001', 0),
-  ('pk-1-P-2024-002', '00000000-0000-4000-8000-000000000402', 'Netzausbau Süd', 'Beispiel Netze AG', 1, '100002', '00000000-0000-4000-8000-000000000001', 0),
-  ('pk-2-P-2024-001', '00000000-0000-4000-8000-000000000401', 'Umspannwerk Nord', 'Muster Kabelbau GmbH', 1, '100001', '00000000-0000-4000-8000-000000000002', 0),
-  ('pk-3-P-2024-001', '00000000-0000-4000-8000-000000000401', 'Umspannwerk Nord', 'Muster Kabelbau GmbH', 1, '100001', '00000000-0000-4000-8000-000000000003', 0),
-  ('pk-4-P-2024-001', '00000000-0000-4000-8000-000000000401', 'Umspannwerk Nord', 'Muster Kabelbau GmbH', 1, '100001', '00000000-0000-4000-8000-000000000004', 0),
-  ('pk-5-P-2024-001', '00000000-0000-4000-8000-000000000401', 'Umspannwerk Nord', 'Muster Kabelbau GmbH', 1, '100001', '00000000-0000-4000-8000-000000000005', 0);
-INSERT INTO [mobile].[aldaRia_ProjektSpule] ([Id], [Spulennummer], [Bewegungsnummer], [Lieferlaenge], [Restlaenge], [LaengeEinheit], [Material], [MaterialIndBez], [Projekt_ID], [QUALANORType], [User_SID], [Deleted]) VALUES
-  ('ps-1-100000011', '100000011', '1', 500, 320, 'm', 'NYY-J 4x150', 'NYY-J 4x150', '00000000-0000-4000-8000-000000000401', 'QK1000', '00000000-0000-4000-8000-000000000001', 0),
-  ('ps-1-100005014', '100005014', '1', 750, 750, 'm', 'N2XS2Y 3x1x150', 'N2XS2Y 3x1x150', '00000000-0000-4000-8000-000000000402', 'QK1400', '00000000-0000-4000-8000-000000000001', 0),
-  ('ps-2-100000011', '100000011', '1', 500, 320, 'm', 'NYY-J 4x150', 'NYY-J 4x150', '00000000-0000-4000-8000-000000000401', 'QK1000', '00000000-0000-4000-8000-000000000002', 0),
-  ('ps-3-100000011', '100000011', '1', 500, 320, 'm', 'NYY-J 4x150', 'NYY-J 4x150', '00000000-0000-4000-8000-000000000401', 'QK1000', '00000000-0000-4000-8000-000000000003', 0),
-  ('ps-4-100000011', '100000011', '1', 500, 320, 'm', 'NYY-J 4x150', 'NYY-J 4x150', '00000000-0000-4000-8000-000000000401', 'QK1000', '00000000-0000-4000-8000-000000000004', 0),
-  ('ps-5-100000011', '100000011', '1', 500, 320, 'm', 'NYY-J 4x150', 'NYY-J 4x150', '00000000-0000-4000-8000-000000000401', 'QK1000', '00000000-0000-4000-8000-000000000005', 0);

@@ -19,16 +19,19 @@ namespace de.brasavik.qualanor.aldaria.mobile.service
 
             GlobalConfiguration.Configure(WebApiConfig.Register);
 
-            // Both contexts create their tables in the one database, then a new database gets the demo rows.
-            using (var db = new data.DataContext("ConnectionString"))
-            {
-                db.Database.Initialize(false);
-            }
+            // Both contexts create their tables in the one database: the main database's first, then the views over it,
+            // which stand for some of the service's read tables; then a new database gets the demo rows.
+            var connectionString = ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString;
             using (var db = new qualanor.renvizo.data.DataContext("ConnectionString"))
             {
                 db.Database.Initialize(false);
             }
-            StandInFactory.ApplyScriptOnce(ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString, Server.MapPath("~/App_Data/demo-data.sql"));
+            StandInFactory.ApplyScriptOnce(connectionString, Server.MapPath("~/App_Data/views.sql"));
+            using (var db = new data.DataContext("ConnectionString"))
+            {
+                db.Database.Initialize(false);
+            }
+            StandInFactory.ApplyScriptOnce(connectionString, Server.MapPath("~/App_Data/demo-data.sql"));
         }
     }
 }

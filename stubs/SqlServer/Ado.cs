@@ -1,6 +1,8 @@
 // Stand-in for SQL Server's ADO.NET provider (System.Data.SqlClient), which has no server here: a provider
 // under the same invariant name that runs the T-SQL that EF's SQL Server generator writes on SQLite
-// (Mono.Data.Sqlite over the system libsqlite3). Each SQL Server schema is an attached SQLite file.
+// (Mono.Data.Sqlite over the system libsqlite3). All schemas share one SQLite file, as SQLite lets a lasting view read
+// only the tables of its own file: [schema].[table] is the table [schema.table] there (TSqlRewriter), so the service's
+// views over the main database are plain SQLite views. T-SQL's CONCAT is added as a SQLite function.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -70,21 +72,21 @@ namespace SqlServer.StandIn
             public IEnumerable<object> GetServices(Type type, object key) { var o = GetService(type, key); return o == null ? new object[0] : new[] { o }; }
         }
 
-        /// <summary>Runs a T-SQL script once per database (remembered by file name in dbo.__StandInScript). Call after the models' tables exist.</summary>
+        /// <summary>Runs a T-SQL script once per database (remembered by file name in dbo.__StandInScript). Call after the tables it uses exist.</summary>
         public static bool ApplyScriptOnce(string connectionString, string scriptPath)
         {
             using (var c = new StandInConnection(connectionString))
             {
                 c.Open();
-                c.Exec("CREATE TABLE IF NOT EXISTS [dbo].[__StandInScript] ([Name] TEXT PRIMARY KEY)");
+                c.Exec("CREATE TABLE IF NOT EXISTS [dbo.__StandInScript] ([Name] TEXT PRIMARY KEY)");
                 using (var t = c.Inner.BeginTransaction())
                 using (var cmd = c.Inner.CreateCommand())
                 {
                     cmd.Parameters.Add(new SqliteParameter("@name", Path.GetFileName(scriptPath)));
-                    cmd.CommandText = "SELECT COUNT(*) FROM [dbo].[__StandInScript] WHERE [Name] = @name";
+                    cmd.CommandText = "SELECT COUNT(*) FROM [dbo.__StandInScript] WHERE [Name] = @name";
                     if (Convert.ToInt64(cmd.ExecuteScalar()) > 0) return false;
                     c.Exec(TSqlRewriter.Rewrite(File.ReadAllText(scriptPath)));
-                    cmd.CommandText = "INSERT INTO [dbo].[__StandInScript] ([Name]) VALUES (@name)";
+                    cmd.CommandText = "INSERT INTO [dbo.__StandInScript] ([Name]) VALUES (@name)";
                     cmd.ExecuteNonQuery();
                     t.Commit();
                     return true;
@@ -100,14 +102,21 @@ namespace SqlServer.StandIn
     /// <summary>
     /// Takes a SqlClient connection string. The database is named by AttachDbFilename, else Initial Catalog
     /// (a path; |DataDirectory| and relative paths resolve against the DataDirectory / the app base directory;
-    /// ".mdf" is dropped). Schema X lives in the file "&lt;path&gt;.X.db".
+    /// ".mdf" is dropped) and lives in the file "&lt;path&gt;.db".
     /// </summary>
     public sealed class StandInConnection : DbConnection
     {
-        static readonly string[] KnownSchemas = { "auth", "dbo", "mobile", "ralranor" };
         internal readonly SqliteConnection Inner = new SqliteConnection();
-        internal readonly HashSet<string> Schemas = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
         string _cs = "";
+
+        static StandInConnection() => SqliteFunction.RegisterFunction(typeof(Concat));
+
+        /// <summary>T-SQL's CONCAT: the arguments as text, NULL as empty.</summary>
+        [SqliteFunction(Name = "CONCAT", Arguments = -1, FuncType = FunctionType.Scalar)]
+        sealed class Concat : SqliteFunction
+        {
+            public override object Invoke(object[] args) => string.Concat(args.Select(a => Values.FromStore(a, typeof(string)) as string));
+        }
 
         public StandInConnection() { }
         public StandInConnection(string connectionString) { ConnectionString = connectionString; }
@@ -140,20 +149,10 @@ namespace SqlServer.StandIn
             if (Inner.State == ConnectionState.Open) return;
             var path = FilePath;
             Directory.CreateDirectory(Path.GetDirectoryName(path));
-            Inner.ConnectionString = "Data Source=:memory:;Version=3";
+            Inner.ConnectionString = "Data Source=" + path + ".db;Version=3";
             Inner.Open();
             Exec("PRAGMA busy_timeout=5000");
-            Schemas.Clear();
-            var stem = Path.GetFileName(path) + ".";
-            foreach (var s in KnownSchemas.Concat(Directory.GetFiles(Path.GetDirectoryName(path), stem + "*.db").Select(f => Path.GetFileName(f).Substring(stem.Length).Replace(".db", ""))))
-                AttachSchema(s);
             OnStateChange(new StateChangeEventArgs(ConnectionState.Closed, ConnectionState.Open));
-        }
-
-        internal void AttachSchema(string schema)
-        {
-            if (!Schemas.Add(schema)) return;
-            using (var c = Inner.CreateCommand()) { c.CommandText = $"ATTACH DATABASE @file AS [{schema}]"; c.Parameters.Add(new SqliteParameter("@file", FilePath + "." + schema + ".db")); c.ExecuteNonQuery(); }
         }
 
         internal void Exec(string sql)

@@ -1,6 +1,7 @@
 // Stand-in for EF6's SQL Server provider services (EntityFramework.SqlServer) on the SQLite-backed SqlClient
 // stand-in: EF's own SQL Server manifest and SQL generation, run through StandInCommand; database creation
-// builds each model's missing tables and columns, with the store-generated values SQL Server would give.
+// builds each model's missing tables and columns, with the store-generated values SQL Server would give; a view of
+// that name stands for the table.
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -54,20 +55,20 @@ namespace SqlServer.StandIn
             }));
         }
 
-        /// <summary>Creates this model's missing tables and adds its missing columns.</summary>
+        /// <summary>Creates this model's missing tables and adds its missing columns; views stay as they are.</summary>
         protected override void DbCreateDatabase(DbConnection connection, int? commandTimeout, StoreItemCollection sic)
         {
             var c = (StandInConnection)connection;
             WithOpen(c, () =>
             {
-                foreach (var s in Ddl.Sets(sic).Select(Ddl.Schema)) c.AttachSchema(s);
-                foreach (var stmt in Ddl.Statements(sic, (s, t) => Ddl.ExistingColumns(c, s, t)).ToList()) c.Exec(stmt);
+                var sets = Ddl.Sets(sic).Where(es => !Ddl.IsView(c, Ddl.Schema(es), Ddl.Table(es)));
+                foreach (var stmt in Ddl.Statements(sets, (s, t) => Ddl.ExistingColumns(c, s, t)).ToList()) c.Exec(stmt);
                 return true;
             });
         }
 
         protected override string DbCreateDatabaseScript(string providerManifestToken, StoreItemCollection sic)
-            => string.Join(";\n", Ddl.Statements(sic, (s, t) => null)) + ";";
+            => string.Join(";\n", Ddl.Statements(Ddl.Sets(sic), (s, t) => null)) + ";";
 
         static T WithOpen<T>(StandInConnection c, Func<T> f)
         {
@@ -91,14 +92,23 @@ namespace SqlServer.StandIn
         /// <summary>null when the table does not exist.</summary>
         public static HashSet<string> ExistingColumns(StandInConnection c, string schema, string table)
         {
-            if (!c.Schemas.Contains(schema)) return null;
             var set = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
             using (var cmd = c.Inner.CreateCommand())
             {
-                cmd.CommandText = $"PRAGMA [{schema}].table_info([{table}])";
+                cmd.CommandText = $"PRAGMA table_info([{schema}.{table}])";
                 using (var r = cmd.ExecuteReader()) while (r.Read()) set.Add(r.GetString(1));
             }
             return set.Count == 0 ? null : set;
+        }
+
+        public static bool IsView(StandInConnection c, string schema, string table)
+        {
+            using (var cmd = c.Inner.CreateCommand())
+            {
+                cmd.CommandText = "SELECT COUNT(*) FROM sqlite_master WHERE type = 'view' AND name = @name";
+                cmd.Parameters.Add(new SqliteParameter("@name", schema + "." + table));
+                return Convert.ToInt64(cmd.ExecuteScalar()) > 0;
+            }
         }
 
         const string NewGuid = "(lower(hex(randomblob(4)) || '-' || hex(randomblob(2)) || '-4' || substr(hex(randomblob(2)),2) || '-' || substr('89ab', 1 + (abs(random()) % 4), 1) || substr(hex(randomblob(2)),2) || '-' || hex(randomblob(6))))";
@@ -124,11 +134,11 @@ namespace SqlServer.StandIn
             return (null, false);
         }
 
-        public static IEnumerable<string> Statements(StoreItemCollection sic, Func<string, string, HashSet<string>> existing)
+        public static IEnumerable<string> Statements(IEnumerable<EntitySet> sets, Func<string, string, HashSet<string>> existing)
         {
-            foreach (var es in Sets(sic))
+            foreach (var es in sets)
             {
-                string s = Schema(es), t = Table(es);
+                string s = Schema(es), t = Table(es), n = $"[{s}.{t}]";
                 var keys = es.ElementType.KeyMembers.Cast<EdmProperty>().ToList();
                 var cols = existing(s, t);
                 if (cols == null)
@@ -137,20 +147,20 @@ namespace SqlServer.StandIn
                     var defs = es.ElementType.Properties.Select(p => intKey && p == keys[0] ? $"[{p.Name}] INTEGER PRIMARY KEY AUTOINCREMENT"
                         : $"[{p.Name}] {Affinity(Type(p))}" + (p.IsStoreGeneratedIdentity && Type(p) == "uniqueidentifier" ? " DEFAULT " + NewGuid : "")).ToList();
                     if (!intKey) defs.Add("PRIMARY KEY (" + string.Join(", ", keys.Select(k => $"[{k.Name}]")) + ")");
-                    yield return $"CREATE TABLE IF NOT EXISTS [{s}].[{t}] (\n  " + string.Join(",\n  ", defs) + "\n)";
+                    yield return $"CREATE TABLE IF NOT EXISTS {n} (\n  " + string.Join(",\n  ", defs) + "\n)";
                 }
                 else
                     foreach (var p in es.ElementType.Properties.Where(p => !cols.Contains(p.Name)))
-                        yield return $"ALTER TABLE [{s}].[{t}] ADD COLUMN [{p.Name}] {Affinity(Type(p))}";
+                        yield return $"ALTER TABLE {n} ADD COLUMN [{p.Name}] {Affinity(Type(p))}";
                 foreach (var p in es.ElementType.Properties)
                 {
                     var (expr, onUpdate) = Generated(p);
                     if (expr == null) continue;
-                    yield return $"CREATE TRIGGER IF NOT EXISTS [{s}].[{t}_{p.Name}_i] AFTER INSERT ON [{t}] FOR EACH ROW WHEN NEW.[{p.Name}] IS NULL " +
-                                 $"BEGIN UPDATE [{t}] SET [{p.Name}] = {expr} WHERE rowid = NEW.rowid; END";
+                    yield return $"CREATE TRIGGER IF NOT EXISTS [{s}.{t}_{p.Name}_i] AFTER INSERT ON {n} FOR EACH ROW WHEN NEW.[{p.Name}] IS NULL " +
+                                 $"BEGIN UPDATE {n} SET [{p.Name}] = {expr} WHERE rowid = NEW.rowid; END";
                     if (onUpdate)
-                        yield return $"CREATE TRIGGER IF NOT EXISTS [{s}].[{t}_{p.Name}_u] AFTER UPDATE ON [{t}] FOR EACH ROW " +
-                                     $"BEGIN UPDATE [{t}] SET [{p.Name}] = {expr} WHERE rowid = NEW.rowid; END";
+                        yield return $"CREATE TRIGGER IF NOT EXISTS [{s}.{t}_{p.Name}_u] AFTER UPDATE ON {n} FOR EACH ROW " +
+                                     $"BEGIN UPDATE {n} SET [{p.Name}] = {expr} WHERE rowid = NEW.rowid; END";
                 }
             }
         }

@@ -1,5 +1,6 @@
 // Stand-in for SQL Server's T-SQL dialect: the few rewrites that let SQLite run the T-SQL that EF6's SQL Server
-// generator writes (N'' literals, typed casts, OUTPUT INTO @generated_keys, TOP, OFFSET/FETCH, statement batches).
+// generator writes (schema-qualified names, N'' literals, typed casts, OUTPUT INTO @generated_keys, TOP, OFFSET/FETCH,
+// statement batches and GO).
 using System;
 using System.Globalization;
 using System.Text;
@@ -11,11 +12,16 @@ namespace SqlServer.StandIn
     public static class TSqlRewriter
     {
         static readonly RegexOptions O = RegexOptions.IgnoreCase | RegexOptions.CultureInvariant;
+        public static readonly string[] Schemas = { "auth", "dbo", "mobile", "ralranor" };
 
         public static string Rewrite(string sql)
         {
             if (string.IsNullOrEmpty(sql)) return sql;
             var s = sql.Replace("\r\n", "\n");
+
+            // R0: all schemas live in one SQLite file:  [dbo].[X] -> [dbo.X];  a GO line ends a batch
+            s = Regex.Replace(s, @"\[(" + string.Join("|", Schemas) + @")\]\.\[([^\]]+)\]", "[$1.$2]", O);
+            s = Regex.Replace(s, @"^\s*GO\s*$", "", O | RegexOptions.Multiline);
 
             // R1: national string literals  N'x' -> 'x'
             s = Regex.Replace(s, @"(?<![\w\]])N'", "'", O);

@@ -13,12 +13,14 @@ public class ProjektTests(ServiceFixture service)
 {
     const string Projekt = "00000000-0000-4000-8000-000000000401";
 
-    static async Task<ProjekteDetailsPageViewModel> OpenAsync(AppSession s)
+    static async Task<ProjekteDetailsPageViewModel> OpenAsync(AppSession s, string bezeichnung = "Umspannwerk Nord", Action<int?>? spulenCount = null)
     {
         await s.Host.GoToAsync("//ProjektePage");
         var projekte = (ProjektePageViewModel)s.Host.CurrentPage!.BindingContext;
         await (projekte.AppearingCommand.ExecutionTask ?? projekte.AppearingCommand.ExecuteAsync(null));
-        s.Host.CurrentPage.FindByName<SfListView>("ProjekteListe").Tap(projekte.ProjektItems.Single(x => x.Bezeichnung == "Umspannwerk Nord"));
+        var projekt = projekte.ProjektItems.Single(x => x.Bezeichnung == bezeichnung);
+        spulenCount?.Invoke(projekt.SpulenCount);
+        s.Host.CurrentPage.FindByName<SfListView>("ProjekteListe").Tap(projekt);
         await projekte.ItemTappedCommand.ExecutionTask!;
         var details = (ProjekteDetailsPageViewModel)s.Host.Realize()!.BindingContext;
         await details.AppearingCommand.ExecutionTask!;
@@ -41,10 +43,10 @@ public class ProjektTests(ServiceFixture service)
     [Fact]
     public async Task A_project_shows_its_master_data_and_drums_with_delivered_and_remaining_length()
     {
-        using var s = await AppSession.LoggedInAsync("projektadmin@aldaria.example");
-        await OpenAsync(s);
+        using var s = await AppSession.LoggedInAsync("demo@aldaria.example");
+        await OpenAsync(s, "Netzausbau Süd");
         var texts = HeadlessHost.Texts(s.Host.CurrentPage!).ToList();
-        foreach (var text in new[] { "Projektdetails", "Projektstammdaten", "P-2024-001", "Umspannwerk Nord", "Muster Kabelbau GmbH", "Erika Muster", "100000011", "NYY-J 4x150", "LL 500 m", "RL 320 m" })
+        foreach (var text in new[] { "Projektdetails", "Projektstammdaten", "P-2024-002", "Netzausbau Süd", "Beispiel Netze AG", "Erika Muster", "100005014", "N2XS2Y 3x1x150", "LL 750 m", "RL 750 m" })
             Assert.Contains(text, texts);
     }
 
@@ -74,6 +76,21 @@ public class ProjektTests(ServiceFixture service)
         Assert.Contains("100000012", texts);
         Assert.Contains("RL 650 m", texts);
         Assert.DoesNotContain("100005014", texts);
+
+        // Reopened, the project lists and counts the drums the main database holds for it; the drum info names the
+        // project, and a drum on it is refused when scanned again.
+        int? spulenCount = null;
+        details = await OpenAsync(s, spulenCount: x => spulenCount = x);
+        Assert.Equal(SpulenDesProjekts(), details.ProjektSpulen.Select(x => x.Spulennummer).Order());
+        Assert.Equal(SpulenDesProjekts().Count, spulenCount);
+        await details.SpulenHinzufuegenCommand.ExecuteAsync(null);
+        page = (SpuleMultiScannenPage)s.Host.Realize()!;
+        await ScanAsync(page, "100000012");
+        Assert.Equal("Diese Spule ist bereits dem Projekt zugeordnet.", ((SpuleMultiScannenPageViewModel)page.BindingContext).ErrorMessage);
+        var manuell = await SpuleTests.ManuellAsync(s);
+        manuell.Spulennummer = "100000012";
+        await manuell.UebernehmenCommand.ExecuteAsync(null);
+        Assert.Contains("Umspannwerk Nord", HeadlessHost.Texts(await SpuleTests.InfoAsync(s)));
     }
 
     [Fact]
@@ -105,7 +122,8 @@ public class ProjektTests(ServiceFixture service)
         var details = await OpenAsync(s);
         await details.SpulenHinzufuegenCommand.ExecuteAsync(null);
         var page = (SpuleMultiScannenPage)s.Host.Realize()!;
-        await ScanAsync(page, "100000012");
+        service.Query("dbo", "INSERT INTO SpulenlieferungPlusMaterialBezeichnungKunde (Spulennummer, Bewegungsnummer, KundennummerKunde, Lieferdatum, Status) VALUES ('100000099', '1', '100001', '2024-01-15', 'Leihzeit')");
+        await ScanAsync(page, "100000099");
         const string Recht = "00000000-0000-4000-8000-000000000113";
         service.Query("dbo", "UPDATE UserCredits SET Kundennummer = '100002' WHERE lower(ID) = @p0", Recht);
         try
@@ -117,6 +135,6 @@ public class ProjektTests(ServiceFixture service)
         finally { service.Query("dbo", "UPDATE UserCredits SET Kundennummer = '100001' WHERE lower(ID) = @p0", Recht); }
         Assert.Equal("Für das Hinzufügen von Spulen zu einem Projekt benötigt der Benutzer entsprechende Rechte.", details.ErrorMessage);
         Assert.Contains(details.ErrorMessage, HeadlessHost.Texts(s.Host.CurrentPage!));
-        Assert.DoesNotContain(details.ProjektSpulen, x => x.Spulennummer == "100000012");
+        Assert.DoesNotContain(details.ProjektSpulen, x => x.Spulennummer == "100000099");
     }
 }

@@ -3,6 +3,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using Microsoft.Data.Sqlite;
+using System.Text.RegularExpressions;
 
 namespace App.Tests;
 
@@ -48,11 +49,21 @@ public sealed class ServiceFixture : IDisposable
         }
     }
 
-    /// <summary>Runs a query on one schema file of the service's database (auth, dbo, mobile, ralranor) with its values as @p0, @p1, … and returns the first column.</summary>
+    /// <summary>
+    /// Runs a query on the service's database with its values as @p0, @p1, … and returns the first column. The tables of
+    /// the schema (auth, dbo, mobile, ralranor) are named bare; in the database's one file they are "schema.Table".
+    /// </summary>
     public List<object?> Query(string schema, string sql, params object[] values)
     {
-        using var connection = new SqliteConnection($"Data Source={Path.Combine(DataDirectory, $"aldaria.{schema}.db")}");
+        using var connection = new SqliteConnection($"Data Source={Path.Combine(DataDirectory, "aldaria.db")}");
         connection.Open();
+        using (var tables = connection.CreateCommand())
+        {
+            tables.CommandText = "SELECT substr(name, length(@s) + 2) FROM sqlite_master WHERE type IN ('table', 'view') AND name LIKE @s || '.%'";
+            tables.Parameters.AddWithValue("@s", schema);
+            using var names = tables.ExecuteReader();
+            while (names.Read()) sql = Regex.Replace(sql, $@"(?<![\w.\[])({Regex.Escape(names.GetString(0))})(?![\w.\]])", $"[{schema}.$1]");
+        }
         using var command = connection.CreateCommand();
         command.CommandText = sql;
         for (var i = 0; i < values.Length; i++) command.Parameters.AddWithValue("@p" + i, values[i]);

@@ -10,7 +10,7 @@ namespace App.Tests;
 
 /// <summary>
 /// Jobs "look a drum up" (by number and by barcode) and "book consumption" on the drum tab, as spulen@ (Spulenstammdaten
-/// for customer 100001) with the demo drums 100000011 (500 m delivered, 320 m left, project Umspannwerk Nord) and
+/// for customer 100001) with the demo drums 100000011 (500 m delivered, 320 m left) and
 /// 100005013 (1000 m, 650 m left, no project).
 /// </summary>
 [Collection("service")]
@@ -30,7 +30,7 @@ public class SpuleTests(ServiceFixture service)
         manuell.Spulennummer = "100000011";
         await manuell.UebernehmenCommand.ExecuteAsync(null);
         var texts = HeadlessHost.Texts(await InfoAsync(s)).ToList();
-        Assert.Superset(new HashSet<string> { "100000011", "Holztrommel", "NYY-J 4x150", "500 m", "320 m", "Umspannwerk Nord", "Verbrauch buchen" }, texts.ToHashSet());
+        Assert.Superset(new HashSet<string> { "100000011", "Holztrommel", "NYY-J 4x150", "500 m", "320 m", "Verbrauch buchen" }, texts.ToHashSet());
     }
 
     [Fact]
@@ -91,7 +91,7 @@ public class SpuleTests(ServiceFixture service)
         => service.Query("dbo", "SELECT Verbrauch FROM MaterialverbrauchJournal WHERE Spulennummer = @p0", spulennummer).Select(Convert.ToDecimal).ToList();
 
     /// <summary>The drum tab; waits out the entry's focus, which the page sets 500 ms after appearing through Shell.Current.</summary>
-    static async Task<SpuleManuellPageViewModel> ManuellAsync(AppSession s)
+    internal static async Task<SpuleManuellPageViewModel> ManuellAsync(AppSession s)
     {
         var page = Assert.IsType<SpuleManuellPage>(await s.Host.GoToAsync("///SpuleManuellPage"));
         await Task.Delay(600);
@@ -99,7 +99,7 @@ public class SpuleTests(ServiceFixture service)
     }
 
     /// <summary>The info page shown, once it has read the drum.</summary>
-    static async Task<SpuleninfoPage> InfoAsync(AppSession s)
+    internal static async Task<SpuleninfoPage> InfoAsync(AppSession s)
     {
         var page = Assert.IsType<SpuleninfoPage>(s.Host.Realize());
         await (((SpuleninfoPageViewModel)page.BindingContext).AppearingCommand.ExecutionTask ?? Task.CompletedTask);

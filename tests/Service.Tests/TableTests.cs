@@ -33,12 +33,16 @@ namespace Service.Tests
             var (other, _) = f.AddUser("T2", RenviZoAnwendungsrechte.SpulenstammdatenUndMietstatus);
             var token = f.Login(email);
             var start = DateTimeOffset.UtcNow.AddSeconds(-5);
+            using (var web = f.Renvizo())
+            {
+                foreach (var (spule, kunde) in new[] { ("t-a", "T1"), ("t-b", "T1"), ("t-d", "T2") })
+                {
+                    web.Spulenlieferung.Add(new R.Spulenlieferung { Spulennummer = spule, Bewegungsnummer = "1", KundennummerKunde = kunde, Lieferdatum = DateTime.Today });
+                }
+                web.SaveChanges();
+            }
             using (var db = f.Db())
             {
-                foreach (var (id, user, deleted) in new[] { ("t-a", sid, false), ("t-b", sid, false), ("t-c", sid, true), ("t-d", other, false) })
-                {
-                    db.Spulenlieferung.Add(new Spulenlieferung { Id = id, Spulennummer = id, User_SID = user, Deleted = deleted, Lieferdatum = DateTime.Today });
-                }
                 db.AbholadresseKonfiguration.Add(new AbholadresseKonfiguration { Id = "t-abhol-1", Kundennummer = "T1" });
                 db.AbholadresseKonfiguration.Add(new AbholadresseKonfiguration { Id = "t-abhol-2", Kundennummer = "T2" });
                 db.SaveChanges();
@@ -48,14 +52,14 @@ namespace Service.Tests
                 Rows("tables/" + table, token);
             }
 
-            Assert.Equal(new[] { "t-a", "t-b" }, Rows("tables/spulenlieferung?$orderby=spulennummer", token).Select(x => (string)x["id"]));
-            Assert.Equal(new[] { "t-b" }, Rows("tables/spulenlieferung?$orderby=spulennummer desc&$skip=1&$top=1&__includedeleted=true", token).Select(x => (string)x["id"]));
-            Assert.Equal(3, Rows($"tables/spulenlieferung?$filter=(updatedAt gt datetimeoffset'{start:yyyy-MM-ddTHH:mm:ss.fffZ}')&__includedeleted=true", token).Count);
+            Assert.Equal(new[] { "t-a", "t-b" }, Rows("tables/spulenlieferung?$orderby=spulennummer", token).Select(x => (string)x["spulennummer"]));
+            Assert.Equal(new[] { "t-a" }, Rows("tables/spulenlieferung?$orderby=spulennummer desc&$skip=1&$top=1&__includedeleted=true", token).Select(x => (string)x["spulennummer"]));
+            Assert.Equal(2, Rows($"tables/spulenlieferung?$filter=(updatedAt gt datetimeoffset'{start:yyyy-MM-ddTHH:mm:ss.fffZ}')&__includedeleted=true", token).Count);
             Assert.Empty(Rows($"tables/spulenlieferung?$filter=(updatedAt gt datetimeoffset'{start.AddHours(1):yyyy-MM-ddTHH:mm:ss.fffZ}')", token));
             Assert.Equal(HttpStatusCode.BadRequest, f.Get("tables/spulenlieferung?$top=5001", token).StatusCode);
             Assert.Equal(new[] { "t-abhol-1" }, Rows("tables/abholadressekonfiguration", token).Select(x => (string)x["id"]).Where(x => x.StartsWith("t-")));
-            Assert.Equal(HttpStatusCode.Unauthorized, f.Get("tables/spulenlieferung/t-d", token).StatusCode);
-            Assert.Equal(HttpStatusCode.OK, f.Get("tables/spulenlieferung/t-a", token).StatusCode);
+            Assert.Equal(HttpStatusCode.Unauthorized, f.Get($"tables/spulenlieferung/{other}-t-d-1", token).StatusCode);
+            Assert.Equal(HttpStatusCode.OK, f.Get($"tables/spulenlieferung/{sid}-t-a-1", token).StatusCode);
         }
 
         [Fact]
