@@ -8,7 +8,7 @@
 -- All rights are for customer 100001; demo@ also has them for customer 100002.
 -- Password = Base64(SHA-256(UTF-8(salt + password))), PasswordSalt = Base64(UTF-16 salt), as Helper/PasswordHelper.cs.
 -- The mobile.aldaRia_* tables stand for the per-user views of the main database and repeat its rows per user; those
--- that the jobs change are views (views.sql). DateModified gives the views' UpdatedAt.
+-- that the jobs change are views (views.sql) over the dbo rows, whose DateModified gives the views' UpdatedAt.
 INSERT INTO [auth].[User] ([SID], [Username], [EMail], [Password], [PasswordSalt], [Status]) VALUES
   ('00000000-0000-4000-8000-000000000001', 'demo@aldaria.example', 'demo@aldaria.example', 'uFLtduU+JqR6No+KB/QQm6mEQ0mCd881t/8QrEvo5AQ=', 'cwBhAGwAdAAtAGQAZQBtAG8A', 'Aktiv'),
   ('00000000-0000-4000-8000-000000000002', 'spulen@aldaria.example', 'spulen@aldaria.example', 'DMdZS8Et9AeXckrujCBnsuQ8KIooU57lB8+Gq/ZlI5I=', 'cwBhAGwAdAAtAHMAcAB1AGwAZQBuAA==', 'Aktiv'),
@@ -90,9 +90,16 @@ INSERT INTO [mobile].[aldaRia_ArtikelKonfiguration] ([Id], [QUALANORType], [Beze
 INSERT INTO [mobile].[aldaRia_Seriennummer] ([Id], [QUALANORType], [SpulenNrVon], [SpulenNrBis], [Pruefziffer], [Deleted]) VALUES
   ('sn-QK1000', 'QK1000', '100000000', '100004999', NULL, 0),
   ('sn-QK1400', 'QK1400', '100005000', '100009999', NULL, 0);
-INSERT INTO [mobile].[aldaRia_AbholadresseKonfiguration] ([Id], [Item_ID], [Bezeichnung], [AdresseName], [Strasse], [Hausnummer], [PLZ], [Ort], [Land], [Kundennummer], [AbholzeitMontagBisDonnerstagVon], [AbholzeitMontagBisDonnerstagBis], [AbholzeitFreitagVon], [AbholzeitFreitagBis], [AnsprechpartnerName], [AnsprechpartnerEmail], [AnsprechpartnerTelefon], [Ladehilfe], [Deleted]) VALUES
-  ('abhol-100001', '00000000-0000-4000-8000-000000000601', 'Lager Köln', 'Muster Kabelbau GmbH', 'Industriestraße', '12', '50667', 'Köln', 'DE', '100001', '2024-01-01 07:00:00.0000000', '2024-01-01 16:00:00.0000000', '2024-01-01 07:00:00.0000000', '2024-01-01 13:00:00.0000000', 'Max Lager', 'lager@muster-kabelbau.example', '+49 221 000000', 'Gabelstapler', 0),
-  ('abhol-100002', '00000000-0000-4000-8000-000000000602', 'Lager Hamburg', 'Beispiel Netze AG', 'Hafenweg', '3', '20095', 'Hamburg', 'DE', '100002', '2024-01-01 07:00:00.0000000', '2024-01-01 15:00:00.0000000', '2024-01-01 07:00:00.0000000', '2024-01-01 12:00:00.0000000', 'Anna Hafen', 'lager@beispiel-netze.example', '+49 40 000000', NULL, 0);
+INSERT INTO [dbo].[Abholadresse] ([ID], [Erstelldatum], [Status], [Bezeichnung], [AdresseName], [Adresse_ID], [AbholzeitMontagBisDonnerstagVon], [AbholzeitMontagBisDonnerstagBis], [AbholzeitFreitagVon], [AbholzeitFreitagBis], [AnsprechpartnerName], [AnsprechpartnerEmail], [AnsprechpartnerTelefon], [DateCreated], [DateModified]) VALUES
+  ('00000000-0000-4000-8000-000000000601', '2024-01-01 00:00:00.0000000', 'Aktiv', 'Lager Köln', 'Muster Kabelbau GmbH', '00000000-0000-4000-8000-000000000301', '2024-01-01 07:00:00.0000000', '2024-01-01 16:00:00.0000000', '2024-01-01 07:00:00.0000000', '2024-01-01 13:00:00.0000000', 'Max Lager', 'lager@muster-kabelbau.example', '+49 221 000000', '2024-01-15 00:00:00.0000000+00:00', '2024-01-15 00:00:00.0000000+00:00'),
+  ('00000000-0000-4000-8000-000000000602', '2024-01-01 00:00:00.0000000', 'Aktiv', 'Lager Hamburg', 'Beispiel Netze AG', '00000000-0000-4000-8000-000000000302', '2024-01-01 07:00:00.0000000', '2024-01-01 15:00:00.0000000', '2024-01-01 07:00:00.0000000', '2024-01-01 12:00:00.0000000', 'Anna Hafen', 'lager@beispiel-netze.example', '+49 40 000000', '2024-01-15 00:00:00.0000000+00:00', '2024-01-15 00:00:00.0000000+00:00');
+INSERT INTO [dbo].[AbholadresseKunde] ([Abholadresse_ID], [Kundennummer]) VALUES
+  ('00000000-0000-4000-8000-000000000601', '100001'),
+  ('00000000-0000-4000-8000-000000000602', '100002');
+INSERT INTO [dbo].[Ladehilfe] ([ID], [Bezeichnung]) VALUES
+  ('00000000-0000-4000-8000-000000000701', 'Gabelstapler');
+INSERT INTO [dbo].[AbholadresseLadehilfe] ([Abholadresse_ID], [Ladehilfe_ID]) VALUES
+  ('00000000-0000-4000-8000-000000000601', '00000000-0000-4000-8000-000000000701');
 INSERT INTO [mobile].[aldaRia_UserDetails] ([User_SID], [Id], [EMail], [FriendlyName], [Firma], [Telefon], [Deleted]) VALUES
   ('00000000-0000-4000-8000-000000000001', 'ud-1', 'demo@aldaria.example', 'Demo Alle Rechte', 'Muster Kabelbau GmbH', '+49 221 000000', 0),
   ('00000000-0000-4000-8000-000000000002', 'ud-2', 'spulen@aldaria.example', 'Demo Spulen', 'Muster Kabelbau GmbH', '+49 221 000000', 0),

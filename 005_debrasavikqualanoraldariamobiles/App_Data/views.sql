@@ -38,3 +38,16 @@ FROM [dbo].[Projekt] p
 JOIN [dbo].[Kunde] k ON k.[Kundennummer] = p.[Kundennummer]
 JOIN (SELECT DISTINCT [User_SID], [Kundennummer] FROM [dbo].[UserCredits]) uc ON uc.[Kundennummer] = p.[Kundennummer];
 GO
+CREATE VIEW [mobile].[aldaRia_AbholadresseKonfiguration] AS
+SELECT CONCAT(a.[ID], '-', ak.[Kundennummer]) AS [Id], a.[RowVersion] AS [Version], a.[DateCreated] AS [CreatedAt],
+       a.[DateModified] AS [UpdatedAt], CAST(0 AS bit) AS [Deleted], a.[ID] AS [Item_ID], a.[Bezeichnung], a.[AdresseName],
+       a.[AdresseNameZusatz], ad.[Strasse], ad.[Hausnummer], ad.[PLZ], ad.[Ort], ad.[Land_ID] AS [Land], a.[User_SID],
+       ak.[Kundennummer], a.[AbholzeitMontagBisDonnerstagVon], a.[AbholzeitMontagBisDonnerstagBis], a.[AbholzeitFreitagVon],
+       a.[AbholzeitFreitagBis], a.[AnsprechpartnerName], a.[AnsprechpartnerEmail], a.[AnsprechpartnerTelefon],
+       (SELECT MIN(l.[Bezeichnung]) FROM [dbo].[AbholadresseLadehilfe] al JOIN [dbo].[Ladehilfe] l ON l.[ID] = al.[Ladehilfe_ID]
+        WHERE al.[Abholadresse_ID] = a.[ID]) AS [Ladehilfe], a.[Bemerkung]
+FROM [dbo].[Abholadresse] a
+JOIN [dbo].[Adresse] ad ON ad.[ID] = a.[Adresse_ID]
+JOIN [dbo].[AbholadresseKunde] ak ON ak.[Abholadresse_ID] = a.[ID]
+WHERE a.[Status] = 'Aktiv';
+GO

@@ -68,7 +68,7 @@ public class FreimeldungTests(ServiceFixture service)
         Assert.Equal("", kunststoff.ErrorMessage);
     }
 
-    /// <summary>From the captured drums through customer, address (saved, or from the position), times and remarks to the last step.</summary>
+    /// <summary>From the captured drums through customer, address (saved, or from the position and to be saved), times and remarks to the last step.</summary>
     static async Task<FreimeldungAbschliessenPageViewModel> BisAbschliessenAsync(AppSession s, string bemerkung, bool standort)
     {
         await (await ErfassenAsync(s)).WeiterCommand.ExecuteAsync(null);
@@ -77,7 +77,7 @@ public class FreimeldungTests(ServiceFixture service)
         if (standort)
         {
             await anschrift.StandortCommand.ExecuteAsync(null);
-            anschrift.Firma1 = "Baustelle Nord";
+            (anschrift.Firma1, anschrift.AbholadresseSpeichern) = ("Baustelle Nord", true);
         }
         else
         {
@@ -120,6 +120,7 @@ public class FreimeldungTests(ServiceFixture service)
             "SELECT a.AdresseName || '|' || a.PLZ || '|' || a.Ort || '|' || a.LKZ || '|' || a.AnsprechpartnerName || '|' || m.Name || '|' || l.Ladehilfe FROM Freimeldung f " +
             "JOIN FreimeldungAbholdaten a ON f.Abholdaten_ID = a.ID JOIN FreimeldungFreimelder m ON f.Freimelder_ID = m.ID JOIN FreimeldungLadehilfe l ON l.Abholdaten_ID = a.ID " +
             "WHERE a.Bemerkung = @p0", bemerkung)));
+        Assert.Empty(service.Query("dbo", "SELECT ID FROM Abholadresse WHERE Bemerkung = @p0", bemerkung));
         Assert.Null((await ErfassenAsync(s)).GlobalData.FreimeldungSpulen);
     }
 
@@ -192,5 +193,11 @@ public class FreimeldungTests(ServiceFixture service)
         await s.Host.Services.GetRequiredService<EinstellungenPageViewModel>().OfflineSyncCommand.ExecuteAsync(null);
         Assert.Equal("Baustelle Nord|Invalidenstraße|117|10115|Berlin|DE", Assert.Single(service.Query("ralranor",
             "SELECT AdresseName || '|' || Strasse || '|' || Hausnummer || '|' || PLZ || '|' || Ort || '|' || LKZ FROM FreimeldungAbholdaten WHERE Bemerkung = @p0", bemerkung)));
+
+        // The address was to be saved: the next Freimeldung's pickup address page offers it.
+        await NummerAsync(s, "100000012");
+        await (await ErfassenAsync(s)).WeiterCommand.ExecuteAsync(null);
+        await (await Vm<FreimeldungAuftraggeberAnsprechpartnerPageViewModel>(s)).WeiterCommand.ExecuteAsync(null);
+        Assert.Contains((await Vm<FreimeldungAbholanschriftPageViewModel>(s)).Abholadressen, x => x.Bezeichnung == "Baustelle Nord" && x.Strasse == "Invalidenstraße");
     }
 }

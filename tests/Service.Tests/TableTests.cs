@@ -39,13 +39,11 @@ namespace Service.Tests
                 {
                     web.Spulenlieferung.Add(new R.Spulenlieferung { Spulennummer = spule, Bewegungsnummer = "1", KundennummerKunde = kunde, Lieferdatum = DateTime.Today });
                 }
+                foreach (var kunde in new[] { "T1", "T2" })
+                {
+                    web.Abholadresse.Add(new R.Abholadresse { Bezeichnung = "t-abhol-" + kunde, Adresse = new R.Adresse(), Kunden = new System.Collections.Generic.List<R.Kunde> { new R.Kunde { Kundennummer = kunde, Adresse = new R.Adresse() } } });
+                }
                 web.SaveChanges();
-            }
-            using (var db = f.Db())
-            {
-                db.AbholadresseKonfiguration.Add(new AbholadresseKonfiguration { Id = "t-abhol-1", Kundennummer = "T1" });
-                db.AbholadresseKonfiguration.Add(new AbholadresseKonfiguration { Id = "t-abhol-2", Kundennummer = "T2" });
-                db.SaveChanges();
             }
             foreach (var table in new[] { "artikel", "artikelkonfiguration", "seriennummer", "landkonfiguration", "postleitzahl", "kundekonfiguration", "abholadressekonfiguration", "projekt", "projektkonfiguration", "projektspule", "spulenlieferung", "userdetails" })
             {
@@ -57,7 +55,7 @@ namespace Service.Tests
             Assert.Equal(2, Rows($"tables/spulenlieferung?$filter=(updatedAt gt datetimeoffset'{start:yyyy-MM-ddTHH:mm:ss.fffZ}')&__includedeleted=true", token).Count);
             Assert.Empty(Rows($"tables/spulenlieferung?$filter=(updatedAt gt datetimeoffset'{start.AddHours(1):yyyy-MM-ddTHH:mm:ss.fffZ}')", token));
             Assert.Equal(HttpStatusCode.BadRequest, f.Get("tables/spulenlieferung?$top=5001", token).StatusCode);
-            Assert.Equal(new[] { "t-abhol-1" }, Rows("tables/abholadressekonfiguration", token).Select(x => (string)x["id"]).Where(x => x.StartsWith("t-")));
+            Assert.Equal(new[] { "t-abhol-T1" }, Rows("tables/abholadressekonfiguration", token).Select(x => (string)x["bezeichnung"]));
             Assert.Equal(HttpStatusCode.Unauthorized, f.Get($"tables/spulenlieferung/{other}-t-d-1", token).StatusCode);
             Assert.Equal(HttpStatusCode.OK, f.Get($"tables/spulenlieferung/{sid}-t-a-1", token).StatusCode);
         }

@@ -61,6 +61,28 @@ namespace de.brasavik.qualanor.aldaria.mobile.service.Controller.Extensions
                 // Positionen holds the app's JSON list of {Spulennummer, QUALANORType, Menge}.
                 freimeldung.Positionen = JsonConvert.DeserializeObject<List<RALRANOR_FreimeldungPosition>>(message.Positionen ?? "[]");
                 ((qualanor.renvizo.data.EntityBase)freimeldung).UserCreated = user_sid.Value.ToString();
+                if (message.AbholadresseSpeichern)
+                {
+                    webDb.Abholadresse.Add(new Abholadresse
+                    {
+                        Erstelldatum = DateTime.Now,
+                        Bezeichnung = message.AbholdatenAdresseName,
+                        AdresseName = message.AbholdatenAdresseName,
+                        AdresseNameZusatz = message.AbholdatenAdresseNameZusatz,
+                        Adresse = new Adresse { Strasse = message.AbholdatenStrasse, Hausnummer = message.AbholdatenHausnummer, PLZ = message.AbholdatenPLZ, Ort = message.AbholdatenOrt, Land_ID = message.AbholdatenLKZ },
+                        Bemerkung = message.AbholdatenBemerkung,
+                        AbholzeitMontagBisDonnerstagVon = message.AbholdatenAbholzeitMontagBisDonnerstagVon,
+                        AbholzeitMontagBisDonnerstagBis = message.AbholdatenAbholzeitMontagBisDonnerstagBis,
+                        AbholzeitFreitagVon = message.AbholdatenAbholzeitFreitagVon,
+                        AbholzeitFreitagBis = message.AbholdatenAbholzeitFreitagBis,
+                        AnsprechpartnerName = message.AbholdatenAnsprechpartnerName,
+                        AnsprechpartnerTelefon = message.AbholdatenAnsprechpartnerTelefon,
+                        AnsprechpartnerEmail = message.AbholdatenAnsprechpartnerEmail,
+                        Kunden = webDb.Kunde.Where(x => x.Kundennummer == message.Kundennummer).ToList(),
+                        Ladehilfen = string.IsNullOrEmpty(message.Ladehilfe) ? new List<Ladehilfe>()
+                            : new List<Ladehilfe> { webDb.Ladehilfe.FirstOrDefault(x => x.Bezeichnung == message.Ladehilfe) ?? new Ladehilfe { Bezeichnung = message.Ladehilfe } },
+                    });
+                }
 
                 webDb.RALRANOR_Freimeldung.Add(freimeldung);
                 await webDb.SaveChangesAsync();
