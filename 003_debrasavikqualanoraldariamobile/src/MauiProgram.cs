@@ -124,8 +124,20 @@ public static class MauiProgram
         // The shared offline store and the postcode file exist from the start; the user's store is made at login.
         using (var scope = app.Services.CreateScope())
         {
-            scope.ServiceProvider.GetRequiredService<AppDbContext>().Database.EnsureCreated();
+            var context = scope.ServiceProvider.GetRequiredService<AppDbContext>();
+            context.Database.EnsureCreated();
             scope.ServiceProvider.GetRequiredService<PostleitzahlDbContext>().Database.EnsureCreated();
+
+            // Messages the previous app version left in syncstore.db are queued here like messages made offline.
+            using var old = new OldDbContext();
+            if (old.Database.CanConnect())
+            {
+                foreach (var (rows, type) in new (IQueryable<object>, Type)[] { (old.FreimeldungMessage, typeof(FreimeldungMessage)), (old.MaterialverbrauchMessage, typeof(MaterialverbrauchMessage)), (old.SpuleStandortMessage, typeof(SpuleStandortMessage)), (old.LogoutMessage, typeof(LogoutMessage)) })
+                    foreach (var row in rows.ToList())
+                        context.Add(Activator.CreateInstance(type)!).CurrentValues.SetValues(row);
+                context.SaveChanges();
+                old.RemoveDB();
+            }
         }
         return app;
     }

@@ -1,4 +1,5 @@
 using CommunityToolkit.Mvvm.Input;
+using de.brasavik.qualanor.aldaria.mobile;
 using de.brasavik.qualanor.aldaria.mobile.Models;
 using de.brasavik.qualanor.aldaria.mobile.ViewModels;
 using de.brasavik.qualanor.aldaria.mobile.Views;
@@ -85,6 +86,27 @@ public class SpuleTests(ServiceFixture service)
         s.Host.Device.Online = true;
         await s.Host.Services.GetRequiredService<AppDbContext>().SynchronizeAsync();
         Assert.Equal([30m], Journal("100005013"));
+    }
+
+    [Fact]
+    public async Task Consumption_left_unsent_by_the_previous_app_version_goes_with_the_next_login()
+    {
+        using var s = await AppSession.LoggedInAsync("spulen@aldaria.example");
+        var message = new MaterialverbrauchMessage(Guid.NewGuid()) { User_SID = Guid.Parse("00000000-0000-4000-8000-000000000002"), Spulennummer = "100000012", Bewegungsnummer = "1", Datum = DateTimeOffset.FromUnixTimeSeconds(DateTimeOffset.UtcNow.ToUnixTimeSeconds()), Verbrauch = 40 };
+        message.SigningKey = Convert.ToBase64String((await SigningKeyHelper.GetSignatureAsync(message))!);
+        using (var old = new OldDbContext())
+        {
+            old.Database.EnsureCreated();
+            old.Add(new OldMaterialverbrauchMessage { Id = message.Id, Spulennummer = "", Bewegungsnummer = "" }).CurrentValues.SetValues(message);
+            old.SaveChanges();
+        }
+
+        // The phone starts again with the old message file in its data folder and the user logs in.
+        var login = (LoginPageViewModel)HeadlessHost.Start(MauiProgram.CreateMauiApp, s.DataDirectory, s.Host.Device).CurrentPage!.BindingContext;
+        (login.EMail, login.Passwort) = ("spulen@aldaria.example", ServiceFixture.Password);
+        await login.LoginCommand.ExecuteAsync(null);
+        Assert.Equal([40m], Journal("100000012"));
+        Assert.False(File.Exists(Path.Combine(s.DataDirectory, "syncstore.db")));
     }
 
     List<decimal> Journal(string spulennummer)
