@@ -4,6 +4,7 @@ using de.brasavik.qualanor.aldaria.mobile.ViewModels;
 using de.brasavik.qualanor.aldaria.mobile.Views;
 using MauiHost;
 using Microsoft.Extensions.DependencyInjection;
+using qualanor.aldariaMaui.Services;
 
 namespace App.Tests;
 
@@ -53,6 +54,8 @@ public class LoginTests(ServiceFixture service)
     {
         using var session = await AppSession.LoggedInAsync("projektadmin@aldaria.example");
         const string sid = "00000000-0000-4000-8000-000000000003";
+        var globalData = session.Host.Services.GetRequiredService<GlobalData>();
+        globalData.ProjekteSpulen = ["100000012"];
 
         var konto = (RenviZoPageViewModel)(await MenuTests.OpenAsync(session, "renviZo")).BindingContext;
         Assert.Equal("Demo Projektadministration", konto.Name);
@@ -61,6 +64,8 @@ public class LoginTests(ServiceFixture service)
 
         var login = (LoginPageViewModel)session.Host.CurrentPage!.BindingContext;
         await session.LoginAsync(login, "projektadmin@aldaria.example", ServiceFixture.Password);
+        using (var scope = session.Host.Services.CreateScope()) // the login made the user's store anew and filled it
+            Assert.Equal("100001", Assert.Single(scope.ServiceProvider.GetRequiredService<UserSpecificAppDbContext>().KundeKonfiguration.ToList()).Kundennummer);
         var footer = (TapGestureRecognizer)((View)((AppShell)session.Host.Window.Page!).FlyoutFooter!).GestureRecognizers[0];
         await ((CommunityToolkit.Mvvm.Input.IAsyncRelayCommand)footer.Command!).ExecuteAsync(footer.CommandParameter);
         AssertLoggedOut(2);
@@ -71,6 +76,9 @@ public class LoginTests(ServiceFixture service)
             Assert.Equal((long)messages, service.Query("mobile", "SELECT COUNT(*) FROM aldaRia_LogoutMessage WHERE User_SID = @p0", sid)[0]);
             Assert.NotNull(service.Query("mobile", "SELECT LogoutDatum FROM aldaRia_UserPublicKey WHERE User_SID = @p0 ORDER BY DateCreated DESC LIMIT 1", sid)[0]);
             Assert.Empty(session.Host.Device.SecureStorage);
+            // The user's store and state go with the logout.
+            Assert.False(File.Exists(Path.Combine(session.DataDirectory, "usersyncstore2.db")));
+            Assert.True(globalData.ProjekteSpulen == null && globalData.CurrentUserDetails == null && globalData.CurrentUserClaims == null);
         }
     }
 }

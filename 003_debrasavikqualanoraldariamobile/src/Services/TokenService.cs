@@ -4,6 +4,7 @@ using de.brasavik.qualanor.aldaria.mobile.DataObjects;
 using de.brasavik.qualanor.aldaria.mobile.Models;
 using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json;
+using qualanor.aldariaMaui.Services;
 
 namespace de.brasavik.qualanor.aldaria.mobile.Services;
 
@@ -16,12 +17,14 @@ public class TokenService : ITokenService
     private readonly IHttpClientFactory httpClientFactory;
     private readonly ISecureStorageProvider secureStorageProvider;
     private readonly IServiceScopeFactory serviceScopeFactory;
+    private readonly GlobalData globalData;
 
-    public TokenService(IHttpClientFactory httpClientFactory, ISecureStorageProvider secureStorageProvider, IServiceScopeFactory serviceScopeFactory)
+    public TokenService(IHttpClientFactory httpClientFactory, ISecureStorageProvider secureStorageProvider, IServiceScopeFactory serviceScopeFactory, GlobalData globalData)
     {
         this.httpClientFactory = httpClientFactory;
         this.secureStorageProvider = secureStorageProvider;
         this.serviceScopeFactory = serviceScopeFactory;
+        this.globalData = globalData;
     }
 
     public async Task<string?> GetTokenAsync()
@@ -66,7 +69,8 @@ public class TokenService : ITokenService
 
     /// <summary>
     /// The signed LogoutMessage carries the device's public key; it waits in the offline store when it cannot be
-    /// sent now. Then the stored user and keys are forgotten.
+    /// sent now. Then the stored user and keys, the user's store and the user's state in GlobalData are forgotten;
+    /// the next login creates and fills the store for the user who logs in.
     /// </summary>
     public async Task LogoutAsync()
     {
@@ -93,6 +97,18 @@ public class TokenService : ITokenService
             }
         }
         secureStorageProvider.RemoveAllFromSecureStorage();
+
+        using (var scope = serviceScopeFactory.CreateScope())
+            await scope.ServiceProvider.GetRequiredService<UserSpecificAppDbContext>().Database.EnsureDeletedAsync();
+        globalData.CurrentUserClaims = null;
+        globalData.CurrentUserDetails = null;
+        globalData.FreimeldungSpulen = null;
+        globalData.FreimeldungAuftraggeberAnsprechpartner = null;
+        globalData.FreimeldungAbholadresse = null;
+        globalData.FreimeldungAbholzeiten = null;
+        globalData.FreimeldungOptionaleAngaben = null;
+        globalData.ProjekteSpulen = null;
+        globalData.SaveProperties();
     }
 
     public async Task<bool> TryRefreshClaims()
