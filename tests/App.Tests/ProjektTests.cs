@@ -65,6 +65,15 @@ public class ProjektTests(ServiceFixture service)
         Assert.Equal("Diese Spule ist bereits dem Projekt zugeordnet.", scanner.ErrorMessage);
         Assert.Equal(2, scanner.AnzahlSpulen);
 
+        // Typed in, a drum the project's customer has no delivery of is refused like a scanned one.
+        await scanner.ManuelleEingabeCommand.ExecuteAsync(null);
+        var manuell = (SpuleMultiManuellPageViewModel)s.Host.Realize()!.BindingContext;
+        manuell.Spulennummer = "100009999";
+        await manuell.UebernehmenCommand.ExecuteAsync(null);
+        Assert.Equal("Zu dieser Spulennummer wurde keine Spule gefunden.", manuell.ErrorMessage);
+        await manuell.AbbrechenCommand.ExecuteAsync(null);
+        Assert.Same(scanner, s.Host.Realize()!.BindingContext);
+
         await scanner.FertigCommand.ExecuteAsync(null);
         Assert.Same(details, s.Host.Realize()!.BindingContext);
         await details.AppearingCommand.ExecutionTask!;

@@ -22,6 +22,7 @@ public partial class SpuleMultiManuellPageViewModel : ViewModelBase, IQueryAttri
     string spulennummer = string.Empty;
 
     PageEnum page = PageEnum.Freimeldung;
+    ProjektKonfiguration projekt;
 
     public LocalizedString ManuelleEingabeText => LocalizedString.Set(Sprache.SpuleMultiManuell_ManuelleEingabe, "Sprache.SpuleMultiManuell_ManuelleEingabe");
     public LocalizedString Placeholder9stelligeSpulennummer => LocalizedString.Set(Sprache.SpuleMultiManuell_Placeholder_9stelligeSpulennummer, "Sprache.SpuleMultiManuell_Placeholder_9stelligeSpulennummer");
@@ -29,18 +30,22 @@ public partial class SpuleMultiManuellPageViewModel : ViewModelBase, IQueryAttri
     public LocalizedString AbbrechenText => LocalizedString.Set(Sprache.Abbrechen, "Sprache.Abbrechen");
 
     private readonly AppDbContext context;
+    private readonly IHttpClientFactory httpClientFactory;
 
-    public SpuleMultiManuellPageViewModel(AppDbContext context, NavigationService navigationService, IConnectionChecker connectionChecker, GlobalData globalData)
+    public SpuleMultiManuellPageViewModel(AppDbContext context, IHttpClientFactory httpClientFactory, NavigationService navigationService, IConnectionChecker connectionChecker, GlobalData globalData)
         : base(navigationService, connectionChecker, globalData)
     {
         Title = new LocalizedString(() => LocalizationResourceManager.GetString("SpuleMultiManuell_Titel"));
         this.context = context;
+        this.httpClientFactory = httpClientFactory;
     }
 
     public void ApplyQueryAttributes(IDictionary<string, object> query)
     {
         if (query.TryGetValue("page", out var value) && value is PageEnum p)
             page = p;
+        if (query.TryGetValue("projekt", out var k))
+            projekt = k as ProjektKonfiguration;
     }
 
     [RelayCommand]
@@ -55,7 +60,8 @@ public partial class SpuleMultiManuellPageViewModel : ViewModelBase, IQueryAttri
     Task Abbrechen() => NavigationService.GoToAsync("..");
 
     /// <summary>
-    /// Digits inside a synced Seriennummer range, not yet collected; then back to the page that collects.
+    /// Digits inside a synced Seriennummer range, not yet collected (for the project passed as "projekt" checked like
+    /// the scanner does); then back to the page that collects.
     /// </summary>
     [RelayCommand]
     async Task Uebernehmen()
@@ -92,6 +98,22 @@ public partial class SpuleMultiManuellPageViewModel : ViewModelBase, IQueryAttri
                 ErrorMessageTitle = Sprache.SpuleMultiManuell_Error_UngueltigeSpuleTitel;
                 ErrorMessage = Sprache.SpuleMultiManuell_Error_UngueltigeSpuleText;
                 return;
+            }
+            if (page == PageEnum.Projekte)
+            {
+                if (!ConnectionChecker.IsConnected)
+                {
+                    ErrorMessageTitle = Sprache.SpuleMultiScannen_Error_KeineInternetverbindungTitel;
+                    ErrorMessage = Sprache.SpuleMultiScannen_Error_KeineInternetverbindungText;
+                    return;
+                }
+                var imProjekt = await SpuleMultiScannenPageViewModel.IstImProjektAsync(httpClientFactory, projekt, nummer);
+                if (imProjekt != false)
+                {
+                    ErrorMessageTitle = imProjekt == null ? Sprache.SpuleMultiManuell_Error_UngueltigeSpuleTitel : Sprache.SpuleMultiManuell_Error_SpulebereitserfasstTitel;
+                    ErrorMessage = imProjekt == null ? Sprache.SpuleMultiManuell_Error_UngueltigeSpuleText : Sprache.SpuleMultiManuell_Error_SpulebereitserfasstProjekt;
+                    return;
+                }
             }
 
             if (page == PageEnum.Freimeldung)

@@ -116,14 +116,14 @@ public partial class SpuleMultiScannenPageViewModel : ViewModelBase, IQueryAttri
                     ErrorMessage = Sprache.SpuleMultiScannen_Error_KeineInternetverbindungText;
                     return;
                 }
-                var lieferungen = await RemoteTableClientHelper.GetClient<Spulenlieferung>(httpClientFactory).Where(x => x.Spulennummer == nummer).ToListAsync();
-                if (!lieferungen.Any(x => x.Kundennummer == projekt?.Kundennummer))
+                var imProjekt = await IstImProjektAsync(httpClientFactory, projekt, nummer);
+                if (imProjekt == null)
                 {
                     ErrorMessageTitle = Sprache.SpuleMultiScannen_Error_KeineRechteTitel;
                     ErrorMessage = Sprache.SpuleMultiScannen_Error_KeineRechteText;
                     return;
                 }
-                if (lieferungen.Any(x => string.Equals(x.Projekt_ID?.ToString(), projekt.Item_ID, StringComparison.OrdinalIgnoreCase)))
+                if (imProjekt == true)
                 {
                     ErrorMessageTitle = Sprache.SpuleMultiScannen_Error_SpulebereitserfasstTitel;
                     ErrorMessage = Sprache.SpuleMultiScannen_Error_SpulebereitserfasstProjekt;
@@ -142,8 +142,20 @@ public partial class SpuleMultiScannenPageViewModel : ViewModelBase, IQueryAttri
         }
     }
 
+    /// <summary>
+    /// Reads the drum's deliveries online: null when none is for the project's customer, else whether the drum is
+    /// already on the project.
+    /// </summary>
+    internal static async Task<bool?> IstImProjektAsync(IHttpClientFactory httpClientFactory, ProjektKonfiguration projekt, string nummer)
+    {
+        var lieferungen = await RemoteTableClientHelper.GetClient<Spulenlieferung>(httpClientFactory).Where(x => x.Spulennummer == nummer).ToListAsync();
+        if (!lieferungen.Any(x => x.Kundennummer == projekt?.Kundennummer))
+            return null;
+        return lieferungen.Any(x => string.Equals(x.Projekt_ID?.ToString(), projekt.Item_ID, StringComparison.OrdinalIgnoreCase));
+    }
+
     [RelayCommand]
-    Task ManuelleEingabe() => NavigationService.GoToAsync("SpuleMultiManuellPage", new Dictionary<string, object> { { "page", page } });
+    Task ManuelleEingabe() => NavigationService.GoToAsync("SpuleMultiManuellPage", new Dictionary<string, object> { { "page", page }, { "projekt", projekt } });
 
     [RelayCommand]
     Task Fertig() => NavigationService.GoToAsync("..");
