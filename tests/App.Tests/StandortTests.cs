@@ -62,6 +62,8 @@ public class StandortTests(ServiceFixture service)
         await ScanAsync(page, spulen[0]);
 
         Assert.Equal(T("SpuleMultiScannen_Error_SpulebreitserfasstStandort"), vm.ErrorMessage);
+        await ScanAsync(page, "300000001");
+        Assert.Equal(T("SpuleMultiScannen_Error_KeineGueltigeSpuleText"), vm.ErrorMessage);
         Assert.Equal(2, vm.AnzahlSpulen);
         Assert.True(vm.ShowFertig);
         for (var i = 0; i < spulen.Length; i++)

@@ -1,5 +1,6 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
+using de.brasavik.qualanor.aldaria.mobile.Models;
 using de.brasavik.qualanor.aldaria.mobile.Services;
 using de.brasavik.qualanor.aldaria.mobile.Services.LanguageService;
 using de.brasavik.qualanor.aldaria.mobile.Utilities;
@@ -38,13 +39,15 @@ public partial class SpuleMultiScannenStandortPageViewModel : ViewModelBase
     private readonly List<string> spulen = new();
     private readonly IStandortService standortService;
     private readonly IAlertService alertService;
+    private readonly AppDbContext context;
 
-    public SpuleMultiScannenStandortPageViewModel(IStandortService standortService, IAlertService alertService, NavigationService navigationService, IConnectionChecker connectionChecker, GlobalData globalData)
+    public SpuleMultiScannenStandortPageViewModel(IStandortService standortService, IAlertService alertService, AppDbContext context, NavigationService navigationService, IConnectionChecker connectionChecker, GlobalData globalData)
         : base(navigationService, connectionChecker, globalData)
     {
         Title = new LocalizedString(() => LocalizationResourceManager.GetString("Standort_Titel"));
         this.standortService = standortService;
         this.alertService = alertService;
+        this.context = context;
     }
 
     [RelayCommand]
@@ -81,7 +84,8 @@ public partial class SpuleMultiScannenStandortPageViewModel : ViewModelBase
     void ToggleTorch() => IsTorchOn = !IsTorchOn;
 
     /// <summary>
-    /// Sends the drum's location; a drum already reported on this page is not sent again.
+    /// Sends the location of a drum within a synced Seriennummer range; a drum already reported on this page is not
+    /// sent again.
     /// </summary>
     [RelayCommand]
     async Task Scan(BarcodeResult result)
@@ -98,6 +102,12 @@ public partial class SpuleMultiScannenStandortPageViewModel : ViewModelBase
             {
                 ErrorMessageTitle = Sprache.SpuleMultiScannen_Error_UnerwarteterFehlerTitel;
                 ErrorMessage = Sprache.SpuleMultiScannen_Error_UnerwarteterFehlerBarcode;
+                return;
+            }
+            if (!spulennummer.All(char.IsDigit) || await context.FindSeriennummerAsync(spulennummer) == null)
+            {
+                ErrorMessageTitle = Sprache.SpuleMultiScannen_Error_KeineGueltigeSpuleTitel;
+                ErrorMessage = Sprache.SpuleMultiScannen_Error_KeineGueltigeSpuleText;
                 return;
             }
             if (spulen.Contains(spulennummer))
