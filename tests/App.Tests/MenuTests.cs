@@ -40,6 +40,9 @@ public class MenuTests(ServiceFixture service)
         vm.SpracheSelected = vm.SprachenListe.Single(x => x.Code == "en");
         Assert.Equal("Settings", einstellungen.Title);
         Assert.Contains("Book material consumption", ((Shell)host.Window.Page!).Items.Select(x => x.Title));
+        var picker = einstellungen.GetVisualTreeDescendants().OfType<Picker>().Single();
+        Assert.Equal(["German", "English"], picker.Items);
+        Assert.Same(vm.SpracheSelected, picker.SelectedItem);
         vm.SpracheSelected = vm.SprachenListe.Single(x => x.Code == "de");
         Assert.Contains("Offline-Daten synchronisieren", HeadlessHost.Texts(einstellungen));
 

@@ -17,7 +17,7 @@ namespace de.brasavik.qualanor.aldaria.mobile.ViewModels;
 public class SprachenItem
 {
     public string Code { get; set; }
-    public string Bezeichnung { get; set; }
+    public LocalizedString Bezeichnung { get; set; }
 }
 
 /// <summary>
@@ -34,7 +34,8 @@ public partial class EinstellungenPageViewModel : ViewModelBase
     [ObservableProperty]
     bool kamera;
 
-    public List<SprachenItem> SprachenListe { get; }
+    [ObservableProperty]
+    List<SprachenItem> sprachenListe;
 
     public LocalizedString TitelText => new(() => LocalizationResourceManager.GetString("Einstellungen_EinstellungKartenTitel"));
     public LocalizedString SpracheText => new(() => LocalizationResourceManager.GetString("Einstellungen_Sprache"));
@@ -63,7 +64,7 @@ public partial class EinstellungenPageViewModel : ViewModelBase
         this.serviceScopeFactory = serviceScopeFactory;
         this.alertService = alertService;
 
-        SprachenListe = [new() { Code = "de", Bezeichnung = Sprache.Deutsch }, new() { Code = "en", Bezeichnung = Sprache.Englisch }];
+        sprachenListe = [new() { Code = "de", Bezeichnung = new(() => LocalizationResourceManager.GetString("Deutsch")) }, new() { Code = "en", Bezeichnung = new(() => LocalizationResourceManager.GetString("Englisch")) }];
         spracheSelected = SprachenListe.FirstOrDefault(x => x.Code == GlobalData.Sprache) ?? SprachenListe[0];
     }
 
@@ -77,6 +78,8 @@ public partial class EinstellungenPageViewModel : ViewModelBase
         GlobalData.Sprache = value.Code;
         GlobalData.SaveProperties();
         LocalizationResourceManager.CurrentCulture = new CultureInfo(value.Code);
+        // A new list makes the picker read the names again; the items stay, and with them the selection.
+        SprachenListe = [.. SprachenListe];
     }
 
     [RelayCommand]
