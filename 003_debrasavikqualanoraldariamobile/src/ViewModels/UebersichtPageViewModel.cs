@@ -1,5 +1,7 @@
+using CommunityToolkit.Datasync.Client.Offline;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
+using de.brasavik.qualanor.aldaria.mobile.Models;
 using de.brasavik.qualanor.aldaria.mobile.Services;
 using de.brasavik.qualanor.aldaria.mobile.Services.LanguageService;
 using de.brasavik.qualanor.aldaria.mobile.Utilities;
@@ -47,20 +49,33 @@ public partial class UebersichtPageViewModel : ViewModelBase
 
     public LocalizedString LadehinweisText => new(() => LocalizationResourceManager.GetString("Login_Ladezeit_Hinweis"));
 
-    public UebersichtPageViewModel(NavigationService navigationService, IConnectionChecker connectionChecker, GlobalData globalData)
+    private readonly AppDbContext context;
+    private readonly IAlertService alertService;
+
+    public UebersichtPageViewModel(AppDbContext context, IAlertService alertService, NavigationService navigationService, IConnectionChecker connectionChecker, GlobalData globalData)
         : base(navigationService, connectionChecker, globalData)
     {
         Title = new LocalizedString(() => LocalizationResourceManager.GetString("Uebersicht_Titel"));
+        this.context = context;
+        this.alertService = alertService;
     }
 
     /// <summary>
-    /// The tiles follow the rights as the shell's tabs do, and are rebuilt on every appearance.
+    /// The tiles follow the rights as the shell's tabs do, and are rebuilt on every appearance. Freimeldungen and
+    /// consumptions still in the offline queue put a tile without a Route first; a tap on it sends them.
     /// </summary>
     [RelayCommand]
     void Appearing()
     {
         var spulenstammdaten = AppShellViewModel.HatRecht(GlobalData, AppShellViewModel.RechtSpulenstammdaten);
-        var items = new List<UebersichtItem> { new("SpuleManuellPage", "ic_barcode_w.png", "Uebersicht_SpulescannenTitel", "Uebersicht_SpulescannenText") };
+        var wartend = context.DatasyncOperationsQueue.Select(x => x.EntityType).Distinct().ToList();
+        var freimeldungen = wartend.Contains(typeof(FreimeldungMessage).FullName);
+        var materialverbrauch = wartend.Contains(typeof(MaterialverbrauchMessage).FullName);
+        var items = new List<UebersichtItem>();
+        if (freimeldungen || materialverbrauch)
+            items.Add(new(null, "ic_information_w.png", "Uebersicht_NichtUebermittelteDatenTitel", freimeldungen && materialverbrauch ? "Uebersicht_NichtUebermittelteDatenFreimeldungenMaterialverbrauchText"
+                : freimeldungen ? "Uebersicht_NichtUebermittelteDatenFreimeldungenText" : "Uebersicht_NichtUebermittelteDatenMaterialverbrauchText"));
+        items.Add(new("SpuleManuellPage", "ic_barcode_w.png", "Uebersicht_SpulescannenTitel", "Uebersicht_SpulescannenText"));
         if (spulenstammdaten)
             items.Add(new("SpuleManuellPage", "ic_material_w.png", "Uebersicht_MaterialverbrauchbuchenTitel", "Uebersicht_MaterialverbrauchbuchenText"));
         if (AppShellViewModel.HatRecht(GlobalData, AppShellViewModel.RechtFreimeldung))
@@ -82,5 +97,35 @@ public partial class UebersichtPageViewModel : ViewModelBase
 
     [RelayCommand]
     Task ItemSelected(object obj)
-        => obj is Syncfusion.Maui.ListView.ItemTappedEventArgs { DataItem: UebersichtItem item } ? NavigationService.SelectTabAsync(item.Route) : Task.CompletedTask;
+        => obj is Syncfusion.Maui.ListView.ItemTappedEventArgs { DataItem: UebersichtItem item } ? (item.Route == null ? UebertragenAsync() : NavigationService.SelectTabAsync(item.Route)) : Task.CompletedTask;
+
+    /// <summary>
+    /// Pushes the waiting Freimeldungen and consumptions under the loading hint; a refused one stays queued and keeps the tile.
+    /// </summary>
+    async Task UebertragenAsync()
+    {
+        if (!ConnectionChecker.IsConnected)
+        {
+            await alertService.ShowAlertAsync(Sprache.Dialog_KeineInternetverbindung_Titel, Sprache.Uebersicht_InternetErforderlich, Sprache.OK);
+            return;
+        }
+        if (!await _exclusiveAction.WaitAsync(0))
+            return;
+
+        ShowLadehinweis = true;
+        try
+        {
+            var result = await context.PushAsync([typeof(FreimeldungMessage), typeof(MaterialverbrauchMessage)]);
+            Appearing();
+            if (result.IsSuccessful)
+                await alertService.ShowAlertAsync(Sprache.Uebersicht_DatenErfolgreichUebertragenTitel, Sprache.Uebersicht_DatenErfolgreichUebertragenText, Sprache.OK);
+            else
+                await alertService.ShowAlertAsync(Sprache.Uebersicht_NichtUebermittelteDatenTitel, result.FailedRequests.Values.FirstOrDefault()?.ReasonPhrase, Sprache.OK);
+        }
+        finally
+        {
+            ShowLadehinweis = false;
+            _exclusiveAction.Release();
+        }
+    }
 }

@@ -19,6 +19,11 @@ namespace CommunityToolkit.Datasync.Client.Offline
         }
 
         /// <summary>
+        /// The operations saved but not yet pushed; an accepted push removes them.
+        /// </summary>
+        public DbSet<DatasyncOperation> DatasyncOperationsQueue => Set<DatasyncOperation>();
+
+        /// <summary>
         /// Called once, on the first push or pull of this context.
         /// </summary>
         protected virtual void OnDatasyncInitialization(DatasyncOfflineOptionsBuilder optionsBuilder)
@@ -221,9 +226,12 @@ namespace CommunityToolkit.Datasync.Client.Offline
         }
     }
 
-    internal class DatasyncOperation
+    public class DatasyncOperation
     {
         public long Id { get; set; }
+        /// <summary>
+        /// The full name of the row's entity type.
+        /// </summary>
         public string EntityType { get; set; }
         public EntityState Kind { get; set; }
         public string ItemId { get; set; }
