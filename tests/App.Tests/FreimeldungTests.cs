@@ -32,7 +32,7 @@ public class FreimeldungTests(ServiceFixture service)
         return await Vm<SpuleMultiAuswahlPageViewModel>(s);
     }
 
-    static async Task NummerAsync(AppSession s, string nummer)
+    internal static async Task NummerAsync(AppSession s, string nummer)
     {
         await (await AuswahlAsync(s)).NumerischCommand.ExecuteAsync(null);
         var manuell = await Vm<SpuleMultiManuellPageViewModel>(s);
@@ -69,7 +69,7 @@ public class FreimeldungTests(ServiceFixture service)
     }
 
     /// <summary>From the captured drums through customer, address (saved, or from the position), times and remarks to the last step.</summary>
-    static async Task<FreimeldungAbschliessenPageViewModel> BisAbschliessenAsync(AppSession s, string bemerkung, bool standort)
+    internal static async Task<FreimeldungAbschliessenPageViewModel> BisAbschliessenAsync(AppSession s, string bemerkung, bool standort)
     {
         await (await ErfassenAsync(s)).WeiterCommand.ExecuteAsync(null);
         await (await Vm<FreimeldungAuftraggeberAnsprechpartnerPageViewModel>(s)).WeiterCommand.ExecuteAsync(null);

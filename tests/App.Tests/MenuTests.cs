@@ -78,6 +78,39 @@ public class MenuTests(ServiceFixture service)
     }
 
     [Fact]
+    public async Task Data_stored_offline_is_sent_by_the_overviews_tile()
+    {
+        using var session = await AppSession.LoggedInAsync("demo@aldaria.example");
+        var host = session.Host;
+        var bemerkung = "Kachel " + Guid.NewGuid().ToString("N")[..8];
+        var verbrauch = await SpuleTests.VerbrauchAsync(session, "100000012");
+        host.Device.Online = false;
+        verbrauch.Verbrauch = "7";
+        await verbrauch.BuchenCommand.ExecuteAsync(null);
+        host.Device.Online = true;
+        await FreimeldungTests.NummerAsync(session, "100005013");
+        var abschliessen = await FreimeldungTests.BisAbschliessenAsync(session, bemerkung, standort: false);
+        host.Device.Online = false;
+        await abschliessen.SpeichernCommand.ExecuteAsync(null);
+
+        var uebersicht = Assert.IsType<UebersichtPage>(host.CurrentPage);
+        var vm = (UebersichtPageViewModel)uebersicht.BindingContext;
+        Assert.Equal("Es gibt Freimeldungen und Materialverbräuche, die noch nicht übermittelt wurden. Tippen Sie hier, um sie zu übertragen.", vm.Items[0].Text);
+        var list = uebersicht.GetVisualTreeDescendants().OfType<SfListView>().Single();
+        list.Tap(vm.Items[0]);
+        await ((CommunityToolkit.Mvvm.Input.IAsyncRelayCommand)list.TapCommand!).ExecutionTask!;
+        Assert.Equal("Zum Übertragen der Daten ist eine Internetverbindung erforderlich.", host.Alerts.Last().Message);
+
+        host.Device.Online = true;
+        list.Tap(vm.Items[0]);
+        await ((CommunityToolkit.Mvvm.Input.IAsyncRelayCommand)list.TapCommand!).ExecutionTask!;
+        Assert.Equal("Daten übertragen", host.Alerts.Last().Title);
+        Assert.Equal(5, vm.Items.Count);
+        Assert.Equal([7m], service.Query("dbo", "SELECT Verbrauch FROM MaterialverbrauchJournal WHERE Spulennummer = @p0", "100000012").Select(Convert.ToDecimal));
+        Assert.Single(service.Query("ralranor", "SELECT ID FROM FreimeldungAbholdaten WHERE Bemerkung = @p0", bemerkung));
+    }
+
+    [Fact]
     public async Task An_app_older_than_the_minimum_version_shows_the_update_page()
     {
         using var session = new AppSession(new HeadlessDevice { AppVersion = new Version(0, 9) });

@@ -106,7 +106,7 @@ public class SpuleTests(ServiceFixture service)
         return page;
     }
 
-    static async Task<SpuleninfoVerbrauchPageViewModel> VerbrauchAsync(AppSession s, string spulennummer)
+    internal static async Task<SpuleninfoVerbrauchPageViewModel> VerbrauchAsync(AppSession s, string spulennummer)
     {
         var manuell = await ManuellAsync(s);
         manuell.Spulennummer = spulennummer;
