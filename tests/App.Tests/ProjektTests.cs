@@ -96,9 +96,9 @@ public class ProjektTests(ServiceFixture service)
         page = (SpuleMultiScannenPage)s.Host.Realize()!;
         await ScanAsync(page, "100000012");
         Assert.Equal("Diese Spule ist bereits dem Projekt zugeordnet.", ((SpuleMultiScannenPageViewModel)page.BindingContext).ErrorMessage);
-        var manuell = await SpuleTests.ManuellAsync(s);
-        manuell.Spulennummer = "100000012";
-        await manuell.UebernehmenCommand.ExecuteAsync(null);
+        var nummer = await SpuleTests.ManuellAsync(s);
+        nummer.Spulennummer = "100000012";
+        await nummer.UebernehmenCommand.ExecuteAsync(null);
         Assert.Contains("Umspannwerk Nord", HeadlessHost.Texts(await SpuleTests.InfoAsync(s)));
     }
 
