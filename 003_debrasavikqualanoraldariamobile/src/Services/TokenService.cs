@@ -102,11 +102,7 @@ public class TokenService : ITokenService
             await scope.ServiceProvider.GetRequiredService<UserSpecificAppDbContext>().Database.EnsureDeletedAsync();
         globalData.CurrentUserClaims = null;
         globalData.CurrentUserDetails = null;
-        globalData.FreimeldungSpulen = null;
-        globalData.FreimeldungAuftraggeberAnsprechpartner = null;
-        globalData.FreimeldungAbholadresse = null;
-        globalData.FreimeldungAbholzeiten = null;
-        globalData.FreimeldungOptionaleAngaben = null;
+        globalData.FreimeldungVerwerfen();
         globalData.ProjekteSpulen = null;
         globalData.SaveProperties();
     }

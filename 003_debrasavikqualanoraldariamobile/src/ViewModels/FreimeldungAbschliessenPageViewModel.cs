@@ -106,11 +106,7 @@ public partial class FreimeldungAbschliessenPageViewModel : ViewModelBase
             await context.FreimeldungMessage.AddAsync(message);
             await context.SaveChangesAsync();
 
-            GlobalData.FreimeldungSpulen = null;
-            GlobalData.FreimeldungAuftraggeberAnsprechpartner = null;
-            GlobalData.FreimeldungAbholadresse = null;
-            GlobalData.FreimeldungAbholzeiten = null;
-            GlobalData.FreimeldungOptionaleAngaben = null;
+            GlobalData.FreimeldungVerwerfen();
             GlobalData.SaveProperties();
 
             if (senden)

@@ -48,6 +48,18 @@ public class GlobalData{
     public string PostleitzahlHash { get; set; }
 
     /// <summary>
+    /// Forgets the Freimeldung being captured: its drums and the wizard's steps.
+    /// </summary>
+    public void FreimeldungVerwerfen()
+    {
+        FreimeldungSpulen = null;
+        FreimeldungAuftraggeberAnsprechpartner = null;
+        FreimeldungAbholadresse = null;
+        FreimeldungAbholzeiten = null;
+        FreimeldungOptionaleAngaben = null;
+    }
+
+    /// <summary>
     /// Overwrites all in-memory state with the stored values, so any change not yet saved is lost.
     /// When a key is absent, lists and objects come back null, the deny counters 0 and Sprache
     /// "de".
