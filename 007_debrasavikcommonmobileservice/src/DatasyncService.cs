@@ -164,6 +164,8 @@ namespace de.brasavik.common.mobile.service
                 return Task.CompletedTask;
 
             identity = null;
+            CurrentUser = null;
+            SecureStorageProvider.RemoveAllFromSecureStorage();
 
             return Task.CompletedTask;
         }
@@ -199,9 +201,8 @@ namespace de.brasavik.common.mobile.service
             var tokenHandler = new JwtSecurityTokenHandler();
             var jwtToken = tokenHandler.ReadJwtToken(token);
 
-            // ValidTo is UTC while DateTime.Now is local, so in zones ahead of UTC tokens count as
-            // expired late, behind UTC early.
-            return jwtToken.ValidTo < DateTime.Now;
+            // ValidTo is UTC, so it is compared with the UTC time.
+            return jwtToken.ValidTo < DateTime.UtcNow;
         }
 
         public virtual Task<IRemoteTable<T>> GetTableAsync<T>() where T : DatasyncClientData
@@ -225,42 +226,43 @@ namespace de.brasavik.common.mobile.service
             // syncing or raising an event.
             if (await syncCounter.WaitAsync(500))
             {
-                // Release sits after the handler, which swallows most exceptions; a
-                // NullReferenceException rethrown there would leave the semaphore held.
-                await WithSyncAndPushErrorHandling(async () =>
+                // Released in finally, also when the handler rethrows a NullReferenceException.
+                try
                 {
-                    if (!ConnectionChecker.IsConnected)
-                        throw new Exception("Device is offline");
-
-                    // Local changes are pushed before pulling so pulled rows do not meet pending
-                    // edits.
-                    await Client.Value.PushTablesAsync();
-
-                    // Looked up by name on the runtime type; a second public overload with that
-                    // name would make GetMethod throw.
-                    var GetOfflineTableAsyncMeth = this.GetType().GetMethod(nameof(GetOfflineTableAsync));
-
-                    await Task.WhenAll(offlineTables.Select(async x =>
+                    await WithSyncAndPushErrorHandling(async () =>
                     {
-                        MethodInfo offlineTable = GetOfflineTableAsyncMeth.MakeGenericMethod(new[] { x });
-                        // The argument array holds one value though GetOfflineTableAsync takes
-                        // none, so Invoke throws a parameter count mismatch.
-                        var getOfflineTableTask = (Task)offlineTable.Invoke(this, new object[] { true });
-                        await getOfflineTableTask;
+                        if (!ConnectionChecker.IsConnected)
+                            throw new Exception("Device is offline");
 
-                        var value = getOfflineTableTask.GetType().GetProperty("Result").GetValue(getOfflineTableTask);
+                        // Local changes are pushed before pulling so pulled rows do not meet pending
+                        // edits.
+                        await Client.Value.PushTablesAsync();
 
-                        // The task returned by PullAsync is handed back but not awaited by
-                        // WhenAll, which only waits for the outer lambdas.
-                        return value.GetType().GetMethod("PullAsync", Array.Empty<Type>()).Invoke(value, null);
-                    }).ToArray());
+                        // Looked up by name on the runtime type; a second public overload with that
+                        // name would make GetMethod throw.
+                        var GetOfflineTableAsyncMeth = this.GetType().GetMethod(nameof(GetOfflineTableAsync));
 
-                    // Timestamp and event run only when every step above succeeded, since any
-                    // exception skips them.
-                    UpdateSyncTimestamp();
-                    OnSynchronizationCompleted(offlineTables.Select(x => x.Name));
-                });
-                syncCounter.Release();
+                        await Task.WhenAll(offlineTables.Select(async x =>
+                        {
+                            MethodInfo offlineTable = GetOfflineTableAsyncMeth.MakeGenericMethod(new[] { x });
+                            var getOfflineTableTask = (Task)offlineTable.Invoke(this, null);
+                            await getOfflineTableTask;
+
+                            var value = getOfflineTableTask.GetType().GetProperty("Result").GetValue(getOfflineTableTask);
+
+                            await (Task)value.GetType().GetMethod("PullAsync", Array.Empty<Type>()).Invoke(value, null);
+                        }).ToArray());
+
+                        // Timestamp and event run only when every step above succeeded, since any
+                        // exception skips them.
+                        UpdateSyncTimestamp();
+                        OnSynchronizationCompleted(offlineTables.Select(x => x.Name));
+                    });
+                }
+                finally
+                {
+                    syncCounter.Release();
+                }
             }
         }
 
@@ -268,34 +270,40 @@ namespace de.brasavik.common.mobile.service
         {
             if (await syncCounter.WaitAsync(500))
             {
-                await WithSyncAndPushErrorHandling(async () =>
+                try
                 {
-                    if (!ConnectionChecker.IsConnected)
-                        throw new Exception("Device is offline");
-
-                    await Client.Value.PushTablesAsync();
-
-                    var GetOfflineTableAsyncMeth = this.GetType().GetMethod(nameof(GetOfflineTableAsync));
-
-                    await Task.WhenAll(offlineTables.Select(async x =>
+                    await WithSyncAndPushErrorHandling(async () =>
                     {
-                        MethodInfo offlineTable = GetOfflineTableAsyncMeth.MakeGenericMethod(new[] { x });
-                        var getOfflineTableTask = (Task)offlineTable.Invoke(this, new object[] { true });
-                        await getOfflineTableTask;
+                        if (!ConnectionChecker.IsConnected)
+                            throw new Exception("Device is offline");
 
-                        var value = getOfflineTableTask.GetType().GetProperty("Result").GetValue(getOfflineTableTask);
+                        await Client.Value.PushTablesAsync();
 
-                        // Picks the overload taking one string and passes null as its query.
-                        return value.GetType().GetMethod("PullAsync", new Type[]
+                        var GetOfflineTableAsyncMeth = this.GetType().GetMethod(nameof(GetOfflineTableAsync));
+
+                        await Task.WhenAll(offlineTables.Select(async x =>
                         {
-                            typeof(string),
-                        }).Invoke(value, new object[] { null});
-                    }).ToArray());
+                            MethodInfo offlineTable = GetOfflineTableAsyncMeth.MakeGenericMethod(new[] { x });
+                            var getOfflineTableTask = (Task)offlineTable.Invoke(this, null);
+                            await getOfflineTableTask;
 
-                    UpdateSyncTimestamp();
-                    OnSynchronizationCompleted(offlineTables.Select(x => x.Name));
-                });
-                syncCounter.Release();
+                            var value = getOfflineTableTask.GetType().GetProperty("Result").GetValue(getOfflineTableTask);
+
+                            // Picks the overload taking one string and passes null as its query.
+                            await (Task)value.GetType().GetMethod("PullAsync", new Type[]
+                            {
+                                typeof(string),
+                            }).Invoke(value, new object[] { null});
+                        }).ToArray());
+
+                        UpdateSyncTimestamp();
+                        OnSynchronizationCompleted(offlineTables.Select(x => x.Name));
+                    });
+                }
+                finally
+                {
+                    syncCounter.Release();
+                }
             }
         }
 
@@ -304,18 +312,24 @@ namespace de.brasavik.common.mobile.service
         {
             if (await syncCounter.WaitAsync(500))
             {
-                await WithSyncAndPushErrorHandling(async () =>
+                try
                 {
-                    if (!ConnectionChecker.IsConnected)
-                        throw new Exception("Device is offline");
+                    await WithSyncAndPushErrorHandling(async () =>
+                    {
+                        if (!ConnectionChecker.IsConnected)
+                            throw new Exception("Device is offline");
 
-                    var offlineTable = await GetOfflineTableAsync<T>();
-                    // Pulls this table only, with no push first and no timestamp update.
-                    await offlineTable.PullAsync(null, null);
+                        var offlineTable = await GetOfflineTableAsync<T>();
+                        // Pulls this table only, with no push first and no timestamp update.
+                        await offlineTable.PullAsync(null, null);
 
-                    OnSynchronizationCompleted([typeof(T).Name]);
-                });
-                syncCounter.Release();
+                        OnSynchronizationCompleted([typeof(T).Name]);
+                    });
+                }
+                finally
+                {
+                    syncCounter.Release();
+                }
             }
         }
 
@@ -325,17 +339,23 @@ namespace de.brasavik.common.mobile.service
             // overlap a sync.
             if (await pushCounter.WaitAsync(5000))
             {
-                await WithSyncAndPushErrorHandling(async () =>
+                try
                 {
-                    if (!ConnectionChecker.IsConnected)
-                        throw new Exception("Device is offline");
+                    await WithSyncAndPushErrorHandling(async () =>
+                    {
+                        if (!ConnectionChecker.IsConnected)
+                            throw new Exception("Device is offline");
 
-                    await Client.Value.PushTablesAsync();
+                        await Client.Value.PushTablesAsync();
 
-                    UpdatePushTimestamp();
-                    OnPushChangesCompleted();
-                });
-                pushCounter.Release();
+                        UpdatePushTimestamp();
+                        OnPushChangesCompleted();
+                    });
+                }
+                finally
+                {
+                    pushCounter.Release();
+                }
             }
         }
 
@@ -350,14 +370,12 @@ namespace de.brasavik.common.mobile.service
             await Task.WhenAll(offlineTables.Select(async x =>
             {
                 MethodInfo offlineTable = GetOfflineTableAsyncMeth.MakeGenericMethod(new[] { x });
-                var getOfflineTableTask = (Task)offlineTable.Invoke(this, new object[] { true });
+                var getOfflineTableTask = (Task)offlineTable.Invoke(this, null);
                 await getOfflineTableTask;
 
                 var value = getOfflineTableTask.GetType().GetProperty("Result").GetValue(getOfflineTableTask);
 
-                // Purge tasks are returned without being awaited, so this method may finish before
-                // purging does.
-                return value.GetType().GetMethod("PurgeTableAsync", Array.Empty<Type>()).Invoke(value, null);
+                await (Task)value.GetType().GetMethod("PurgeTableAsync", Array.Empty<Type>()).Invoke(value, null);
             }).ToArray());
         }
 
