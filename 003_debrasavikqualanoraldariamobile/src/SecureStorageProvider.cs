@@ -23,12 +23,12 @@ namespace de.brasavik.qualanor.aldaria.mobile
                     {
                         // AR claims are read from consecutive indices AR-0, AR-1, … and reading
                         // stops at the first missing index. For example, with AR-0 and AR-1
-                        // present and AR-2 absent, two AR claims are returned. Claims must
-                        // therefore be stored with types "AR-0", "AR-1", … to be found here.
+                        // present and AR-2 absent, two AR claims are returned. They keep their
+                        // types "AR-0", "AR-1", …, so a restored user is stored under the same keys.
                         claimAR = await SecureStorage.Default.GetAsync($"userclaim.AR-{i}");
                         if (claimAR != null)
                         {
-                            claims.Add(new UserClaim() { Type = "AR", Value = claimAR });
+                            claims.Add(new UserClaim() { Type = $"AR-{i}", Value = claimAR });
                         }
                         i++;
                     } while (claimAR != null);

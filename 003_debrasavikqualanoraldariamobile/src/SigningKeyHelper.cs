@@ -84,7 +84,7 @@ namespace de.brasavik.qualanor.aldaria.mobile
         /// </summary>
         public static async Task<byte[]?> CreateKeysAsync()
         {
-            var rsaCryptoServiceProvider = new RSACryptoServiceProvider();
+            using var rsaCryptoServiceProvider = new RSACryptoServiceProvider(2048);
             var privateKey = rsaCryptoServiceProvider.ExportCspBlob(true);
             var publicKey = rsaCryptoServiceProvider.ExportCspBlob(false);
             var secureStorageProvider = new SecureStorageProvider();
@@ -126,11 +126,12 @@ namespace de.brasavik.qualanor.aldaria.mobile
             {
                 // Create a new instance of RSACryptoServiceProvider using the 
                 // key from the CSP blob.  
-                var RSAalg = new RSACryptoServiceProvider();
+                using var RSAalg = new RSACryptoServiceProvider();
+                using var sha256 = SHA256.Create();
 
                 RSAalg.ImportCspBlob(key);
                 // Hash and sign the data.
-                return RSAalg.SignData(dataToSign, SHA256.Create());
+                return RSAalg.SignData(dataToSign, sha256);
             }
             catch (CryptographicException e)
             {

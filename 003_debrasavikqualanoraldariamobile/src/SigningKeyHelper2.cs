@@ -78,8 +78,9 @@ namespace de.brasavik.qualanor.aldaria.mobile
 
             public override void Write(Utf8JsonWriter writer, DateTimeOffset dateTimeValue, JsonSerializerOptions options)
             {
-                // After the UTC conversion the zzz part is always +00:00.
-                var convertedDate = dateTimeValue.ToUniversalTime().ToString(@"dd.MM.yyyy HH:mm:ss zzz");
+                // After the UTC conversion the zzz part is always +00:00. The fixed de-DE culture keeps
+                // the calendar and separators independent of the device culture.
+                var convertedDate = dateTimeValue.ToUniversalTime().ToString(@"dd.MM.yyyy HH:mm:ss zzz", new System.Globalization.CultureInfo("de-DE"));
                 writer.WriteStringValue(convertedDate);
             }
         }
@@ -121,7 +122,7 @@ namespace de.brasavik.qualanor.aldaria.mobile
         /// </summary>
         public static async Task<byte[]?> CreateKeysAsync()
         {
-            var rsaCryptoServiceProvider = new RSACryptoServiceProvider();
+            using var rsaCryptoServiceProvider = new RSACryptoServiceProvider(2048);
             var privateKey = rsaCryptoServiceProvider.ExportCspBlob(true);
             var publicKey = rsaCryptoServiceProvider.ExportCspBlob(false);
             var secureStorageProvider = new SecureStorageProvider();
@@ -161,11 +162,12 @@ namespace de.brasavik.qualanor.aldaria.mobile
             {
                 // Create a new instance of RSACryptoServiceProvider using the 
                 // key from the CSP blob.  
-                var RSAalg = new RSACryptoServiceProvider();
+                using var RSAalg = new RSACryptoServiceProvider();
+                using var sha256 = SHA256.Create();
 
                 RSAalg.ImportCspBlob(key);
                 // Hash and sign the data.
-                return RSAalg.SignData(dataToSign, SHA256.Create());
+                return RSAalg.SignData(dataToSign, sha256);
             }
             catch (CryptographicException e)
             {

@@ -29,6 +29,16 @@ public class LoginTests(ServiceFixture service)
         Assert.NotEmpty(scope.ServiceProvider.GetRequiredService<AppDbContext>().LandKonfiguration.ToList());
         Assert.NotEmpty(scope.ServiceProvider.GetRequiredService<PostleitzahlDbContext>().Postleitzahl.ToList());
         Assert.Equal("100001", Assert.Single(scope.ServiceProvider.GetRequiredService<UserSpecificAppDbContext>().KundeKonfiguration.ToList()).Kundennummer);
+
+        // The device's signing key has 2048 bits; a stored user read back and stored again keeps its rights.
+        using var rsa = new System.Security.Cryptography.RSACryptoServiceProvider();
+        rsa.ImportCspBlob(Convert.FromBase64String(session.Host.Device.SecureStorage["publicKey"]));
+        Assert.Equal(2048, rsa.KeySize);
+        var storage = new SecureStorageProvider();
+        var user = await storage.RetrieveTokenFromSecureStorageAsync();
+        storage.RemoveAllFromSecureStorage();
+        await storage.StoreTokenInSecureStorageAsync(user);
+        Assert.Equal(user.UserClaims.Select(x => x.Value), (await storage.RetrieveTokenFromSecureStorageAsync()).UserClaims.Select(x => x.Value));
     }
 
     [Fact]
