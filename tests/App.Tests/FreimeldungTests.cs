@@ -130,6 +130,14 @@ public class FreimeldungTests(ServiceFixture service)
     public async Task The_wizards_checks_show_their_texts_and_keep_the_page()
     {
         using var s = await AppSession.LoggedInAsync("freimeldung@aldaria.example");
+        // Deleting a plastic drum line leaves a numbered drum of the same type and count.
+        await NummerAsync(s, "100000012");
+        await KunststoffAsync(s, "QK1000", "1");
+        var erfassen = await ErfassenAsync(s);
+        erfassen.DeleteSpuleCommand.Execute(erfassen.Spulen.Single(x => x.Bezeichnung == "1x QK1000"));
+        Assert.Equal("100000012", Assert.Single(erfassen.GlobalData.FreimeldungSpulen!).Spulennummer);
+        erfassen.DeleteSpuleCommand.Execute(erfassen.Spulen.Single());
+
         await (await ErfassenAsync(s)).WeiterCommand.ExecuteAsync(null);
         await KunststoffAsync(s, "QK1000", "24");
         await (await ErfassenAsync(s)).WeiterCommand.ExecuteAsync(null);
@@ -155,6 +163,22 @@ public class FreimeldungTests(ServiceFixture service)
         Assert.Equal(Text("FreimeldungAbholanschrift_Validation_LandErforderlich") + "\n" + Text("FreimeldungAbholanschrift_Validation_OrtErforderlich"), anschrift.ErrorMessage);
         Assert.Same(anschrift, s.Host.CurrentPage!.BindingContext);
         anschrift.PLZ = "50667";
+        await anschrift.WeiterCommand.ExecuteAsync(null);
+
+        // A saved address chosen under another postcode goes on with its id and stays chosen when the page opens again.
+        await (await ErfassenAsync(s)).WeiterCommand.ExecuteAsync(null);
+        await (await Vm<FreimeldungAuftraggeberAnsprechpartnerPageViewModel>(s)).WeiterCommand.ExecuteAsync(null);
+        anschrift = await Vm<FreimeldungAbholanschriftPageViewModel>(s);
+        anschrift.PLZ = "10115";
+        anschrift.AbholadresseSelected = anschrift.Abholadressen.Single(x => x.Bezeichnung == "Lager Köln");
+        if (anschrift.SyncAdressenCommand.ExecutionTask is { } sync) await sync;
+        await anschrift.WeiterCommand.ExecuteAsync(null);
+        Assert.NotNull(anschrift.GlobalData.FreimeldungAbholadresse!.AbholadresseId);
+        await (await ErfassenAsync(s)).WeiterCommand.ExecuteAsync(null);
+        await (await Vm<FreimeldungAuftraggeberAnsprechpartnerPageViewModel>(s)).WeiterCommand.ExecuteAsync(null);
+        anschrift = await Vm<FreimeldungAbholanschriftPageViewModel>(s);
+        if (anschrift.SyncAdressenCommand.ExecutionTask is { } resync) await resync;
+        Assert.Contains(anschrift.AbholadresseSelected, anschrift.Abholadressen);
         await anschrift.WeiterCommand.ExecuteAsync(null);
 
         var zeiten = await Vm<FreimeldungAbholzeitenPageViewModel>(s);

@@ -49,18 +49,19 @@ namespace de.brasavik.qualanor.aldaria.mobile.Models
                             var entry = zip.GetEntry("postleitzahl.db");
                             if (entry != null)
                             {
-                                var entryStream = entry.Open();
+                                using var entryStream = entry.Open();
                                 // File.Create truncates the existing database in place.
                                 using (FileStream fileStream = File.Create(Path.Combine(Microsoft.Maui.Storage.FileSystem.AppDataDirectory, "postleitzahl.db")))
                                 {
                                     entryStream.CopyTo(fileStream);
                                 }
+                                // The fingerprint is saved only after the database was written, so
+                                // a call that throws earlier or finds no entry keeps the old
+                                // fingerprint and tries again next time.
+                                this.globalData.PostleitzahlHash = hash;
+                                this.globalData.SaveProperties();
                             }
                         }
-                        // The fingerprint is saved only after the download, so a call that throws
-                        // earlier keeps the old fingerprint and tries again next time.
-                        this.globalData.PostleitzahlHash = hash;
-                        this.globalData.SaveProperties();
                     }
                 }
             }

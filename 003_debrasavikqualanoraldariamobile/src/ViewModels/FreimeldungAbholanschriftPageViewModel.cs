@@ -225,9 +225,10 @@ namespace de.brasavik.qualanor.aldaria.mobile.ViewModels
                                       GlobalData.FreimeldungAbholadresse.Land?.ID);
                 if (GlobalData.FreimeldungAbholadresse.AbholadresseId is not null)
                 {
-                    // Matched by Item_ID. SingleOrDefault yields null if the saved address no
-                    // longer exists and throws if two items share the ID.
-                    AbholadresseSelected = AbholadresseKonfigurationItems.SingleOrDefault(x => x.Item_ID == GlobalData.FreimeldungAbholadresse.AbholadresseId.Value);
+                    // Matched by Item_ID among the shown addresses with their converted times.
+                    // SingleOrDefault yields null if the saved address no longer exists and throws
+                    // if two items share the ID.
+                    AbholadresseSelected = Abholadressen.SingleOrDefault(x => x.Item_ID == GlobalData.FreimeldungAbholadresse.AbholadresseId.Value);
                 }
 
                 // Must stay after the AbholadresseSelected assignment above. Picking a saved
@@ -321,41 +322,45 @@ namespace de.brasavik.qualanor.aldaria.mobile.ViewModels
             WeakReferenceMessenger.Default.Send(new DataObjects.Messages.SpulennummerEntyFocusMessage(DataObjects.Messages.FocusChange.Unfocus));
             ShowLoadingView = true;
 
-            if (ConnectionChecker.IsConnected)
+            try
             {
-                ErrorMessage = "";
-                ErrorMessageTitle = "";
-                // InitAbholadressen builds new objects, so the old selection cannot be found again
-                // by reference and is looked up by Item_ID instead. If the address is gone, the
-                // selection becomes null. Re-selecting runs OnAbholadresseSelectedChanged and
-                // refills the fields from the freshly pulled copy.
-                var currentAddressId = AbholadresseSelected?.Item_ID;
-                using (var scope = serviceScopeFactory.CreateScope())
+                if (ConnectionChecker.IsConnected)
                 {
-                    var usercontext = scope.ServiceProvider.GetRequiredService<UserSpecificAppDbContext>();
-                    try
+                    ErrorMessage = "";
+                    ErrorMessageTitle = "";
+                    // InitAbholadressen builds new objects, so the old selection cannot be found again
+                    // by reference and is looked up by Item_ID instead. If the address is gone, the
+                    // selection becomes null. Re-selecting runs OnAbholadresseSelectedChanged and
+                    // refills the fields from the freshly pulled copy.
+                    var currentAddressId = AbholadresseSelected?.Item_ID;
+                    using (var scope = serviceScopeFactory.CreateScope())
                     {
-                        await usercontext.AbholadresseKonfiguration.PullAsync();
+                        var usercontext = scope.ServiceProvider.GetRequiredService<UserSpecificAppDbContext>();
+                        try
+                        {
+                            await usercontext.AbholadresseKonfiguration.PullAsync();
+                        }
+                        catch
+                        {
+                            //falls nicht online muss das erste pull fehlschlagen, dennoch reichen die offline daten für den weiteren Ablauf aus
+                        }
+                        await postcontext.PullPostleitzahl();
+                        AbholadresseKonfigurationItems.ReplaceAll(await usercontext.AbholadresseKonfiguration.ToListAsync());
                     }
-                    catch
-                    {
-                        //falls nicht online muss das erste pull fehlschlagen, dennoch reichen die offline daten für den weiteren Ablauf aus
-                    }
-                    await postcontext.PullPostleitzahl();
-                    AbholadresseKonfigurationItems.ReplaceAll(await usercontext.AbholadresseKonfiguration.ToListAsync());
+                    InitAbholadressen();
+                    AbholadresseSelected = Abholadressen.SingleOrDefault(x => x.Item_ID == currentAddressId);
                 }
-                InitAbholadressen();
-                AbholadresseSelected = Abholadressen.SingleOrDefault(x => x.Item_ID == currentAddressId);
+                else
+                {
+                    ErrorMessageTitle = Services.LanguageService.Sprache.FreimeldungAbholanschrift_Error_KeineInternetverbindung_Titel;
+                    ErrorMessage = Services.LanguageService.Sprache.FreimeldungAbholanschrift_Error_KeineInternetverbindung_Abholadressen;
+                }
             }
-            else
+            finally
             {
-                ErrorMessageTitle = Services.LanguageService.Sprache.FreimeldungAbholanschrift_Error_KeineInternetverbindung_Titel;
-                ErrorMessage = Services.LanguageService.Sprache.FreimeldungAbholanschrift_Error_KeineInternetverbindung_Abholadressen;
+                ShowLoadingView = false;
+                _exclusiveAction.Release();
             }
-
-
-            ShowLoadingView = false;
-            _exclusiveAction.Release();
         }
 
         [RelayCommand]
@@ -702,7 +707,8 @@ namespace de.brasavik.qualanor.aldaria.mobile.ViewModels
                 // While this flag is true, ResetAbholadresseSelected leaves the selection alone,
                 // so the field writes below do not clear the address they come from.
                 // LoadAddressData is not awaited, so the flag is already false again once that
-                // call first yields, and later changes made by it run with the flag off.
+                // call first yields; its later changes run under BlockPlzOrtChange, which keeps
+                // them from clearing the selection too.
                 SetAbholadresseSelected = true;
                 Firma1 = value?.AdresseName;
                 Firma2 = value?.AdresseNameZusatz;
@@ -740,8 +746,8 @@ namespace de.brasavik.qualanor.aldaria.mobile.ViewModels
             if (!BlockPlzOrtChange)
             {
                 ChangePlz();
+                ResetAbholadresseSelected();
             }
-            ResetAbholadresseSelected();
         }
 
         partial void OnSelectedOrtChanged(Models.Postleitzahl? value)

@@ -99,7 +99,7 @@ namespace de.brasavik.qualanor.aldaria.mobile.ViewModels
 
             // Finds the stored entry by display text. If two entries share a text, only the first
             // match is removed here and in Spulen.
-            var tmp = GlobalData.FreimeldungSpulen?.Where(x => x.Spulennummer == spule.Bezeichnung || (x.Menge.ToString() + "x " + x.QUALANORType) == spule.Bezeichnung).FirstOrDefault();
+            var tmp = GlobalData.FreimeldungSpulen?.Where(x => (x.Spulennummer ?? x.Menge.ToString() + "x " + x.QUALANORType) == spule.Bezeichnung).FirstOrDefault();
             if(tmp == null)
             {
                 _exclusiveAction.Release();
