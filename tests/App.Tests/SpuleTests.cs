@@ -1,3 +1,4 @@
+using System.Globalization;
 using CommunityToolkit.Mvvm.Input;
 using de.brasavik.qualanor.aldaria.mobile;
 using de.brasavik.qualanor.aldaria.mobile.Models;
@@ -5,6 +6,7 @@ using de.brasavik.qualanor.aldaria.mobile.ViewModels;
 using de.brasavik.qualanor.aldaria.mobile.Views;
 using MauiHost;
 using Microsoft.Extensions.DependencyInjection;
+using qualanor.aldariaMaui.Services;
 using ZXing.Net.Maui.Controls;
 
 namespace App.Tests;
@@ -64,11 +66,25 @@ public class SpuleTests(ServiceFixture service)
         }
         Assert.Empty(Journal("100000011"));
 
+        // A booking that cannot be signed leaves the page ready for the next one.
+        var privateKey = s.Host.Device.SecureStorage["privateKey"];
+        s.Host.Device.SecureStorage.Remove("privateKey");
         verbrauch.Verbrauch = "20";
+        await Assert.ThrowsAnyAsync<ArgumentNullException>(() => verbrauch.BuchenCommand.ExecuteAsync(null));
+        s.Host.Device.SecureStorage["privateKey"] = privateKey;
+
         await verbrauch.BuchenCommand.ExecuteAsync(null);
         Assert.IsType<SpuleninfoPage>(s.Host.Realize());
         Assert.Equal([20m], Journal("100000011"));
         Assert.NotEmpty(service.Query("mobile", "SELECT SigningKey FROM aldaRia_MaterialverbrauchMessage WHERE Spulennummer = @p0", "100000011"));
+
+        // The signed text does not depend on the device's calendar or separators.
+        var message = new MaterialverbrauchMessage(Guid.NewGuid()) { Spulennummer = "100000011", Bewegungsnummer = "1", Datum = DateTimeOffset.Now, Verbrauch = 1 };
+        var signatur = await SigningKeyHelper2.GetSignatureAsync(message);
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("th-TH");
+        try { Assert.Equal(signatur, await SigningKeyHelper2.GetSignatureAsync(message)); }
+        finally { CultureInfo.CurrentCulture = culture; }
     }
 
     [Fact]
@@ -84,8 +100,17 @@ public class SpuleTests(ServiceFixture service)
         Assert.Empty(Journal("100005013"));
 
         s.Host.Device.Online = true;
-        await s.Host.Services.GetRequiredService<AppDbContext>().SynchronizeAsync();
+        var context = s.Host.Services.GetRequiredService<AppDbContext>();
+        await context.SynchronizeAsync();
         Assert.Equal([30m], Journal("100005013"));
+
+        // A message the service refuses leaves the sync to be run again at the next login.
+        var globalData = s.Host.Services.GetRequiredService<GlobalData>();
+        globalData.LastSyncedVersion = null;
+        context.MaterialverbrauchMessage.Add(new MaterialverbrauchMessage(Guid.NewGuid()) { User_SID = Guid.Parse("00000000-0000-4000-8000-000000000002"), Spulennummer = "100005013", Bewegungsnummer = "1", Datum = DateTimeOffset.Now, Verbrauch = 1, SigningKey = Convert.ToBase64String(new byte[128]) });
+        await context.SaveChangesAsync();
+        await context.SynchronizeAsync();
+        Assert.Null(globalData.LastSyncedVersion);
     }
 
     [Fact]

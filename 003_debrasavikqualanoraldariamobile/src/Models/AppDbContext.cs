@@ -104,9 +104,13 @@ namespace de.brasavik.qualanor.aldaria.mobile.Models
                 {
                 }
             }
-            // The version is recorded after every attempt, whether or not push and pull succeeded.
-            globalData.LastSyncedVersion = Microsoft.Maui.ApplicationModel.AppInfo.Version;
-            globalData.SaveProperties();
+            // The version is recorded only when push and pull succeeded, so a failed sync is run
+            // again at the next login.
+            if (pushresult.IsSuccessful && pullresult.IsSuccessful)
+            {
+                globalData.LastSyncedVersion = Microsoft.Maui.ApplicationModel.AppInfo.Version;
+                globalData.SaveProperties();
+            }
         }
         
         // these interfaces need to be declared, to we can optimize the work of datasync in the synchronization process

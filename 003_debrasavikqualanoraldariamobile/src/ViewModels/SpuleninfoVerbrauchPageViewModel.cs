@@ -121,72 +121,79 @@ namespace de.brasavik.qualanor.aldaria.mobile.ViewModels
                 return;
             }
 
-            // Assigning a placeholder before clearing makes each property change value twice. A
-            // setter that skips unchanged values therefore still reports a change when the message
-            // was already empty.
-            ErrorMessage = "Reset";
-            ErrorMessageTitle = "Reset";
-            this.ErrorMessage = "";
-            this.ErrorMessageTitle = "";
-            this.VerbrauchValidationError = false;
-            // HasError is computed, so it gets no automatic change notification and must be raised
-            // by hand after ErrorMessage changes.
-            OnPropertyChanged("HasError");
-
-            if (this.Validate())
+            try
             {
-                this.ShowLoadingView = true;
+                // Assigning a placeholder before clearing makes each property change value twice. A
+                // setter that skips unchanged values therefore still reports a change when the message
+                // was already empty.
+                ErrorMessage = "Reset";
+                ErrorMessageTitle = "Reset";
+                this.ErrorMessage = "";
+                this.ErrorMessageTitle = "";
+                this.VerbrauchValidationError = false;
+                // HasError is computed, so it gets no automatic change notification and must be raised
+                // by hand after ErrorMessage changes.
+                OnPropertyChanged("HasError");
 
-                var materialverbrauch = new MaterialverbrauchMessage(Guid.NewGuid())
+                if (this.Validate())
                 {
-                    Bewegungsnummer = this.Bewegungsnummer,
-                    Datum = DateTimeOffset.Now,
-                    Projekt_ID = this.Projekt_ID,
-                    Spulennummer = this.Spulennummer,
-                    User_SID = GlobalData.CurrentUserDetails.User_SID,
-                    Verbrauch = decimal.Parse(this.Verbrauch)
-                };
+                    this.ShowLoadingView = true;
 
-                // The signature is computed after every field is set and before the entry is
-                // added. A field changed after this line would no longer match the signature.
-                materialverbrauch.SigningKey = Convert.ToBase64String(await SigningKeyHelper.GetSignatureAsync(materialverbrauch));
-
-                // The entry is added before the connection check, so the offline and online
-                // branches both work on the same local entry.
-                await this.context.MaterialverbrauchMessage.AddAsync(materialverbrauch);
-                await this.context.SaveChangesAsync();
-
-                if (!this.ConnectionChecker.IsConnected)
-                {
-                    await alertService.ShowAlertAsync(LanguageService.Sprache.SpuleninfoVerbrauch_KeinInternetverbindungTitel,
-                        LanguageService.Sprache.SpuleninfoVerbrauch_KeinInternetverbindungText,
-                        LanguageService.Sprache.OK);
-                }
-                else
-                {
-                    try
+                    var materialverbrauch = new MaterialverbrauchMessage(Guid.NewGuid())
                     {
-                        // A failed push is swallowed, so the user is still sent back as if the
-                        // booking succeeded.
-                        await this.context.MaterialverbrauchMessage.PushAsync();
-                    }
-                    catch
-                    {
-                    }
-                }
-                this.ShowLoadingView = false;
+                        Bewegungsnummer = this.Bewegungsnummer,
+                        Datum = DateTimeOffset.Now,
+                        Projekt_ID = this.Projekt_ID,
+                        Spulennummer = this.Spulennummer,
+                        User_SID = GlobalData.CurrentUserDetails.User_SID,
+                        Verbrauch = decimal.Parse(this.Verbrauch)
+                    };
 
-                // "gebucht" is sent on both the offline and the online path, so the previous page
-                // learns of the booking either way.
-                var navigationParameter = new ShellNavigationQueryParameters
-                {
-                    { "gebucht", true }
-                };
-                await this.NavigationService.GoToAsync("..", navigationParameter);
+                    // The signature is computed after every field is set and before the entry is
+                    // added. A field changed after this line would no longer match the signature.
+                    materialverbrauch.SigningKey = Convert.ToBase64String(await SigningKeyHelper.GetSignatureAsync(materialverbrauch));
+
+                    // The entry is added before the connection check, so the offline and online
+                    // branches both work on the same local entry.
+                    await this.context.MaterialverbrauchMessage.AddAsync(materialverbrauch);
+                    await this.context.SaveChangesAsync();
+
+                    if (!this.ConnectionChecker.IsConnected)
+                    {
+                        await alertService.ShowAlertAsync(LanguageService.Sprache.SpuleninfoVerbrauch_KeinInternetverbindungTitel,
+                            LanguageService.Sprache.SpuleninfoVerbrauch_KeinInternetverbindungText,
+                            LanguageService.Sprache.OK);
+                    }
+                    else
+                    {
+                        try
+                        {
+                            // A failed push is swallowed, so the user is still sent back as if the
+                            // booking succeeded.
+                            await this.context.MaterialverbrauchMessage.PushAsync();
+                        }
+                        catch
+                        {
+                        }
+                    }
+                    this.ShowLoadingView = false;
+
+                    // "gebucht" is sent on both the offline and the online path, so the previous page
+                    // learns of the booking either way.
+                    var navigationParameter = new ShellNavigationQueryParameters
+                    {
+                        { "gebucht", true }
+                    };
+                    await this.NavigationService.GoToAsync("..", navigationParameter);
+                }
             }
-            // The semaphore is released whether validation passed or failed, so a rejected entry
-            // can be corrected and submitted again.
-            this._exclusiveAction.Release();
+            finally
+            {
+                // The loading view is hidden and the semaphore released whether validation passed, failed
+                // or an error was thrown, so a rejected entry can be corrected and submitted again.
+                this.ShowLoadingView = false;
+                this._exclusiveAction.Release();
+            }
 
         }
 
