@@ -164,14 +164,14 @@ namespace de.brasavik.qualanor.aldaria.mobile.ViewModels
 		}
 
 		/// <summary>
-		/// Neither sign-out nor navigation is awaited, so the lock is released before they finish.
+		/// Sign-out and navigation are awaited, so the lock is released after they finish.
 		/// </summary>
-		private void Abmelden(object obj)
+		private async void Abmelden(object obj)
 		{
 			if (!_exclusiveAction.Wait(0))
 				return;
-			CloudService.LogoutAsync();
-			NavigationService.NavigateAsync("/NavigationPage/LoginPage", useModalNavigation: false);
+			await CloudService.LogoutAsync();
+			await NavigationService.NavigateAsync("/NavigationPage/LoginPage", useModalNavigation: false);
 			_exclusiveAction.Release();
 		}
 	}

@@ -15,10 +15,9 @@ namespace de.brasavik.qualanor.aldaria.mobile.Views
             // unchanged.
             if (value == null) return null;
             if (parameter == null) return value;
-            // A numeric parameter becomes a double before the true/false checks. A string value is
-            // therefore only compared with parameters that do not parse as numbers, and "42"
-            // against "42" throws.
-            if (parameter is string && double.TryParse((string)parameter, NumberStyles.Float, CultureInfo.InvariantCulture, out double noValue)) parameter = noValue;
+            // A numeric parameter becomes a double before the true/false checks, unless the value
+            // is a string, which is compared with the parameter's text.
+            if (value is not string && parameter is string && double.TryParse((string)parameter, NumberStyles.Float, CultureInfo.InvariantCulture, out double noValue)) parameter = noValue;
             if (parameter is string && string.Equals((string)parameter, "true", StringComparison.InvariantCultureIgnoreCase)) parameter = true;
             if (parameter is string && string.Equals((string)parameter, "false", StringComparison.InvariantCultureIgnoreCase)) parameter = false;
             if (value is bool && parameter is bool) return (bool)value == (bool)parameter;
@@ -49,7 +48,7 @@ namespace de.brasavik.qualanor.aldaria.mobile.Views
         {
             if (value == null) return null;
             if (parameter == null) return value;
-            if (parameter is string && double.TryParse((string)parameter, NumberStyles.Float, CultureInfo.InvariantCulture, out double noValue)) parameter = noValue;
+            if (value is not string && parameter is string && double.TryParse((string)parameter, NumberStyles.Float, CultureInfo.InvariantCulture, out double noValue)) parameter = noValue;
             if (parameter is string && string.Equals((string)parameter, "true", StringComparison.InvariantCultureIgnoreCase)) parameter = true;
             if (parameter is string && string.Equals((string)parameter, "false", StringComparison.InvariantCultureIgnoreCase)) parameter = false;
             if (value is bool && parameter is bool) return !((bool)value == (bool)parameter);

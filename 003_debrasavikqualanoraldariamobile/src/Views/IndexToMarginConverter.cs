@@ -14,11 +14,11 @@ public class IndexToMarginConverter : IValueConverter
         if (parameter is SfListView listView && listView?.DataSource?.DisplayItems != null && value != null)
         {
             var index = listView.DataSource.DisplayItems.IndexOf(value);
-            // Inner edges get 5 each, so neighbours are 5 + 5 = 10 apart. A single item only
-            // matches this first branch, and an item not found (-1) gets the middle margin.
+            // Inner edges get 5 each, so neighbours are 5 + 5 = 10 apart. A single item is first
+            // and last and gets 10 on both, and an item not found (-1) gets the middle margin.
             if (index == 0)
             {
-                return new Thickness(10, 10, 10, 5);
+                return new Thickness(10, 10, 10, listView.DataSource.DisplayItems.Count == 1 ? 10 : 5);
             }
             if (index == listView.DataSource.DisplayItems.Count - 1)
             {

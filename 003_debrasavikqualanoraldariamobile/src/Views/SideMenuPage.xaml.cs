@@ -1,7 +1,6 @@
 using System;
-using Prism.Services;
-using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
+using CommunityToolkit.Mvvm.Messaging;
+using de.brasavik.qualanor.aldaria.mobile.DataObjects.Messages;
 
 namespace de.brasavik.qualanor.aldaria.mobile.Views
 {
@@ -20,12 +19,10 @@ namespace de.brasavik.qualanor.aldaria.mobile.Views
             // Only opening triggers the unfocus; closing the panel sends nothing.
             if (IsPresented)
             {
-                if(Device.RuntimePlatform == Device.iOS)
+                if(DeviceInfo.Platform == DevicePlatform.iOS)
                 {
-                    // Sender and message strings must match the subscriber's exact pair, or no one
-                    // receives it; the entry screen then drops focus so the keyboard does not
-                    // cover the menu.
-                    MessagingCenter.Send<string, string>("SpuleManuellPage", "SpulennummerEntryUnFocus", "Focus");
+                    // The entry screens drop focus so the keyboard does not cover the menu.
+                    WeakReferenceMessenger.Default.Send(new SpulennummerEntyFocusMessage(FocusChange.Unfocus));
                 }
             }
         }

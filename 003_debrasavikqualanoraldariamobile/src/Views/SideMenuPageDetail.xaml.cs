@@ -101,9 +101,10 @@ namespace de.brasavik.qualanor.aldaria.mobile.Views
 				if (Children.Count == 1) return;
 
 				// Starts at 1, so the first tab is never refreshed here. Refreshing happens only
-				// on new navigation.
+				// on new navigation. Each tab is a wrapper NavigationPage, so its inner page's view
+				// model is refreshed.
 				for (int i = 1; i < Children.Count; i++)
-					(Children[i]?.BindingContext as INavigationAware)?.OnNavigatedTo(parameters);
+					(((Children[i] as NavigationPage)?.CurrentPage ?? Children[i])?.BindingContext as INavigationAware)?.OnNavigatedTo(parameters);
 			}
 
 			if (parameters.ContainsKey("TargetPage"))

@@ -27,12 +27,13 @@ public partial class SpuleMultiScannenStandortPage : ContentPage
 
     private void ScannerView_SizeChanged(object sender, EventArgs e)
     {
-        // Force re-draw of the scanner overlay
+        // Force re-draw of the scanner overlay; detection stays off while a barcode is processed
+        var detecting = ScannerView.IsDetecting;
         ScannerView.IsEnabled = false;
         ScannerView.IsDetecting = false;
 
         ScannerView.IsEnabled = true;
-        ScannerView.IsDetecting = true;
+        ScannerView.IsDetecting = detecting;
     }
 
     protected override void OnAppearing()
