@@ -85,5 +85,19 @@ namespace Service.Tests
             Assert.Equal(HttpStatusCode.Unauthorized, f.Post(".auth/me", new { }).StatusCode);
             Assert.Equal(HttpStatusCode.Unauthorized, f.Get(".auth/refresh").StatusCode);
         }
+
+        [Fact]
+        public void MeAndRefresh_RefuseAUserWhoLostAllRights()
+        {
+            var (sid, email) = f.AddUser("100", RenviZoAnwendungsrechte.SpulenstammdatenUndMietstatus);
+            var token = f.Login(email);
+            using (var db = f.Db())
+            {
+                db.UserCredits.RemoveRange(db.UserCredits.Where(x => x.User_SID == sid));
+                db.SaveChanges();
+            }
+            Assert.Equal(HttpStatusCode.Unauthorized, f.Post(".auth/me", new { }, token).StatusCode);
+            Assert.Equal(HttpStatusCode.Unauthorized, f.Get(".auth/refresh", token).StatusCode);
+        }
     }
 }

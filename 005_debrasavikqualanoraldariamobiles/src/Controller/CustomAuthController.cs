@@ -190,9 +190,12 @@ namespace de.brasavik.qualanor.aldaria.mobile.service.Controller
                 new Claim("sub", claimname),
             };
 
-            // If the user no longer exists, the token is still issued, but it carries only the
-            // "sub" claim and no rights.
+            // A user who no longer exists or has no rights left is refused as at login.
             var user = db.User.SingleOrDefault(x => x.SID == userguid);
+            if (user == null || !db.UserCredits.Any(x => x.User_SID == user.SID))
+            {
+                return Unauthorized();
+            }
             if (user != null)
             {
                 var teilnehmerscheine = db.UserCredits.Where(x => x.User_SID == user.SID).GroupBy(x => x.Anwendungsrecht_ID).Select(x => x.Key).ToList();
@@ -241,6 +244,10 @@ namespace de.brasavik.qualanor.aldaria.mobile.service.Controller
             };
 
             var user = db.User.SingleOrDefault(x => x.SID == userguid);
+            if (user == null || !db.UserCredits.Any(x => x.User_SID == user.SID))
+            {
+                return Unauthorized();
+            }
             if(user != null)
             {
                 var teilnehmerscheine = db.UserCredits.Where(x => x.User_SID == user.SID).GroupBy(x => x.Anwendungsrecht_ID).Select(x=> x.Key).ToList();
