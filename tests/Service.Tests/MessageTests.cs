@@ -108,6 +108,24 @@ namespace Service.Tests
         }
 
         [Fact]
+        public void AStoredId_IsGivenBackOnlyToTheUserWhoSentIt()
+        {
+            var (sid, token) = User("M3", RenviZoAnwendungsrechte.SpulenstammdatenUndMietstatus);
+            var (other, otherToken) = User("M3", RenviZoAnwendungsrechte.SpulenstammdatenUndMietstatus);
+            var spule = Drum("M3");
+            MaterialverbrauchMessage Verbrauch(Guid user, string id) => Sign(new MaterialverbrauchMessage { Id = id, Message_ID = Guid.NewGuid(), User_SID = user, Spulennummer = spule, Bewegungsnummer = "1", Datum = DateTimeOffset.Now, Verbrauch = 1m }, (m, s) => m.SigningKey = s);
+            FreimeldungMessage Freimeldung(Guid user, string id) => Sign(new FreimeldungMessage { Id = id, Message_ID = Guid.NewGuid(), User_SID = user, Freimeldedatum = DateTime.Now, Kundennummer = "M3" }, (m, s) => m.SigningKey = s);
+
+            var verbrauch = Verbrauch(sid, Guid.NewGuid().ToString("N"));
+            Assert.Equal(HttpStatusCode.Created, f.Post("tables/materialverbrauchmessage", verbrauch, token).StatusCode);
+            Assert.Equal(HttpStatusCode.Created, f.Post("tables/materialverbrauchmessage", verbrauch, token).StatusCode);
+            Assert.Equal(HttpStatusCode.Unauthorized, f.Post("tables/materialverbrauchmessage", Verbrauch(other, verbrauch.Id), otherToken).StatusCode);
+            var freimeldung = Freimeldung(sid, Guid.NewGuid().ToString("N"));
+            Assert.Equal(HttpStatusCode.Created, f.Post("tables/freimeldungmessage", freimeldung, token).StatusCode);
+            Assert.Equal(HttpStatusCode.Unauthorized, f.Post("tables/freimeldungmessage", Freimeldung(other, freimeldung.Id), otherToken).StatusCode);
+        }
+
+        [Fact]
         public void SpuleStandort_AddsAddressAndLocationWithTheDistanceToTheLastOne()
         {
             var (sid, token) = User("S1", RenviZoAnwendungsrechte.SpulenstammdatenUndMietstatus);

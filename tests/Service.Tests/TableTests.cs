@@ -99,14 +99,18 @@ namespace Service.Tests
                 web.SaveChanges();
             }
             int Count() { using (var web = f.Renvizo()) return web.ProjektSpule.Count(x => x.Projekt_ID == projekt.ID && x.Spulennummer == spule); }
-            object Add() => new { id = Guid.NewGuid().ToString("N"), message_ID = Guid.NewGuid(), projekt_ID = projekt.ID, spulennummern = "[\"" + spule + "\"]" };
+            object Add(string id = null) => new { id = id ?? Guid.NewGuid().ToString("N"), message_ID = Guid.NewGuid(), projekt_ID = projekt.ID, spulennummern = "[\"" + spule + "\"]" };
             object Delete(Guid projektId) => new { id = Guid.NewGuid().ToString("N"), message_ID = Guid.NewGuid(), projekt_ID = projektId, spulennummer = spule, bewegungsnummer = "1" };
 
             var refused = f.Post("tables/projektspuleaddmessage", Add(), ohneSpulenrecht);
             Assert.Equal(HttpStatusCode.Unauthorized, refused.StatusCode);
             Assert.Equal("Für das Hinzufügen von Spulen zu einem Projekt benötigt der Benutzer entsprechende Rechte.", refused.Content.ReadAsStringAsync().Result);
-            Assert.Equal(HttpStatusCode.Created, f.Post("tables/projektspuleaddmessage", Add(), token).StatusCode);
+            var id = Guid.NewGuid().ToString("N");
+            var add = Add(id);
+            Assert.Equal(HttpStatusCode.Created, f.Post("tables/projektspuleaddmessage", add, token).StatusCode);
             Assert.Equal(1, Count());
+            Assert.Equal(HttpStatusCode.Created, f.Post("tables/projektspuleaddmessage", add, token).StatusCode);
+            Assert.Equal(HttpStatusCode.Forbidden, f.Post("tables/projektspuleaddmessage", new { id, message_ID = Guid.NewGuid(), projekt_ID = projekt.ID, spulennummern = "[]" }, ohneSpulenrecht).StatusCode);
             Assert.Equal(HttpStatusCode.Created, f.Post("tables/projektspuledeletemessage", Delete(anderesProjekt.ID), token).StatusCode);
             Assert.Equal(1, Count());
             Assert.Equal(HttpStatusCode.Created, f.Post("tables/projektspuledeletemessage", Delete(projekt.ID), token).StatusCode);

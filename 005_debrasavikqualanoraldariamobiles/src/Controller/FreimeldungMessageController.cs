@@ -94,9 +94,10 @@ namespace de.brasavik.qualanor.aldaria.mobile.service.Controller
             }
 
             // Nachricht nur verarbeiten wenn noch nicht vorhanden
+            // Eine vorhandene Nachricht wie bei Lookup nur dem eigenen Benutzer zurückgeben
             if (DataContext.Set<FreimeldungMessage>().Any(i => i.Id == item.Id))
             {
-                return DataContext.Set<FreimeldungMessage>().Single(i => i.Id == item.Id);
+                return Lookup(item.Id).Queryable.Single();
             }
 
             // Nachricht nur verarbeiten wenn Nachrichten-Datum nicht älter als 1 Monat

@@ -122,10 +122,11 @@ namespace de.brasavik.qualanor.aldaria.mobile.service.Controller
         });
       }
 
-      // A resend of an Id that already exists returns the stored row, without pushing again.
+      // A resend of an Id that already exists returns the stored row, without pushing again, to
+      // the caller that Lookup lets read it; anyone else is refused as there.
       if (this.DataContext.Set<LogoutMessage>().Any(i => i.Id == item.Id))
       {
-        return this.DataContext.Set<LogoutMessage>().Single(i => i.Id == item.Id);
+        return this.Lookup(item.Id).Queryable.Single();
       }
 
       // Only messages dated less than 31 days ago are stored and pushed. Older ones are echoed

@@ -68,9 +68,14 @@ namespace de.brasavik.qualanor.aldaria.mobile.service.Controller
         protected async override Task<ProjektSpuleAddMessage> InsertAsync(ProjektSpuleAddMessage item)
         {
             // A repeated Id returns the existing record before any rights check or push, which
-            // makes resends idempotent.
+            // makes resends idempotent. Only the same message (same Message_ID) gets it; any
+            // other is refused like a lookup.
             if (DataContext.Set<ProjektSpuleAddMessage>().Any(i => i.Id == item.Id))
             {
+                if (!DataContext.Set<ProjektSpuleAddMessage>().Any(i => i.Id == item.Id && i.Message_ID == item.Message_ID))
+                {
+                    return Lookup(item.Id).Queryable.Single();
+                }
                 return DataContext.Set<ProjektSpuleAddMessage>().Single(i => i.Id == item.Id);
             }
             // The caller's name-identifier claim opens the customer database in that user's

@@ -67,9 +67,14 @@ namespace de.brasavik.qualanor.aldaria.mobile.service.Controller
         protected async override Task<ProjektSpuleDeleteMessage> InsertAsync(ProjektSpuleDeleteMessage item)
         {
             // A repeated Id returns the existing record before any rights check or push, which
-            // makes resends idempotent.
+            // makes resends idempotent. Only the same message (same Message_ID) gets it; any
+            // other is refused like a lookup.
             if (DataContext.Set<ProjektSpuleDeleteMessage>().Any(i => i.Id == item.Id))
             {
+                if (!DataContext.Set<ProjektSpuleDeleteMessage>().Any(i => i.Id == item.Id && i.Message_ID == item.Message_ID))
+                {
+                    return Lookup(item.Id).Queryable.Single();
+                }
                 return DataContext.Set<ProjektSpuleDeleteMessage>().Single(i => i.Id == item.Id);
             }
             var user_sid = ((ClaimsPrincipal)User).FindFirst("http://schemas.xmlsoap.org/ws/2005/05/identity/claims/nameidentifier").Value;

@@ -106,9 +106,14 @@ namespace de.brasavik.qualanor.aldaria.mobile.service.Controller
 
             }
             // A resend with an Id that already exists returns the stored record unchanged, so
-            // client retries neither duplicate the row nor push again.
+            // client retries neither duplicate the row nor push again. Only the same message
+            // (same Message_ID) gets it; any other is refused like a lookup.
             if (DataContext.Set<SpuleStandortMessage>().Any(i => i.Id == item.Id))
             {
+                if (!DataContext.Set<SpuleStandortMessage>().Any(i => i.Id == item.Id && i.Message_ID == item.Message_ID))
+                {
+                    return Lookup(item.Id).Queryable.Single();
+                }
                 return DataContext.Set<SpuleStandortMessage>().Single(i => i.Id == item.Id);
             }
 
