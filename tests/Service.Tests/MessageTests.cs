@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Security.Cryptography;
@@ -7,6 +8,7 @@ using System.Text;
 using de.brasavik.qualanor.aldaria.mobile.service;
 using de.brasavik.qualanor.aldaria.mobile.service.data.Models;
 using de.brasavik.qualanor.aldaria.mobile.service.Helper;
+using Mono.Data.Sqlite;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
 using Xunit;
@@ -123,6 +125,34 @@ namespace Service.Tests
             var freimeldung = Freimeldung(sid, Guid.NewGuid().ToString("N"));
             Assert.Equal(HttpStatusCode.Created, f.Post("tables/freimeldungmessage", freimeldung, token).StatusCode);
             Assert.Equal(HttpStatusCode.Unauthorized, f.Post("tables/freimeldungmessage", Freimeldung(other, freimeldung.Id), otherToken).StatusCode);
+        }
+
+        [Fact]
+        public void AMessageWhoseCopyFailed_IsCopiedWhenSentAgain()
+        {
+            var (sid, token) = User("M4", RenviZoAnwendungsrechte.SpulenstammdatenUndMietstatus);
+            var spule = Drum("M4");
+            var verbrauch = Sign(new MaterialverbrauchMessage { Id = Guid.NewGuid().ToString("N"), Message_ID = Guid.NewGuid(), User_SID = sid, Spulennummer = spule, Bewegungsnummer = "1", Datum = DateTimeOffset.Now, Verbrauch = 3m }, (m, s) => m.SigningKey = s);
+            var freimeldung = Sign(new FreimeldungMessage { Id = Guid.NewGuid().ToString("N"), Message_ID = Guid.NewGuid(), User_SID = sid, Freimeldedatum = DateTime.Now, Kundennummer = "M4" }, (m, s) => m.SigningKey = s);
+            // the main database refuses the copies for a while
+            using (var sqlite = new SqliteConnection("Data Source=" + Path.Combine(f.DataDirectory, "aldaria.db")))
+            {
+                sqlite.Open();
+                void Exec(string sql) { using (var command = sqlite.CreateCommand()) { command.CommandText = sql; command.ExecuteNonQuery(); } }
+                Exec("CREATE TRIGGER [t-m4-1] BEFORE INSERT ON [dbo.MaterialverbrauchJournal] BEGIN SELECT RAISE(ABORT, 'nicht erreichbar'); END");
+                Exec("CREATE TRIGGER [t-m4-2] BEFORE INSERT ON [ralranor.Freimeldung] BEGIN SELECT RAISE(ABORT, 'nicht erreichbar'); END");
+                Assert.Equal(HttpStatusCode.InternalServerError, f.Post("tables/materialverbrauchmessage", verbrauch, token).StatusCode);
+                Assert.Equal(HttpStatusCode.InternalServerError, f.Post("tables/freimeldungmessage", freimeldung, token).StatusCode);
+                Exec("DROP TRIGGER [t-m4-1]");
+                Exec("DROP TRIGGER [t-m4-2]");
+            }
+            Assert.Equal(HttpStatusCode.Created, f.Post("tables/materialverbrauchmessage", verbrauch, token).StatusCode);
+            Assert.Equal(HttpStatusCode.Created, f.Post("tables/freimeldungmessage", freimeldung, token).StatusCode);
+            using (var web = f.Renvizo())
+            {
+                Assert.Equal(3m, web.MaterialverbrauchJournal.Single(x => x.Spulennummer == spule).Verbrauch);
+                Assert.Equal(1, web.RALRANOR_Freimeldung.Count(x => x.Kundennummer == "M4"));
+            }
         }
 
         [Fact]

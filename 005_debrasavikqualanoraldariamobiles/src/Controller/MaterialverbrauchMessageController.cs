@@ -128,6 +128,9 @@ namespace de.brasavik.qualanor.aldaria.mobile.service.Controller
                     }
                     catch (Exception ex)
                     {
+                        // Nicht übertragene Nachricht nicht behalten, damit eine Wiederholung sie erneut überträgt
+                        DataContext.Set<MaterialverbrauchMessage>().Remove(item);
+                        DataContext.SaveChanges();
                         returnValue = item;
                         throw ex;
                     }

@@ -117,6 +117,9 @@ namespace de.brasavik.qualanor.aldaria.mobile.service.Controller
                 }
                 catch (Exception ex)
                 {
+                    // A message whose push failed is not kept, so that a resend pushes it again.
+                    DataContext.Set<ProjektSpuleAddMessage>().Remove(item);
+                    DataContext.SaveChanges();
                     throw ex;
                 }
             }
