@@ -81,7 +81,7 @@ namespace de.brasavik.qualanor.renvizo.data
         {
             e.ToTable("Land", "dbo");
             e.HasKey(a => a.ID);
-            e.Property(a => a.ID).HasDatabaseGeneratedOption(System.ComponentModel.DataAnnotations.Schema.DatabaseGeneratedOption.Identity).IsRequired();
+            e.Property(a => a.ID).HasDatabaseGeneratedOption(System.ComponentModel.DataAnnotations.Schema.DatabaseGeneratedOption.None).IsRequired();
 
             e.Property(a => a.ID).HasMaxLength(2).IsRequired();
         }

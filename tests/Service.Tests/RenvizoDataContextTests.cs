@@ -53,6 +53,21 @@ namespace Service.Tests
         }
 
         [Fact]
+        public void ACountryIsStoredUnderTheCodeItIsGiven()
+        {
+            var cs = NewDatabase();
+            using (var db = new DataContext(cs, "anna"))
+            {
+                db.Land.Add(new Land { ID = "AT", Bezeichnung = "Österreich" });
+                db.SaveChanges();
+            }
+            using (var db = new DataContext(cs, "anna"))
+            {
+                Assert.Equal("Österreich", db.Land.Single(x => x.ID == "AT").Bezeichnung);
+            }
+        }
+
+        [Fact]
         public void ProjectOfReelAndRightsForItsCustomerAreFound()
         {
             var cs = NewDatabase();
