@@ -53,15 +53,19 @@ namespace de.brasavik.qualanor.renvizo.data
             Process_IVersionedEntityBase();
             Process_IEntityBase();
 
-            return base.SaveChangesAsync();
+            // The base's parameterless overload would call the overload below and stamp again.
+            return base.SaveChangesAsync(System.Threading.CancellationToken.None);
         }
 
         /// <summary>
-        /// This overload calls the base directly and skips all three stamping passes, so saves
-        /// through it get no audit stamps or soft-delete protection.
+        /// Runs the same three stamping passes as the other overloads before saving.
         /// </summary>
         public override Task<int> SaveChangesAsync(System.Threading.CancellationToken cancellationToken)
         {
+            Process_IRevisionedEntityBase();
+            Process_IVersionedEntityBase();
+            Process_IEntityBase();
+
             return base.SaveChangesAsync(cancellationToken);
         }
 

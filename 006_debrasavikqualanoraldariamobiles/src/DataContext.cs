@@ -320,13 +320,15 @@ namespace de.brasavik.qualanor.aldaria.mobile.service.data
 
         public override Task<int> SaveChangesAsync()
         {
-            // The parameterless async save stamps entities the same way as SaveChanges.
+            // The parameterless async save stamps entities the same way as SaveChanges. The base's
+            // parameterless overload would call the overload below and stamp again.
             process_IEntityBase();
-            return base.SaveChangesAsync();
+            return base.SaveChangesAsync(CancellationToken.None);
         }
 
         public override Task<int> SaveChangesAsync(CancellationToken cancellationToken)
         {
+            process_IEntityBase();
             return base.SaveChangesAsync(cancellationToken);
         }
 

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using de.brasavik.qualanor.renvizo.data;
 using de.brasavik.qualanor.renvizo.data.Models;
 using SqlServer.StandIn;
@@ -49,6 +50,17 @@ namespace Service.Tests
                 var adresse = db.Adresse.Single(x => x.ID == id);
                 Assert.Equal(("Köln", "anna", "bernd", erstellt), (adresse.Ort, adresse.UserCreated, adresse.UserModified, adresse.DateCreated));
                 Assert.True(adresse.DateModified > erstellt);
+            }
+        }
+
+        [Fact]
+        public void SaveAsyncWithACancellationTokenStampsLikeSave()
+        {
+            using (var db = new DataContext(NewDatabase(), "anna"))
+            {
+                var adresse = db.Adresse.Add(new Adresse { Ort = "Bonn", Land_ID = "DE" });
+                db.SaveChangesAsync(CancellationToken.None).Wait();
+                Assert.Equal(("anna", "anna"), (adresse.UserCreated, adresse.UserModified));
             }
         }
 
