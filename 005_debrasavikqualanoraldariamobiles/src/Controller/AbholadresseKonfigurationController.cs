@@ -55,5 +55,14 @@ namespace de.brasavik.qualanor.aldaria.mobile.service.Controller
             // Refused with 401 when neither rule matches.
             throw new HttpResponseException(Request.CreateUnauthorizedResponse());
         }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                db.Dispose();
+            }
+            base.Dispose(disposing);
+        }
     }
 }

@@ -282,10 +282,14 @@ namespace de.brasavik.qualanor.aldaria.mobile.service.Controller
         #region Hilfsmethoden  
 
         /// <summary>
-        /// The DataContext created in the constructor is not disposed here.
+        /// Disposes the DataContext created in the constructor.
         /// </summary>
         protected override void Dispose(bool disposing)
         {
+            if (disposing)
+            {
+                db.Dispose();
+            }
             base.Dispose(disposing);
         }
         #region Validation

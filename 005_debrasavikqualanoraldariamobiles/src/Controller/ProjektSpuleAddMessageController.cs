@@ -153,5 +153,14 @@ namespace de.brasavik.qualanor.aldaria.mobile.service.Controller
             };
             throw new HttpResponseException(responseMsg);
         }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                db.Dispose();
+            }
+            base.Dispose(disposing);
+        }
     }
 }

@@ -117,5 +117,14 @@ namespace de.brasavik.common.mobile.service
 
       return base.InsertAsync(item);
     }
+
+    protected override void Dispose(bool disposing)
+    {
+      if (disposing && DataContext != null)
+      {
+        DataContext.Dispose();
+      }
+      base.Dispose(disposing);
+    }
   }
 }
