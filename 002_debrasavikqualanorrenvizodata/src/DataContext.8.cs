@@ -72,12 +72,12 @@ namespace de.brasavik.qualanor.renvizo.data
         private void Process_IEntityBase()
         {
             // Uses the explicitly set user name first. Otherwise it takes the claims user id from
-            // the current HTTP request, or "Anonymous" outside a request. An identity without a
-            // parseable id yields an empty string from ToString on a null Guid?.
+            // the current HTTP request, or "Anonymous" outside a request or for an identity without
+            // a parseable id.
             string user = _username ?? (
                 HttpContext.Current == null || HttpContext.Current.User == null
                 ? "Anonymous"
-                : GetUserId(HttpContext.Current.User.Identity).ToString()
+                : GetUserId(HttpContext.Current.User.Identity)?.ToString() ?? "Anonymous"
                 );
 
             foreach (var entity in
@@ -104,7 +104,7 @@ namespace de.brasavik.qualanor.renvizo.data
             string user = _username ?? (
                 HttpContext.Current == null || HttpContext.Current.User == null
                 ? "Anonymous"
-                : GetUserId(HttpContext.Current.User.Identity).ToString()
+                : GetUserId(HttpContext.Current.User.Identity)?.ToString() ?? "Anonymous"
                 );
 
             foreach (var entity in
@@ -132,17 +132,17 @@ namespace de.brasavik.qualanor.renvizo.data
             string user = _username ?? (
                 HttpContext.Current == null || HttpContext.Current.User == null
                 ? "Anonymous"
-                : GetUserId(HttpContext.Current.User.Identity).ToString()
+                : GetUserId(HttpContext.Current.User.Identity)?.ToString() ?? "Anonymous"
                 );
 
             foreach (var entity in
                 ChangeTracker.Entries()
                 .Where(x => x.Entity != null && x.Entity is IRevisionedEntityBase))
             {
-                // A delete of a row whose database value is already Deleted is dropped.
-                // GetDatabaseValues queries the database once per entry and returns null if the
-                // row no longer exists, so the cast would then throw.
-                if (entity.State == EntityState.Deleted && (bool)entity.GetDatabaseValues()["Deleted"])
+                // A delete of a row whose database value is already Deleted, or that no longer
+                // exists, is dropped. GetDatabaseValues queries the database once per entry and
+                // returns null if the row no longer exists.
+                if (entity.State == EntityState.Deleted && ((bool?)entity.GetDatabaseValues()?["Deleted"] ?? true))
                 {
                     entity.State = EntityState.Unchanged;
                 }

@@ -335,10 +335,9 @@ namespace de.brasavik.qualanor.aldaria.mobile.service.data
         private void process_IEntityBase()
         {
             // The user is resolved in this order: the name given to the constructor, then the Guid
-            // from the current HTTP user's claims, then "Anonymous". A signed-in user with no Guid
-            // in their claims, or an identity that is not a ClaimsIdentity, gets an empty string,
-            // because ToString on a null Guid? returns "".
-            var userId = _username != null ? _username : HttpContext.Current != null && HttpContext.Current.User != null ? GetUserId(HttpContext.Current.User.Identity).ToString() : "Anonymous";
+            // from the current HTTP user's claims, then "Anonymous", also for a signed-in user with
+            // no Guid in their claims or an identity that is not a ClaimsIdentity.
+            var userId = _username != null ? _username : HttpContext.Current != null && HttpContext.Current.User != null ? GetUserId(HttpContext.Current.User.Identity)?.ToString() ?? "Anonymous" : "Anonymous";
 
             // Only tracked entities that implement IEntityBase and are Added or Modified are
             // stamped. ToList takes a snapshot first, so the loop does not enumerate the change
