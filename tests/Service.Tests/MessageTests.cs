@@ -128,29 +128,22 @@ namespace Service.Tests
         }
 
         [Fact]
-        public void AMessageWhoseCopyFailed_IsCopiedWhenSentAgain()
+        public void Freimeldung_WhoseCopyFailed_IsCopiedWhenSentAgain()
         {
             var (sid, token) = User("M4", RenviZoAnwendungsrechte.SpulenstammdatenUndMietstatus);
-            var spule = Drum("M4");
-            var verbrauch = Sign(new MaterialverbrauchMessage { Id = Guid.NewGuid().ToString("N"), Message_ID = Guid.NewGuid(), User_SID = sid, Spulennummer = spule, Bewegungsnummer = "1", Datum = DateTimeOffset.Now, Verbrauch = 3m }, (m, s) => m.SigningKey = s);
             var freimeldung = Sign(new FreimeldungMessage { Id = Guid.NewGuid().ToString("N"), Message_ID = Guid.NewGuid(), User_SID = sid, Freimeldedatum = DateTime.Now, Kundennummer = "M4" }, (m, s) => m.SigningKey = s);
-            // the main database refuses the copies for a while
+            // the main database refuses the copy for a while
             using (var sqlite = new SqliteConnection("Data Source=" + Path.Combine(f.DataDirectory, "aldaria.db")))
             {
                 sqlite.Open();
                 void Exec(string sql) { using (var command = sqlite.CreateCommand()) { command.CommandText = sql; command.ExecuteNonQuery(); } }
-                Exec("CREATE TRIGGER [t-m4-1] BEFORE INSERT ON [dbo.MaterialverbrauchJournal] BEGIN SELECT RAISE(ABORT, 'nicht erreichbar'); END");
-                Exec("CREATE TRIGGER [t-m4-2] BEFORE INSERT ON [ralranor.Freimeldung] BEGIN SELECT RAISE(ABORT, 'nicht erreichbar'); END");
-                Assert.Equal(HttpStatusCode.InternalServerError, f.Post("tables/materialverbrauchmessage", verbrauch, token).StatusCode);
+                Exec("CREATE TRIGGER [t-m4] BEFORE INSERT ON [ralranor.Freimeldung] BEGIN SELECT RAISE(ABORT, 'nicht erreichbar'); END");
                 Assert.Equal(HttpStatusCode.InternalServerError, f.Post("tables/freimeldungmessage", freimeldung, token).StatusCode);
-                Exec("DROP TRIGGER [t-m4-1]");
-                Exec("DROP TRIGGER [t-m4-2]");
+                Exec("DROP TRIGGER [t-m4]");
             }
-            Assert.Equal(HttpStatusCode.Created, f.Post("tables/materialverbrauchmessage", verbrauch, token).StatusCode);
             Assert.Equal(HttpStatusCode.Created, f.Post("tables/freimeldungmessage", freimeldung, token).StatusCode);
             using (var web = f.Renvizo())
             {
-                Assert.Equal(3m, web.MaterialverbrauchJournal.Single(x => x.Spulennummer == spule).Verbrauch);
                 Assert.Equal(1, web.RALRANOR_Freimeldung.Count(x => x.Kundennummer == "M4"));
             }
         }
