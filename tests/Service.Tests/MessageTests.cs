@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Security.Cryptography;
@@ -7,6 +8,7 @@ using System.Text;
 using de.brasavik.qualanor.aldaria.mobile.service;
 using de.brasavik.qualanor.aldaria.mobile.service.data.Models;
 using de.brasavik.qualanor.aldaria.mobile.service.Helper;
+using Mono.Data.Sqlite;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
 using Xunit;
@@ -104,6 +106,45 @@ namespace Service.Tests
             using (var web = f.Renvizo())
             {
                 Assert.Equal(12.5m, web.MaterialverbrauchJournal.Single(x => x.Spulennummer == spule).Verbrauch);
+            }
+        }
+
+        [Fact]
+        public void AStoredId_IsGivenBackOnlyToTheUserWhoSentIt()
+        {
+            var (sid, token) = User("M3", RenviZoAnwendungsrechte.SpulenstammdatenUndMietstatus);
+            var (other, otherToken) = User("M3", RenviZoAnwendungsrechte.SpulenstammdatenUndMietstatus);
+            var spule = Drum("M3");
+            MaterialverbrauchMessage Verbrauch(Guid user, string id) => Sign(new MaterialverbrauchMessage { Id = id, Message_ID = Guid.NewGuid(), User_SID = user, Spulennummer = spule, Bewegungsnummer = "1", Datum = DateTimeOffset.Now, Verbrauch = 1m }, (m, s) => m.SigningKey = s);
+            FreimeldungMessage Freimeldung(Guid user, string id) => Sign(new FreimeldungMessage { Id = id, Message_ID = Guid.NewGuid(), User_SID = user, Freimeldedatum = DateTime.Now, Kundennummer = "M3" }, (m, s) => m.SigningKey = s);
+
+            var verbrauch = Verbrauch(sid, Guid.NewGuid().ToString("N"));
+            Assert.Equal(HttpStatusCode.Created, f.Post("tables/materialverbrauchmessage", verbrauch, token).StatusCode);
+            Assert.Equal(HttpStatusCode.Created, f.Post("tables/materialverbrauchmessage", verbrauch, token).StatusCode);
+            Assert.Equal(HttpStatusCode.Unauthorized, f.Post("tables/materialverbrauchmessage", Verbrauch(other, verbrauch.Id), otherToken).StatusCode);
+            var freimeldung = Freimeldung(sid, Guid.NewGuid().ToString("N"));
+            Assert.Equal(HttpStatusCode.Created, f.Post("tables/freimeldungmessage", freimeldung, token).StatusCode);
+            Assert.Equal(HttpStatusCode.Unauthorized, f.Post("tables/freimeldungmessage", Freimeldung(other, freimeldung.Id), otherToken).StatusCode);
+        }
+
+        [Fact]
+        public void Freimeldung_WhoseCopyFailed_IsCopiedWhenSentAgain()
+        {
+            var (sid, token) = User("M4", RenviZoAnwendungsrechte.SpulenstammdatenUndMietstatus);
+            var freimeldung = Sign(new FreimeldungMessage { Id = Guid.NewGuid().ToString("N"), Message_ID = Guid.NewGuid(), User_SID = sid, Freimeldedatum = DateTime.Now, Kundennummer = "M4" }, (m, s) => m.SigningKey = s);
+            // the main database refuses the copy for a while
+            using (var sqlite = new SqliteConnection("Data Source=" + Path.Combine(f.DataDirectory, "aldaria.db")))
+            {
+                sqlite.Open();
+                void Exec(string sql) { using (var command = sqlite.CreateCommand()) { command.CommandText = sql; command.ExecuteNonQuery(); } }
+                Exec("CREATE TRIGGER [t-m4] BEFORE INSERT ON [ralranor.Freimeldung] BEGIN SELECT RAISE(ABORT, 'nicht erreichbar'); END");
+                Assert.Equal(HttpStatusCode.InternalServerError, f.Post("tables/freimeldungmessage", freimeldung, token).StatusCode);
+                Exec("DROP TRIGGER [t-m4]");
+            }
+            Assert.Equal(HttpStatusCode.Created, f.Post("tables/freimeldungmessage", freimeldung, token).StatusCode);
+            using (var web = f.Renvizo())
+            {
+                Assert.Equal(1, web.RALRANOR_Freimeldung.Count(x => x.Kundennummer == "M4"));
             }
         }
 

@@ -106,9 +106,14 @@ namespace de.brasavik.qualanor.aldaria.mobile.service.Controller
 
             }
             // A resend with an Id that already exists returns the stored record unchanged, so
-            // client retries neither duplicate the row nor push again.
+            // client retries neither duplicate the row nor push again. Only the same message
+            // (same Message_ID) gets it; any other is refused like a lookup.
             if (DataContext.Set<SpuleStandortMessage>().Any(i => i.Id == item.Id))
             {
+                if (!DataContext.Set<SpuleStandortMessage>().Any(i => i.Id == item.Id && i.Message_ID == item.Message_ID))
+                {
+                    return Lookup(item.Id).Queryable.Single();
+                }
                 return DataContext.Set<SpuleStandortMessage>().Single(i => i.Id == item.Id);
             }
 
@@ -137,6 +142,9 @@ namespace de.brasavik.qualanor.aldaria.mobile.service.Controller
             }
             catch (Exception ex)
             {
+                // A message whose push failed is not kept, so that a resend pushes it again.
+                DataContext.Set<SpuleStandortMessage>().Remove(item);
+                DataContext.SaveChanges();
                 throw ex;
             }
         }
