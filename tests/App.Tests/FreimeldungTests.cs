@@ -68,12 +68,18 @@ public class FreimeldungTests(ServiceFixture service)
         Assert.Equal("", kunststoff.ErrorMessage);
     }
 
-    /// <summary>From the captured drums through customer, address (saved, or from the position and to be saved), times and remarks to the last step.</summary>
-    internal static async Task<FreimeldungAbschliessenPageViewModel> BisAbschliessenAsync(AppSession s, string bemerkung, bool standort)
+    /// <summary>From the captured drums through the customer step to the pickup address page.</summary>
+    static async Task<FreimeldungAbholanschriftPageViewModel> AnschriftAsync(AppSession s)
     {
         await (await ErfassenAsync(s)).WeiterCommand.ExecuteAsync(null);
         await (await Vm<FreimeldungAuftraggeberAnsprechpartnerPageViewModel>(s)).WeiterCommand.ExecuteAsync(null);
-        var anschrift = await Vm<FreimeldungAbholanschriftPageViewModel>(s);
+        return await Vm<FreimeldungAbholanschriftPageViewModel>(s);
+    }
+
+    /// <summary>From the captured drums through customer, address (saved, or from the position and to be saved), times and remarks to the last step.</summary>
+    internal static async Task<FreimeldungAbschliessenPageViewModel> BisAbschliessenAsync(AppSession s, string bemerkung, bool standort)
+    {
+        var anschrift = await AnschriftAsync(s);
         if (standort)
         {
             await anschrift.StandortCommand.ExecuteAsync(null);
@@ -166,17 +172,13 @@ public class FreimeldungTests(ServiceFixture service)
         await anschrift.WeiterCommand.ExecuteAsync(null);
 
         // A saved address chosen under another postcode goes on with its id and stays chosen when the page opens again.
-        await (await ErfassenAsync(s)).WeiterCommand.ExecuteAsync(null);
-        await (await Vm<FreimeldungAuftraggeberAnsprechpartnerPageViewModel>(s)).WeiterCommand.ExecuteAsync(null);
-        anschrift = await Vm<FreimeldungAbholanschriftPageViewModel>(s);
+        anschrift = await AnschriftAsync(s);
         anschrift.PLZ = "10115";
         anschrift.AbholadresseSelected = anschrift.Abholadressen.Single(x => x.Bezeichnung == "Lager Köln");
         if (anschrift.SyncAdressenCommand.ExecutionTask is { } sync) await sync;
         await anschrift.WeiterCommand.ExecuteAsync(null);
         Assert.NotNull(anschrift.GlobalData.FreimeldungAbholadresse!.AbholadresseId);
-        await (await ErfassenAsync(s)).WeiterCommand.ExecuteAsync(null);
-        await (await Vm<FreimeldungAuftraggeberAnsprechpartnerPageViewModel>(s)).WeiterCommand.ExecuteAsync(null);
-        anschrift = await Vm<FreimeldungAbholanschriftPageViewModel>(s);
+        anschrift = await AnschriftAsync(s);
         if (anschrift.SyncAdressenCommand.ExecutionTask is { } resync) await resync;
         Assert.Contains(anschrift.AbholadresseSelected, anschrift.Abholadressen);
         await anschrift.WeiterCommand.ExecuteAsync(null);
@@ -220,8 +222,6 @@ public class FreimeldungTests(ServiceFixture service)
 
         // The address was to be saved: the next Freimeldung's pickup address page offers it.
         await NummerAsync(s, "100000012");
-        await (await ErfassenAsync(s)).WeiterCommand.ExecuteAsync(null);
-        await (await Vm<FreimeldungAuftraggeberAnsprechpartnerPageViewModel>(s)).WeiterCommand.ExecuteAsync(null);
-        Assert.Contains((await Vm<FreimeldungAbholanschriftPageViewModel>(s)).Abholadressen, x => x.Bezeichnung == "Baustelle Nord" && x.Strasse == "Invalidenstraße");
+        Assert.Contains((await AnschriftAsync(s)).Abholadressen, x => x.Bezeichnung == "Baustelle Nord" && x.Strasse == "Invalidenstraße");
     }
 }
