@@ -27,7 +27,7 @@ public sealed class ServiceFixture : IDisposable
         listener.Start();
         var port = ((IPEndPoint)listener.LocalEndpoint).Port;
         listener.Stop();
-        var psi = new ProcessStartInfo("mono", $"\"{Path.Combine(Root, "stubs/WebHost/bin/WebHost.exe")}\" --root \"{Path.Combine(Root, "005_debrasavikqualanoraldariamobiles")}\" --address 127.0.0.1 --port {port}")
+        var psi = new ProcessStartInfo("mono", $"\"{Path.Combine(Root, "stubs/WebHost/bin/WebHost.exe")}\" --root \"{Path.Combine(Root, "de.brasavik.qualanor.aldaria.mobile.service")}\" --address 127.0.0.1 --port {port}")
         { RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
         psi.Environment["ALDARIA_DATA_DIRECTORY"] = DataDirectory;
         process = Process.Start(psi)!;

@@ -34,7 +34,7 @@ namespace Service.Tests
             ConnectionString = "Data Source=(local);AttachDbFilename=" + Path.Combine(DataDirectory, "aldaria.mdf") + ";Initial Catalog=aldaria";
             int port;
             var l = new TcpListener(IPAddress.Loopback, 0); l.Start(); port = ((IPEndPoint)l.LocalEndpoint).Port; l.Stop();
-            var psi = new ProcessStartInfo("mono", $"\"{Path.Combine(Root, "stubs/WebHost/bin/WebHost.exe")}\" --root \"{Path.Combine(Root, "005_debrasavikqualanoraldariamobiles")}\" --address 127.0.0.1 --port {port}")
+            var psi = new ProcessStartInfo("mono", $"\"{Path.Combine(Root, "stubs/WebHost/bin/WebHost.exe")}\" --root \"{Path.Combine(Root, "de.brasavik.qualanor.aldaria.mobile.service")}\" --address 127.0.0.1 --port {port}")
             { RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
             psi.EnvironmentVariables["ALDARIA_DATA_DIRECTORY"] = DataDirectory;
             process = Process.Start(psi);
