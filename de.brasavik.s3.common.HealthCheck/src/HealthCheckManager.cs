@@ -126,10 +126,10 @@ namespace de.brasavik.s3.common.HealthCheck
                     // Shares the token with the check, so cancelling in finally also stops the
                     // pending delay once the check wins.
                     var timeoutTask = Task.Delay(entry.TimeoutMillis, cancellationToken);
-                    var result = await Task.WhenAny(healthCheckTask, timeoutTask)
+                    var completedTask = await Task.WhenAny(healthCheckTask, timeoutTask)
                         .ConfigureAwait(false);
 
-                    if (result == healthCheckTask)
+                    if (completedTask == healthCheckTask)
                     {
                         // The check already completed, so this await only unwraps its result or
                         // rethrows its exception into the catch.

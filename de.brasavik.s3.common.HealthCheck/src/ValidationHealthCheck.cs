@@ -30,9 +30,9 @@ namespace de.brasavik.s3.common.HealthCheck
 
             // Errors are grouped per property, so one data key holds every message for that
             // property, e.g. two rules failing on "Name" give a list of two strings.
-            foreach (var error in result.Errors.GroupBy(x => x.PropertyName))
+            foreach (var propertyErrors in result.Errors.GroupBy(x => x.PropertyName))
             {
-                healthCheckResult = healthCheckResult.AddData(error.Key, error.Select(x => x.ErrorMessage).ToList());
+                healthCheckResult = healthCheckResult.AddData(propertyErrors.Key, propertyErrors.Select(x => x.ErrorMessage).ToList());
             }
 
             return healthCheckResult;
