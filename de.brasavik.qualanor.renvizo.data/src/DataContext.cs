@@ -84,12 +84,12 @@ namespace de.brasavik.qualanor.renvizo.data
 		/// </summary>
 		private static DbConnection GetConnection(string nameOrConnectionString)
 		{
-			string connectionStringConnected = ConfigurationManager.ConnectionStrings[nameOrConnectionString]?.ConnectionString;
+			string configuredConnectionString = ConfigurationManager.ConnectionStrings[nameOrConnectionString]?.ConnectionString;
 			// The provider is always SqlClient, whatever providerName the config entry declares.
 			// The connection is only created here, not opened; Entity Framework opens it when
 			// needed.
 			DbConnection dbConnection = DbProviderFactories.GetFactory("System.Data.SqlClient").CreateConnection();
-			dbConnection.ConnectionString = connectionStringConnected ?? nameOrConnectionString;
+			dbConnection.ConnectionString = configuredConnectionString ?? nameOrConnectionString;
 			return dbConnection;
 		}
 
