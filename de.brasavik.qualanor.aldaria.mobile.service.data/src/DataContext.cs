@@ -342,21 +342,21 @@ namespace de.brasavik.qualanor.aldaria.mobile.service.data
             // Only tracked entities that implement IEntityBase and are Added or Modified are
             // stamped. ToList takes a snapshot first, so the loop does not enumerate the change
             // tracker while entity values are being set.
-            foreach (var entivt in ChangeTracker.Entries<IEntityBase>().Where(x => x.State == System.Data.Entity.EntityState.Added || x.State == System.Data.Entity.EntityState.Modified).ToList())
+            foreach (var entry in ChangeTracker.Entries<IEntityBase>().Where(x => x.State == System.Data.Entity.EntityState.Added || x.State == System.Data.Entity.EntityState.Modified).ToList())
             {
                 // Creation stamps are written only on insert, so a later update keeps the original
                 // creator and date.
-                if (entivt.State == System.Data.Entity.EntityState.Added)
+                if (entry.State == System.Data.Entity.EntityState.Added)
                 {
-                    entivt.Entity.DateCreated = DateTime.Now;
-                    entivt.Entity.UserCreated = userId;
+                    entry.Entity.DateCreated = DateTime.Now;
+                    entry.Entity.UserCreated = userId;
                 }
 
                 // A new record gets both creation and modification stamps, from two separate calls
                 // to DateTime.Now in local server time, so the two values can differ by a few
                 // ticks.
-                entivt.Entity.DateModified = DateTime.Now;
-                entivt.Entity.UserModified = userId;
+                entry.Entity.DateModified = DateTime.Now;
+                entry.Entity.UserModified = userId;
             }
         }
 
