@@ -365,7 +365,7 @@ namespace de.brasavik.qualanor.aldaria.mobile.service.data
             Guid? result = null;
             // SingleOrDefault throws if the identity carries more than one claim of this type. It
             // returns null if there is none, and TryParse then fails without throwing.
-            var emailClaim = claimsIdentity.Claims.Where(c => c.Type == ClaimTypes.NameIdentifier).Select(c => c.Value).SingleOrDefault();
+            var nameIdentifierClaim = claimsIdentity.Claims.Where(c => c.Type == ClaimTypes.NameIdentifier).Select(c => c.Value).SingleOrDefault();
             var sidClaim = claimsIdentity.Claims.Where(c => c.Type == "http://schemas.microsoft.com/ws/2008/06/identity/claims/primarysid").Select(c => c.Value).SingleOrDefault();
             Guid sid;
             // The primary SID claim is preferred. The name identifier is used only when the SID is
@@ -373,7 +373,7 @@ namespace de.brasavik.qualanor.aldaria.mobile.service.data
             if (Guid.TryParse(sidClaim, out sid))
                 result = sid;
             else
-                if (Guid.TryParse(emailClaim, out sid))
+                if (Guid.TryParse(nameIdentifierClaim, out sid))
                 result = sid;
 
             return result;
