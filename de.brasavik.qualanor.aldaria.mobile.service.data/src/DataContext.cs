@@ -382,10 +382,10 @@ namespace de.brasavik.qualanor.aldaria.mobile.service.data
         /// <summary>
         /// Only claims-based identities can carry a user Guid. Any other identity yields null.
         /// </summary>
-        public Guid? GetUserId(IIdentity claimsIdentity)
+        public Guid? GetUserId(IIdentity identity)
         {
-            if (claimsIdentity is ClaimsIdentity)
-                return GetUserId((ClaimsIdentity)claimsIdentity);
+            if (identity is ClaimsIdentity)
+                return GetUserId((ClaimsIdentity)identity);
             else
                 return null;
         }
