@@ -244,13 +244,13 @@ namespace de.brasavik.common.mobile.service
 
                         await Task.WhenAll(offlineTables.Select(async x =>
                         {
-                            MethodInfo offlineTable = GetOfflineTableAsyncMeth.MakeGenericMethod(new[] { x });
-                            var getOfflineTableTask = (Task)offlineTable.Invoke(this, null);
+                            MethodInfo getOfflineTableOfType = GetOfflineTableAsyncMeth.MakeGenericMethod(new[] { x });
+                            var getOfflineTableTask = (Task)getOfflineTableOfType.Invoke(this, null);
                             await getOfflineTableTask;
 
-                            var value = getOfflineTableTask.GetType().GetProperty("Result").GetValue(getOfflineTableTask);
+                            var offlineTable = getOfflineTableTask.GetType().GetProperty("Result").GetValue(getOfflineTableTask);
 
-                            await (Task)value.GetType().GetMethod("PullAsync", Array.Empty<Type>()).Invoke(value, null);
+                            await (Task)offlineTable.GetType().GetMethod("PullAsync", Array.Empty<Type>()).Invoke(offlineTable, null);
                         }).ToArray());
 
                         // Timestamp and event run only when every step above succeeded, since any
@@ -283,17 +283,17 @@ namespace de.brasavik.common.mobile.service
 
                         await Task.WhenAll(offlineTables.Select(async x =>
                         {
-                            MethodInfo offlineTable = GetOfflineTableAsyncMeth.MakeGenericMethod(new[] { x });
-                            var getOfflineTableTask = (Task)offlineTable.Invoke(this, null);
+                            MethodInfo getOfflineTableOfType = GetOfflineTableAsyncMeth.MakeGenericMethod(new[] { x });
+                            var getOfflineTableTask = (Task)getOfflineTableOfType.Invoke(this, null);
                             await getOfflineTableTask;
 
-                            var value = getOfflineTableTask.GetType().GetProperty("Result").GetValue(getOfflineTableTask);
+                            var offlineTable = getOfflineTableTask.GetType().GetProperty("Result").GetValue(getOfflineTableTask);
 
                             // Picks the overload taking one string and passes null as its query.
-                            await (Task)value.GetType().GetMethod("PullAsync", new Type[]
+                            await (Task)offlineTable.GetType().GetMethod("PullAsync", new Type[]
                             {
                                 typeof(string),
-                            }).Invoke(value, new object[] { null});
+                            }).Invoke(offlineTable, new object[] { null});
                         }).ToArray());
 
                         UpdateSyncTimestamp();
@@ -369,13 +369,13 @@ namespace de.brasavik.common.mobile.service
 
             await Task.WhenAll(offlineTables.Select(async x =>
             {
-                MethodInfo offlineTable = GetOfflineTableAsyncMeth.MakeGenericMethod(new[] { x });
-                var getOfflineTableTask = (Task)offlineTable.Invoke(this, null);
+                MethodInfo getOfflineTableOfType = GetOfflineTableAsyncMeth.MakeGenericMethod(new[] { x });
+                var getOfflineTableTask = (Task)getOfflineTableOfType.Invoke(this, null);
                 await getOfflineTableTask;
 
-                var value = getOfflineTableTask.GetType().GetProperty("Result").GetValue(getOfflineTableTask);
+                var offlineTable = getOfflineTableTask.GetType().GetProperty("Result").GetValue(getOfflineTableTask);
 
-                await (Task)value.GetType().GetMethod("PurgeTableAsync", Array.Empty<Type>()).Invoke(value, null);
+                await (Task)offlineTable.GetType().GetMethod("PurgeTableAsync", Array.Empty<Type>()).Invoke(offlineTable, null);
             }).ToArray());
         }
 
