@@ -442,9 +442,9 @@ namespace de.brasavik.common.mobile.service
             this.StoreProperty(nameof(SyncTimestamp), this.SyncTimestamp);
         }
 
-        private void InitPushTimestamp(DateTimeOffset syncTimestamp)
+        private void InitPushTimestamp(DateTimeOffset pushTimestamp)
         {
-            this._pushTimestamp = syncTimestamp;
+            this._pushTimestamp = pushTimestamp;
             this.StoreProperty(nameof(PushTimestamp), this.PushTimestamp);
         }
 
