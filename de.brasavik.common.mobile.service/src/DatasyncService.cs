@@ -69,7 +69,7 @@ namespace de.brasavik.common.mobile.service
 
         /// <summary>
         /// Returns the stored token if there is one; otherwise logs in with UserData and stores the
-        /// result. Any failure wipes secure storage and returns null.
+        /// result. Any exception wipes secure storage and returns null.
         /// </summary>
         public virtual async Task<AuthenticationToken?> GetTokenAsync()
         {

@@ -4,7 +4,7 @@ namespace de.brasavik.common.mobile.service
 {
     /// <summary>
     /// Stores the signed-in user's token and a key pair; RemoveAllFromSecureStorage clears all of
-    /// it, which GetTokenAsync does on any failure.
+    /// it, which GetTokenAsync does on any exception.
     /// </summary>
     public interface ISecureStorageProvider
     {
