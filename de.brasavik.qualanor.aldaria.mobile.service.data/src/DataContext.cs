@@ -342,21 +342,21 @@ namespace de.brasavik.qualanor.aldaria.mobile.service.data
             // Only tracked entities that implement IEntityBase and are Added or Modified are
             // stamped. ToList takes a snapshot first, so the loop does not enumerate the change
             // tracker while entity values are being set.
-            foreach (var entivt in ChangeTracker.Entries<IEntityBase>().Where(x => x.State == System.Data.Entity.EntityState.Added || x.State == System.Data.Entity.EntityState.Modified).ToList())
+            foreach (var entry in ChangeTracker.Entries<IEntityBase>().Where(x => x.State == System.Data.Entity.EntityState.Added || x.State == System.Data.Entity.EntityState.Modified).ToList())
             {
                 // Creation stamps are written only on insert, so a later update keeps the original
                 // creator and date.
-                if (entivt.State == System.Data.Entity.EntityState.Added)
+                if (entry.State == System.Data.Entity.EntityState.Added)
                 {
-                    entivt.Entity.DateCreated = DateTime.Now;
-                    entivt.Entity.UserCreated = userId;
+                    entry.Entity.DateCreated = DateTime.Now;
+                    entry.Entity.UserCreated = userId;
                 }
 
                 // A new record gets both creation and modification stamps, from two separate calls
                 // to DateTime.Now in local server time, so the two values can differ by a few
                 // ticks.
-                entivt.Entity.DateModified = DateTime.Now;
-                entivt.Entity.UserModified = userId;
+                entry.Entity.DateModified = DateTime.Now;
+                entry.Entity.UserModified = userId;
             }
         }
 
@@ -365,7 +365,7 @@ namespace de.brasavik.qualanor.aldaria.mobile.service.data
             Guid? result = null;
             // SingleOrDefault throws if the identity carries more than one claim of this type. It
             // returns null if there is none, and TryParse then fails without throwing.
-            var emailClaim = claimsIdentity.Claims.Where(c => c.Type == ClaimTypes.NameIdentifier).Select(c => c.Value).SingleOrDefault();
+            var nameIdentifierClaim = claimsIdentity.Claims.Where(c => c.Type == ClaimTypes.NameIdentifier).Select(c => c.Value).SingleOrDefault();
             var sidClaim = claimsIdentity.Claims.Where(c => c.Type == "http://schemas.microsoft.com/ws/2008/06/identity/claims/primarysid").Select(c => c.Value).SingleOrDefault();
             Guid sid;
             // The primary SID claim is preferred. The name identifier is used only when the SID is
@@ -373,7 +373,7 @@ namespace de.brasavik.qualanor.aldaria.mobile.service.data
             if (Guid.TryParse(sidClaim, out sid))
                 result = sid;
             else
-                if (Guid.TryParse(emailClaim, out sid))
+                if (Guid.TryParse(nameIdentifierClaim, out sid))
                 result = sid;
 
             return result;
@@ -382,10 +382,10 @@ namespace de.brasavik.qualanor.aldaria.mobile.service.data
         /// <summary>
         /// Only claims-based identities can carry a user Guid. Any other identity yields null.
         /// </summary>
-        public Guid? GetUserId(IIdentity claimsIdentity)
+        public Guid? GetUserId(IIdentity identity)
         {
-            if (claimsIdentity is ClaimsIdentity)
-                return GetUserId((ClaimsIdentity)claimsIdentity);
+            if (identity is ClaimsIdentity)
+                return GetUserId((ClaimsIdentity)identity);
             else
                 return null;
         }
