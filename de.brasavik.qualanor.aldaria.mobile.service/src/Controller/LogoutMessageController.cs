@@ -26,7 +26,7 @@ namespace de.brasavik.qualanor.aldaria.mobile.service.Controller
   public class LogoutMessageController : TableControllerBase<LogoutMessage>
   {
     /// <summary>
-    /// Built in the constructor and never read in the shown code.
+    /// Built in the constructor and never read.
     /// </summary>
     private DataContext db;
 

@@ -23,8 +23,7 @@ namespace de.brasavik.qualanor.aldaria.mobile.service.Controller
             base.Initialize(controllerContext);
             DataContext context = new DataContext("ConnectionString");
             base.DataContext = context;
-            // The third argument, true, allows EntityDomainManager to update all fields; it has no
-            // effect for read-only reads.
+            // The third argument turns on soft delete for this table.
             base.DomainManager = new EntityDomainManager<Seriennummer >(context, Request,true);
         }
     }
