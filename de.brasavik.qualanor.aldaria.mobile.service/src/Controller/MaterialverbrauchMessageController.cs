@@ -77,14 +77,12 @@ namespace de.brasavik.qualanor.aldaria.mobile.service.Controller
             DataContext.SaveChanges();
 
             // Datensatz mit einer der möglichen Schlüssel authentifizieren
-            var m = item as MaterialverbrauchMessage;
-
             JsonSerializerSettings serializerSettings = new JsonSerializerSettings();
             serializerSettings.Converters.Add(new DateTimeOffsetConverter());
             serializerSettings.Converters.Add(new DateTimeConverter());
             serializerSettings.ContractResolver = new IgnorePropertiesResolver(new[] { "SigningKey", "Id", "Version", "UpdatedAt", "Deleted", "CreatedAt" });
 
-            var message = Newtonsoft.Json.JsonConvert.SerializeObject(m, serializerSettings);
+            var message = Newtonsoft.Json.JsonConvert.SerializeObject(item, serializerSettings);
             var bytesMessage = System.Text.Encoding.UTF8.GetBytes(message);
             var bytesSignedHash = Convert.FromBase64String(item.SigningKey);
 
