@@ -40,7 +40,7 @@ namespace de.brasavik.qualanor.aldaria.mobile.service.Controller
       base.Initialize(controllerContext);
 
       DataContext = new DataContext("ConnectionString");
-      DomainManager = new EntityDomainManager<LogoutMessage>((DbContext)this.DataContext, Request, enableSoftDelete: true);
+      DomainManager = new EntityDomainManager<LogoutMessage>(this.DataContext, Request, enableSoftDelete: true);
     }
 
     /// <summary>
@@ -117,7 +117,7 @@ namespace de.brasavik.qualanor.aldaria.mobile.service.Controller
         }, StringSplitOptions.RemoveEmptyEntries);
         throw new HttpResponseException(new HttpResponseMessage(HttpStatusCode.BadRequest)
         {
-          Content = (HttpContent)new StringContent(message1),
+          Content = new StringContent(message1),
           ReasonPhrase = strArray[0]
         });
       }

@@ -60,7 +60,7 @@ namespace de.brasavik.qualanor.aldaria.mobile.service.Controller.Extensions
                 }
                 // Positionen holds the app's JSON list of {Spulennummer, QUALANORType, Menge}.
                 freimeldung.Positionen = JsonConvert.DeserializeObject<List<RALRANOR_FreimeldungPosition>>(message.Positionen ?? "[]");
-                ((qualanor.renvizo.data.EntityBase)freimeldung).UserCreated = user_sid.Value.ToString();
+                freimeldung.UserCreated = user_sid.Value.ToString();
                 if (message.AbholadresseSpeichern)
                 {
                     webDb.Abholadresse.Add(new Abholadresse
@@ -109,7 +109,7 @@ namespace de.brasavik.qualanor.aldaria.mobile.service.Controller.Extensions
                 materialverbrauchJournal.Datum = message.Datum;
                 materialverbrauchJournal.Verbrauch = message.Verbrauch;
                 materialverbrauchJournal.Projekt_ID = message.Projekt_ID;
-                ((qualanor.renvizo.data.EntityBase)materialverbrauchJournal).UserCreated = user_sid.Value.ToString();
+                materialverbrauchJournal.UserCreated = user_sid.Value.ToString();
 
                 webDb.MaterialverbrauchJournal.Add(materialverbrauchJournal);
                 await webDb.SaveChangesAsync();
@@ -204,14 +204,14 @@ namespace de.brasavik.qualanor.aldaria.mobile.service.Controller.Extensions
                     {
                         if (db.ElementAt(i - 1).Adresse.Laengengrad.HasValue && db.ElementAt(i - 1).Adresse.Breitengrad.HasValue)
                         {
-                            db.ElementAt(i - 1).AbstandZumLetztenStandortInMeter = Helper.KoordinatenHelper.GetDistanzInGanzenMetern((decimal)message.Breitengrad, (decimal)message.Laengengrad, (decimal)db.ElementAt(i - 1).Adresse.Breitengrad.Value, (decimal)db.ElementAt(i - 1).Adresse.Laengengrad.Value);
+                            db.ElementAt(i - 1).AbstandZumLetztenStandortInMeter = Helper.KoordinatenHelper.GetDistanzInGanzenMetern(message.Breitengrad, message.Laengengrad, db.ElementAt(i - 1).Adresse.Breitengrad.Value, db.ElementAt(i - 1).Adresse.Laengengrad.Value);
                         }
                         else
                         {
                             var folgeKoordinaten = Helper.KoordinatenHelper.GetFirstKoordinaten(db.ElementAt(i - 1).Adresse.Strasse + " " + db.ElementAt(i - 1).Adresse.Hausnummer + ", "
                                                                      + db.ElementAt(i - 1).Adresse.PLZ + " " + db.ElementAt(i - 1).Adresse.Ort + ", "
                                                                      + db.ElementAt(i - 1).Adresse.Land_ID);
-                            db.ElementAt(i - 1).AbstandZumLetztenStandortInMeter = folgeKoordinaten == null ? (int?)null : Helper.KoordinatenHelper.GetDistanzInGanzenMetern((decimal)message.Breitengrad, (decimal)message.Laengengrad, (decimal)folgeKoordinaten.Latitude, (decimal)folgeKoordinaten.Longitude);
+                            db.ElementAt(i - 1).AbstandZumLetztenStandortInMeter = folgeKoordinaten == null ? (int?)null : Helper.KoordinatenHelper.GetDistanzInGanzenMetern(message.Breitengrad, message.Laengengrad, (decimal)folgeKoordinaten.Latitude, (decimal)folgeKoordinaten.Longitude);
                         }
                     }
 
@@ -224,7 +224,7 @@ namespace de.brasavik.qualanor.aldaria.mobile.service.Controller.Extensions
                     adresse.Land_ID = message.Land;
                     adresse.Laengengrad = message.Laengengrad;
                     adresse.Breitengrad = message.Breitengrad;
-                    ((qualanor.renvizo.data.EntityBase)adresse).UserCreated = user_sid.Value.ToString();
+                    adresse.UserCreated = user_sid.Value.ToString();
                     webDb.Adresse.Add(adresse);
 
                     var spulenlieferungStandort = webDb.SpulenlieferungStandort.Create();
@@ -238,14 +238,14 @@ namespace de.brasavik.qualanor.aldaria.mobile.service.Controller.Extensions
                     {
                         if (db.ElementAt(i).Adresse.Laengengrad.HasValue && db.ElementAt(i).Adresse.Breitengrad.HasValue)
                         {
-                            spulenlieferungStandort.AbstandZumLetztenStandortInMeter = Helper.KoordinatenHelper.GetDistanzInGanzenMetern((decimal)db.ElementAt(i).Adresse.Breitengrad.Value, (decimal)db.ElementAt(i).Adresse.Laengengrad.Value, (decimal)message.Breitengrad, (decimal)message.Laengengrad);
+                            spulenlieferungStandort.AbstandZumLetztenStandortInMeter = Helper.KoordinatenHelper.GetDistanzInGanzenMetern(db.ElementAt(i).Adresse.Breitengrad.Value, db.ElementAt(i).Adresse.Laengengrad.Value, message.Breitengrad, message.Laengengrad);
                         }
                         else
                         {
                             koordinaten = Helper.KoordinatenHelper.GetFirstKoordinaten(db.ElementAt(i).Adresse.Strasse + " " + db.ElementAt(i).Adresse.Hausnummer + ", "
                                                                      + db.ElementAt(i).Adresse.PLZ + " " + db.ElementAt(i).Adresse.Ort + ", "
                                                                      + db.ElementAt(i).Adresse.Land_ID);
-                            spulenlieferungStandort.AbstandZumLetztenStandortInMeter = koordinaten == null ? (int?)null : Helper.KoordinatenHelper.GetDistanzInGanzenMetern((decimal)koordinaten.Latitude, (decimal)koordinaten.Longitude, (decimal)message.Breitengrad, (decimal)message.Laengengrad);
+                            spulenlieferungStandort.AbstandZumLetztenStandortInMeter = koordinaten == null ? (int?)null : Helper.KoordinatenHelper.GetDistanzInGanzenMetern((decimal)koordinaten.Latitude, (decimal)koordinaten.Longitude, message.Breitengrad, message.Laengengrad);
                         }
                     }
                     webDb.SpulenlieferungStandort.Add(spulenlieferungStandort);
