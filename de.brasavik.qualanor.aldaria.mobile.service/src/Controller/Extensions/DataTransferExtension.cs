@@ -197,21 +197,21 @@ namespace de.brasavik.qualanor.aldaria.mobile.service.Controller.Extensions
                 var spulenlieferung = webDb.Spulenlieferung.Where(x => x.Spulennummer == message.Spulennummer && x.Entlastungsdatum == null).SingleOrDefault();
                 if (spulenlieferung != null)
                 {
-                    var db = webDb.SpulenlieferungStandort.Where(x => x.Spulennummer == spulenlieferung.Spulennummer && x.Bewegungsnummer == spulenlieferung.Bewegungsnummer).OrderByDescending(x => x.Datum).ToList();
+                    var standorte = webDb.SpulenlieferungStandort.Where(x => x.Spulennummer == spulenlieferung.Spulennummer && x.Bewegungsnummer == spulenlieferung.Bewegungsnummer).OrderByDescending(x => x.Datum).ToList();
                     int i = 0;
-                    while (i < db.Count && message.Datum.CompareTo(db.ElementAt(i).Datum) < 0) { i++; }
+                    while (i < standorte.Count && message.Datum.CompareTo(standorte.ElementAt(i).Datum) < 0) { i++; }
                     if (i > 0)
                     {
-                        if (db.ElementAt(i - 1).Adresse.Laengengrad.HasValue && db.ElementAt(i - 1).Adresse.Breitengrad.HasValue)
+                        if (standorte.ElementAt(i - 1).Adresse.Laengengrad.HasValue && standorte.ElementAt(i - 1).Adresse.Breitengrad.HasValue)
                         {
-                            db.ElementAt(i - 1).AbstandZumLetztenStandortInMeter = Helper.KoordinatenHelper.GetDistanzInGanzenMetern(message.Breitengrad, message.Laengengrad, db.ElementAt(i - 1).Adresse.Breitengrad.Value, db.ElementAt(i - 1).Adresse.Laengengrad.Value);
+                            standorte.ElementAt(i - 1).AbstandZumLetztenStandortInMeter = Helper.KoordinatenHelper.GetDistanzInGanzenMetern(message.Breitengrad, message.Laengengrad, standorte.ElementAt(i - 1).Adresse.Breitengrad.Value, standorte.ElementAt(i - 1).Adresse.Laengengrad.Value);
                         }
                         else
                         {
-                            var folgeKoordinaten = Helper.KoordinatenHelper.GetFirstKoordinaten(db.ElementAt(i - 1).Adresse.Strasse + " " + db.ElementAt(i - 1).Adresse.Hausnummer + ", "
-                                                                     + db.ElementAt(i - 1).Adresse.PLZ + " " + db.ElementAt(i - 1).Adresse.Ort + ", "
-                                                                     + db.ElementAt(i - 1).Adresse.Land_ID);
-                            db.ElementAt(i - 1).AbstandZumLetztenStandortInMeter = folgeKoordinaten == null ? (int?)null : Helper.KoordinatenHelper.GetDistanzInGanzenMetern(message.Breitengrad, message.Laengengrad, (decimal)folgeKoordinaten.Latitude, (decimal)folgeKoordinaten.Longitude);
+                            var folgeKoordinaten = Helper.KoordinatenHelper.GetFirstKoordinaten(standorte.ElementAt(i - 1).Adresse.Strasse + " " + standorte.ElementAt(i - 1).Adresse.Hausnummer + ", "
+                                                                     + standorte.ElementAt(i - 1).Adresse.PLZ + " " + standorte.ElementAt(i - 1).Adresse.Ort + ", "
+                                                                     + standorte.ElementAt(i - 1).Adresse.Land_ID);
+                            standorte.ElementAt(i - 1).AbstandZumLetztenStandortInMeter = folgeKoordinaten == null ? (int?)null : Helper.KoordinatenHelper.GetDistanzInGanzenMetern(message.Breitengrad, message.Laengengrad, (decimal)folgeKoordinaten.Latitude, (decimal)folgeKoordinaten.Longitude);
                         }
                     }
 
@@ -234,17 +234,17 @@ namespace de.brasavik.qualanor.aldaria.mobile.service.Controller.Extensions
                     spulenlieferungStandort.Datum = message.Datum;
                     spulenlieferungStandort.ErfassendesSystem = SpulenlieferungStandortErfassendesSystem.aldaRia;
                     GoogleApi.Entities.Common.Location koordinaten = null;
-                    if (i < db.Count)
+                    if (i < standorte.Count)
                     {
-                        if (db.ElementAt(i).Adresse.Laengengrad.HasValue && db.ElementAt(i).Adresse.Breitengrad.HasValue)
+                        if (standorte.ElementAt(i).Adresse.Laengengrad.HasValue && standorte.ElementAt(i).Adresse.Breitengrad.HasValue)
                         {
-                            spulenlieferungStandort.AbstandZumLetztenStandortInMeter = Helper.KoordinatenHelper.GetDistanzInGanzenMetern(db.ElementAt(i).Adresse.Breitengrad.Value, db.ElementAt(i).Adresse.Laengengrad.Value, message.Breitengrad, message.Laengengrad);
+                            spulenlieferungStandort.AbstandZumLetztenStandortInMeter = Helper.KoordinatenHelper.GetDistanzInGanzenMetern(standorte.ElementAt(i).Adresse.Breitengrad.Value, standorte.ElementAt(i).Adresse.Laengengrad.Value, message.Breitengrad, message.Laengengrad);
                         }
                         else
                         {
-                            koordinaten = Helper.KoordinatenHelper.GetFirstKoordinaten(db.ElementAt(i).Adresse.Strasse + " " + db.ElementAt(i).Adresse.Hausnummer + ", "
-                                                                     + db.ElementAt(i).Adresse.PLZ + " " + db.ElementAt(i).Adresse.Ort + ", "
-                                                                     + db.ElementAt(i).Adresse.Land_ID);
+                            koordinaten = Helper.KoordinatenHelper.GetFirstKoordinaten(standorte.ElementAt(i).Adresse.Strasse + " " + standorte.ElementAt(i).Adresse.Hausnummer + ", "
+                                                                     + standorte.ElementAt(i).Adresse.PLZ + " " + standorte.ElementAt(i).Adresse.Ort + ", "
+                                                                     + standorte.ElementAt(i).Adresse.Land_ID);
                             spulenlieferungStandort.AbstandZumLetztenStandortInMeter = koordinaten == null ? (int?)null : Helper.KoordinatenHelper.GetDistanzInGanzenMetern((decimal)koordinaten.Latitude, (decimal)koordinaten.Longitude, message.Breitengrad, message.Laengengrad);
                         }
                     }
