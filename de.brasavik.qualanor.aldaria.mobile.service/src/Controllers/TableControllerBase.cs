@@ -74,8 +74,8 @@ namespace de.brasavik.common.mobile.service
       }
 
       // Security check
-      var x = DomainManager.Lookup(id).Queryable.SingleOrDefault();
-      if (x == null)
+      var existing = DomainManager.Lookup(id).Queryable.SingleOrDefault();
+      if (existing == null)
       {
         // not found
         throw new HttpResponseException(this.Request.CreateNotFoundResponse());
@@ -83,7 +83,7 @@ namespace de.brasavik.common.mobile.service
 
       // Uses the Id as stored, and forces it into the patch, so that a client-sent Id cannot point
       // the update at another row.
-      id = x.Id;
+      id = existing.Id;
       patch.TrySetPropertyValue("Id", id);
 
       return UpdateAsync(id, patch);
