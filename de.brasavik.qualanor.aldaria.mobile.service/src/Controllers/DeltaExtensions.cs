@@ -14,7 +14,7 @@ namespace de.brasavik.qualanor.aldaria.mobile.service.Controllers
     /// </summary>
     public static Delta<TData> IgnoreFields<TData>(this Delta<TData> patch, IEnumerable<string> ignoreFields) where TData : class, ITableData
     {
-      var patch2 = new Delta<TData>();
+      var filtered = new Delta<TData>();
       foreach (string name in patch.GetChangedPropertyNames())
       {
         if (ignoreFields.Contains(name, StringComparer.CurrentCultureIgnoreCase))
@@ -24,10 +24,10 @@ namespace de.brasavik.qualanor.aldaria.mobile.service.Controllers
 
         if (patch.TryGetPropertyValue(name, out object value))
         {
-          patch2.TrySetPropertyValue(name, value);
+          filtered.TrySetPropertyValue(name, value);
         }
       }
-      return patch2;
+      return filtered;
     }
   }
 }
