@@ -332,12 +332,12 @@ namespace de.brasavik.qualanor.aldaria.mobile.service.Controller
             // string PasswordHelper expects. It must match how the salt was first stored.
             byte[] salt = Convert.FromBase64String(currentUser.PasswordSalt);
             string saltstring = Encoding.Unicode.GetString(salt);
-            string pass1, pass2;
+            string base64Hash, hexHash;
             if (password != null)
             {
-                PasswordHelper.EncodePassword(password, saltstring, out pass1, out pass2);
+                PasswordHelper.EncodePassword(password, saltstring, out base64Hash, out hexHash);
                 // Only the first output of EncodePassword is compared with the stored hash.
-                if (pass1 == pwd)
+                if (base64Hash == pwd)
                 {
                     isValidated = true;
                 }
