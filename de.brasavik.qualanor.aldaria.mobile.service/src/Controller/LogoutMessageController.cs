@@ -61,11 +61,11 @@ namespace de.brasavik.qualanor.aldaria.mobile.service.Controller
       var lu = base.Lookup(id);
 
       Guid? user_sid = UserHelper.GetUserID(this.User);
-      Guid? query = lu.Queryable.SingleOrDefault()?.User_SID;
+      Guid? messages_user_sid = lu.Queryable.SingleOrDefault()?.User_SID;
       // Allowed only when both the caller and the row have no user id, or both have the same one.
       // Otherwise the caller gets 401, and this includes an Id that does not exist while the
       // caller has a user id.
-      if (user_sid.HasValue == query.HasValue && (!user_sid.HasValue || user_sid.GetValueOrDefault() == query.GetValueOrDefault()))
+      if (user_sid == messages_user_sid)
       {
         return lu;
       }
