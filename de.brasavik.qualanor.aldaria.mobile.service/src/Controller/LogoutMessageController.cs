@@ -111,14 +111,14 @@ namespace de.brasavik.qualanor.aldaria.mobile.service.Controller
       if (!SigningKeyHelper.VerifySignedHash(message, signedHash, publicKeys))
       {
         string message1 = "Annahme der Daten verweigert.";
-        string[] strArray = message1.Split(new string[1]
+        string[] reason = message1.Split(new string[1]
         {
           "\r\n"
         }, StringSplitOptions.RemoveEmptyEntries);
         throw new HttpResponseException(new HttpResponseMessage(HttpStatusCode.BadRequest)
         {
           Content = new StringContent(message1),
-          ReasonPhrase = strArray[0]
+          ReasonPhrase = reason[0]
         });
       }
 
