@@ -34,9 +34,7 @@ namespace de.brasavik.qualanor.aldaria.mobile.service.Controller
             var query = base.Query();
 
             Guid? user_sid = UserHelper.GetUserID(User);
-            var filteredquery = query.Where(x => x.User_SID == user_sid);
-
-            return filteredquery;
+            return query.Where(x => x.User_SID == user_sid);
         }
 
         /// <summary>
