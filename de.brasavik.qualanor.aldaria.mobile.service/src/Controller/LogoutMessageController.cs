@@ -26,7 +26,7 @@ namespace de.brasavik.qualanor.aldaria.mobile.service.Controller
   public class LogoutMessageController : TableControllerBase<LogoutMessage>
   {
     /// <summary>
-    /// Built in the constructor and never read in the shown code.
+    /// Built in the constructor and never read.
     /// </summary>
     private DataContext db;
 
@@ -40,7 +40,7 @@ namespace de.brasavik.qualanor.aldaria.mobile.service.Controller
       base.Initialize(controllerContext);
 
       DataContext = new DataContext("ConnectionString");
-      DomainManager = new EntityDomainManager<LogoutMessage>((DbContext)this.DataContext, Request, enableSoftDelete: true);
+      DomainManager = new EntityDomainManager<LogoutMessage>(this.DataContext, Request, enableSoftDelete: true);
     }
 
     /// <summary>
@@ -61,11 +61,11 @@ namespace de.brasavik.qualanor.aldaria.mobile.service.Controller
       var lu = base.Lookup(id);
 
       Guid? user_sid = UserHelper.GetUserID(this.User);
-      Guid? query = lu.Queryable.SingleOrDefault()?.User_SID;
+      Guid? messages_user_sid = lu.Queryable.SingleOrDefault()?.User_SID;
       // Allowed only when both the caller and the row have no user id, or both have the same one.
       // Otherwise the caller gets 401, and this includes an Id that does not exist while the
       // caller has a user id.
-      if (user_sid.HasValue == query.HasValue && (!user_sid.HasValue || user_sid.GetValueOrDefault() == query.GetValueOrDefault()))
+      if (user_sid == messages_user_sid)
       {
         return lu;
       }
@@ -111,14 +111,14 @@ namespace de.brasavik.qualanor.aldaria.mobile.service.Controller
       if (!SigningKeyHelper.VerifySignedHash(message, signedHash, publicKeys))
       {
         string message1 = "Annahme der Daten verweigert.";
-        string[] strArray = message1.Split(new string[1]
+        string[] reason = message1.Split(new string[1]
         {
           "\r\n"
         }, StringSplitOptions.RemoveEmptyEntries);
         throw new HttpResponseException(new HttpResponseMessage(HttpStatusCode.BadRequest)
         {
-          Content = (HttpContent)new StringContent(message1),
-          ReasonPhrase = strArray[0]
+          Content = new StringContent(message1),
+          ReasonPhrase = reason[0]
         });
       }
 
