@@ -136,7 +136,7 @@ namespace de.brasavik.qualanor.aldaria.mobile.ViewModels
 
         public LocalizedString WeiterText => LocalizedString.Set(Services.LanguageService.Sprache.Weiter, nameof(Services.LanguageService.Sprache.Weiter));
 
-        #region FLAGS
+        #region Items
         private CommunityToolkit.Datasync.Client.ConcurrentObservableCollection<Models.AbholadresseKonfiguration> AbholadresseKonfigurationItems = [];
         private ICollection<Models.LandKonfiguration> LandKonfigurationItems = [];
         #endregion
@@ -211,7 +211,7 @@ namespace de.brasavik.qualanor.aldaria.mobile.ViewModels
                 LandKonfigurationItems = await lk;
             }
             InitAbholadressen();
-            InitializationFlags_Laender();
+            InitLaender();
 
             if (GlobalData.FreimeldungAbholadresse is not null)
             {
@@ -238,7 +238,7 @@ namespace de.brasavik.qualanor.aldaria.mobile.ViewModels
             }
         }
 
-        private void InitializationFlags_Laender()
+        private void InitLaender()
         {
             var lst = LandKonfigurationItems.OrderBy(x => x.Bezeichnung).ToList();
             // Sorted by Bezeichnung, in place of whatever Laender held.
