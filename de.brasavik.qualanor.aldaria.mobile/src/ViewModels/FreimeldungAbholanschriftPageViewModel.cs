@@ -255,19 +255,19 @@ namespace de.brasavik.qualanor.aldaria.mobile.ViewModels
 
             var se = lst.Select(x =>
             {
-                var von = ConvertToAbholzeit(x.AbholzeitMontagBisDonnerstagVon);
-                var bis = ConvertToAbholzeit(x.AbholzeitMontagBisDonnerstagBis);
-                var r2v = ConvertToAbholzeit(x.AbholzeitFreitagVon);
-                var r2b = ConvertToAbholzeit(x.AbholzeitFreitagBis);
+                var moDoVon = ConvertToAbholzeit(x.AbholzeitMontagBisDonnerstagVon);
+                var moDoBis = ConvertToAbholzeit(x.AbholzeitMontagBisDonnerstagBis);
+                var frVon = ConvertToAbholzeit(x.AbholzeitFreitagVon);
+                var frBis = ConvertToAbholzeit(x.AbholzeitFreitagBis);
 
                 // New objects are built, so the converted times exist only in Abholadressen. The
                 // entries in AbholadresseKonfigurationItems keep their original values.
                 Models.AbholadresseKonfiguration ret = new()
                 {
-                    AbholzeitMontagBisDonnerstagVon = von,
-                    AbholzeitMontagBisDonnerstagBis = bis,
-                    AbholzeitFreitagVon = r2v,
-                    AbholzeitFreitagBis = r2b,
+                    AbholzeitMontagBisDonnerstagVon = moDoVon,
+                    AbholzeitMontagBisDonnerstagBis = moDoBis,
+                    AbholzeitFreitagVon = frVon,
+                    AbholzeitFreitagBis = frBis,
                     AdresseName = x.AdresseName,
                     AdresseNameZusatz = x.AdresseNameZusatz,
                     AnsprechpartnerEmail = x.AnsprechpartnerEmail,
