@@ -262,7 +262,7 @@ namespace de.brasavik.qualanor.aldaria.mobile.ViewModels
 
                 // New objects are built, so the converted times exist only in Abholadressen. The
                 // entries in AbholadresseKonfigurationItems keep their original values.
-                Models.AbholadresseKonfiguration ret = new()
+                return new Models.AbholadresseKonfiguration()
                 {
                     AbholzeitMontagBisDonnerstagVon = moDoVon,
                     AbholzeitMontagBisDonnerstagBis = moDoBis,
@@ -289,7 +289,6 @@ namespace de.brasavik.qualanor.aldaria.mobile.ViewModels
                     User_SID = x.User_SID,
                     Version = x.Version
                 };
-                return ret;
             })
                 .ToList();
             Abholadressen.ReplaceRange(se);
