@@ -304,14 +304,14 @@ namespace de.brasavik.qualanor.aldaria.mobile.ViewModels
         public static DateTime? ConvertToAbholzeit(DateTime? dateTime)
         {
             if (dateTime is null) return null;
-            DateTime cetTime = dateTime.Value.ToUniversalTime();
+            DateTime utcTime = dateTime.Value.ToUniversalTime();
 
             // Als "Lokale Zeit" (entspricht Europe/Berlin)
-            DateTime helper = TimeZoneInfo.ConvertTime(cetTime, TimeZoneInfo.FindSystemTimeZoneById("CET"));
+            DateTime helper = TimeZoneInfo.ConvertTime(utcTime, TimeZoneInfo.FindSystemTimeZoneById("CET"));
             // Als "Lokale Zeit" (entspricht Europe/Berlin)
             DateTime ret = new(2000, 1, 1, 0, 0, 0, DateTimeKind.Local); //erstellt ein neues DateTime Objekt ohne Tagesinformationen
             ret = ret.AddTicks(helper.TimeOfDay.Ticks); // übernimmt Stunden, Minuten, Sekunden aus "helper" als neue Ticks
-            return (ret);
+            return ret;
         }
 
         [RelayCommand]
