@@ -151,8 +151,7 @@ namespace de.brasavik.qualanor.aldaria.mobile.ViewModels
                 }
 
                 // Read after the pull so that rows synced just now are included.
-                var itemsKundeKonfiguration = await usercontext.KundeKonfiguration.ToListAsync();
-                KundeKonfigurationItems = itemsKundeKonfiguration;
+                KundeKonfigurationItems = await usercontext.KundeKonfiguration.ToListAsync();
             }
 
             // Must run before the selection below, because that selection searches Kunden, not the
