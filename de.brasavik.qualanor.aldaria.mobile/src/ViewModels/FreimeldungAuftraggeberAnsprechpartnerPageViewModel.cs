@@ -177,8 +177,7 @@ namespace de.brasavik.qualanor.aldaria.mobile.ViewModels
         {
             // Sorted by Bezeichnung, and this order decides which customer FirstOrDefault picks as
             // the default.
-            List<KundeKonfiguration> getItems() => ((IEnumerable<KundeKonfiguration>)KundeKonfigurationItems).OrderBy(x => x.Bezeichnung).ToList();
-            Kunden.ReplaceRange(getItems());
+            Kunden.ReplaceRange(KundeKonfigurationItems.OrderBy(x => x.Bezeichnung).ToList());
         }
   
 
