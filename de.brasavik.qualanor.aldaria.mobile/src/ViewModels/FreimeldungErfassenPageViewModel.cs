@@ -99,13 +99,13 @@ namespace de.brasavik.qualanor.aldaria.mobile.ViewModels
 
             // Finds the stored entry by display text. If two entries share a text, only the first
             // match is removed here and in Spulen.
-            var tmp = GlobalData.FreimeldungSpulen?.Where(x => (x.Spulennummer ?? x.Menge.ToString() + "x " + x.QUALANORType) == spule.Bezeichnung).FirstOrDefault();
-            if(tmp == null)
+            var gespeicherteSpule = GlobalData.FreimeldungSpulen?.Where(x => (x.Spulennummer ?? x.Menge.ToString() + "x " + x.QUALANORType) == spule.Bezeichnung).FirstOrDefault();
+            if(gespeicherteSpule == null)
             {
                 _exclusiveAction.Release();
                 return;
             }
-            GlobalData.FreimeldungSpulen?.Remove(tmp);
+            GlobalData.FreimeldungSpulen?.Remove(gespeicherteSpule);
             // An emptied list is stored as null. Weiter and the list refill treat null as "no
             // spools".
             if (GlobalData.FreimeldungSpulen?.Count == 0)
