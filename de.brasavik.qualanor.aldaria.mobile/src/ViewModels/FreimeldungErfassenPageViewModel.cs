@@ -24,7 +24,7 @@ namespace de.brasavik.qualanor.aldaria.mobile.ViewModels
         public ObservableRangeCollection<FreimeldungErfassungSpuleItem> Spulen { get; }
 
         #region Localization
-        public LocalizedString FreizumeldeneSpulenText => LocalizedString.Set(LanguageService.Sprache.FreimeldungErfassen_FreizumeldendeSpulen, "Sprache.FreimeldungErfassen_FreizumeldendeSpulen");
+        public LocalizedString FreizumeldendeSpulenText => LocalizedString.Set(LanguageService.Sprache.FreimeldungErfassen_FreizumeldendeSpulen, "Sprache.FreimeldungErfassen_FreizumeldendeSpulen");
         public LocalizedString SpulenHinzufuegenText => LocalizedString.Set(LanguageService.Sprache.FreimeldungErfassen_SpulenHinzufuegen, "Sprache.FreimeldungErfassen_SpulenHinzufuegen");
         public LocalizedString SpulenScannenText => LocalizedString.Set(LanguageService.Sprache.FreimeldungErfassen_SpulenScannen, "Sprache.FreimeldungErfassen_SpulenScannen");
         public LocalizedString ManuelleEingabeText => LocalizedString.Set(LanguageService.Sprache.FreimeldungErfassen_ManuelleEingabe, "Sprache.FreimeldungErfassen_ManuelleEingabe");
