@@ -53,7 +53,7 @@ public partial class FreimeldungErfassenPage : ContentPage
 
             var button = new Controls.IconButton()
             {
-                Padding = 0 + 10,
+                Padding = 10,
                 VerticalOptions = LayoutOptions.Center,
                 HorizontalOptions = LayoutOptions.Center,
                 IconSource = "ic_garbage_can_b",
