@@ -38,8 +38,8 @@ public partial class FreimeldungAbholanschriftPage : ContentPage
     {
         if (e.PropertyName == nameof(errorCard.IsVisible))
         {
-            var message = sender as Border;
-            if (message.IsVisible)
+            var card = sender as Border;
+            if (card.IsVisible)
             {
                 // The error card is the first child of the scroll content, so scrolling to the top
                 // brings it into view. The scroll is not awaited.
