@@ -131,7 +131,7 @@ namespace de.brasavik.qualanor.aldaria.mobile.ViewModels
                     PullResult kundeKonfig = new PullResult();
                     try
                     {
-                        // A pull that throws or fails is only logged. The list is still read from
+                        // A pull that throws is ignored, one that fails only logged. The list is still read from
                         // the local table below, holding whatever rows it already has.
                         kundeKonfig = await usercontext.KundeKonfiguration.PullAsync();
                     }
