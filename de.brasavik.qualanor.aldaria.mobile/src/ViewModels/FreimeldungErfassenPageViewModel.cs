@@ -98,7 +98,7 @@ namespace de.brasavik.qualanor.aldaria.mobile.ViewModels
             OnPropertyChanged(nameof(AnzahlSpulen));
 
             // Finds the stored entry by display text. If two entries share a text, only the first
-            // match is removed here and in Spulen.
+            // match is removed here.
             var gespeicherteSpule = GlobalData.FreimeldungSpulen?.Where(x => (x.Spulennummer ?? x.Menge.ToString() + "x " + x.QUALANORType) == spule.Bezeichnung).FirstOrDefault();
             if(gespeicherteSpule == null)
             {
