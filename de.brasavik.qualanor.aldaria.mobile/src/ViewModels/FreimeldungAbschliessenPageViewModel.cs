@@ -64,23 +64,23 @@ public partial class FreimeldungAbschliessenPageViewModel : ViewModelBase
     [RelayCommand]
     void Appearing()
     {
-        var a = GlobalData.FreimeldungAuftraggeberAnsprechpartner;
+        var auftraggeber = GlobalData.FreimeldungAuftraggeberAnsprechpartner;
         var adr = GlobalData.FreimeldungAbholadresse;
-        var z = GlobalData.FreimeldungAbholzeiten;
-        var o = GlobalData.FreimeldungOptionaleAngaben;
+        var zeiten = GlobalData.FreimeldungAbholzeiten;
+        var optional = GlobalData.FreimeldungOptionaleAngaben;
         Spulen = string.Join("\n", GlobalData.FreimeldungSpulen?.Select(x => x.Spulennummer ?? x.Menge + "x " + x.QUALANORType) ?? []);
-        Auftraggeber = a == null ? "" : $"{a.AuftraggeberFirma} ({a.AuftraggeberKundennummer})\n{a.AnsprechpartnerName}\n{a.AnsprechpartnerTelefon}\n{a.AnsprechpartnerEmail}";
+        Auftraggeber = auftraggeber == null ? "" : $"{auftraggeber.AuftraggeberFirma} ({auftraggeber.AuftraggeberKundennummer})\n{auftraggeber.AnsprechpartnerName}\n{auftraggeber.AnsprechpartnerTelefon}\n{auftraggeber.AnsprechpartnerEmail}";
         Abholadresse = adr == null ? "" : string.Join("\n", new[] { adr.Firma1, adr.Firma2, $"{adr.Strasse} {adr.Hausnr}", $"{adr.PLZ} {adr.Ort}", adr.Land?.Bezeichnung }.Where(x => !string.IsNullOrWhiteSpace(x)));
-        Abholzeiten = z == null ? "" : $"{Sprache.FreimeldungAbholzeiten_MontagDonnerstag}: {z.MoDoVon:hh\\:mm} - {z.MoDoBis:hh\\:mm}\n{Sprache.FreimeldungAbholzeiten_Freitag}: {z.FrVon:hh\\:mm} - {z.FrBis:hh\\:mm}"
-            + (z.Ladehilfen ? "\n" + Ladehilfe(z) : "");
-        OptionaleAngaben = string.Join("\n", new[] { o?.Bemerkungen, o?.SpaetesterAbholtermin?.ToShortDateString() }.Where(x => !string.IsNullOrWhiteSpace(x)));
+        Abholzeiten = zeiten == null ? "" : $"{Sprache.FreimeldungAbholzeiten_MontagDonnerstag}: {zeiten.MoDoVon:hh\\:mm} - {zeiten.MoDoBis:hh\\:mm}\n{Sprache.FreimeldungAbholzeiten_Freitag}: {zeiten.FrVon:hh\\:mm} - {zeiten.FrBis:hh\\:mm}"
+            + (zeiten.Ladehilfen ? "\n" + Ladehilfe(zeiten) : "");
+        OptionaleAngaben = string.Join("\n", new[] { optional?.Bemerkungen, optional?.SpaetesterAbholtermin?.ToShortDateString() }.Where(x => !string.IsNullOrWhiteSpace(x)));
     }
 
     /// <summary>
     /// The loading aids by their German names, as the service keeps them.
     /// </summary>
-    static string Ladehilfe(DataObjects.FreimeldungAbholzeiten z)
-        => string.Join(", ", new[] { (z.Gabelstapler, "Gabelstapler"), (z.Hubwagen, "Hubwagen"), (z.Kran, "Kran") }.Where(x => x.Item1).Select(x => x.Item2));
+    static string Ladehilfe(DataObjects.FreimeldungAbholzeiten zeiten)
+        => string.Join(", ", new[] { (zeiten.Gabelstapler, "Gabelstapler"), (zeiten.Hubwagen, "Hubwagen"), (zeiten.Kran, "Kran") }.Where(x => x.Item1).Select(x => x.Item2));
 
     [RelayCommand]
     Task Abschicken() => AbschliessenAsync(true);
@@ -134,19 +134,19 @@ public partial class FreimeldungAbschliessenPageViewModel : ViewModelBase
     /// </summary>
     async Task<FreimeldungMessage> ErstelleMessageAsync()
     {
-        var a = GlobalData.FreimeldungAuftraggeberAnsprechpartner;
+        var auftraggeber = GlobalData.FreimeldungAuftraggeberAnsprechpartner;
         var adr = GlobalData.FreimeldungAbholadresse;
-        var z = GlobalData.FreimeldungAbholzeiten;
-        var o = GlobalData.FreimeldungOptionaleAngaben;
+        var zeiten = GlobalData.FreimeldungAbholzeiten;
+        var optional = GlobalData.FreimeldungOptionaleAngaben;
         var tag = new DateTime(2000, 1, 1);
         var message = new FreimeldungMessage(Guid.NewGuid())
         {
             User_SID = GlobalData.CurrentUserDetails.User_SID,
             Freimeldedatum = DateTime.Now,
-            Kundennummer = a.AuftraggeberKundennummer,
-            FreimelderName = a.AnsprechpartnerName,
-            FreimelderEmail = a.AnsprechpartnerEmail,
-            FreimelderTelefon = a.AnsprechpartnerTelefon,
+            Kundennummer = auftraggeber.AuftraggeberKundennummer,
+            FreimelderName = auftraggeber.AnsprechpartnerName,
+            FreimelderEmail = auftraggeber.AnsprechpartnerEmail,
+            FreimelderTelefon = auftraggeber.AnsprechpartnerTelefon,
             AbholdatenAdresseName = adr.Firma1,
             AbholdatenAdresseNameZusatz = adr.Firma2,
             AbholdatenStrasse = adr.Strasse,
@@ -154,16 +154,16 @@ public partial class FreimeldungAbschliessenPageViewModel : ViewModelBase
             AbholdatenLKZ = adr.Land?.ID,
             AbholdatenPLZ = adr.PLZ,
             AbholdatenOrt = adr.Ort,
-            AbholdatenBemerkung = o?.Bemerkungen,
-            AbholdatenAnsprechpartnerName = adr.AnsprechpartnerName ?? a.AnsprechpartnerName,
-            AbholdatenAnsprechpartnerTelefon = adr.AnsprechpartnerTelefon ?? a.AnsprechpartnerTelefon,
-            AbholdatenAnsprechpartnerEmail = adr.AnsprechpartnerEmail ?? a.AnsprechpartnerEmail,
-            AbholdatenAbholzeitMontagBisDonnerstagVon = tag.Add(z.MoDoVon),
-            AbholdatenAbholzeitMontagBisDonnerstagBis = tag.Add(z.MoDoBis),
-            AbholdatenAbholzeitFreitagVon = tag.Add(z.FrVon),
-            AbholdatenAbholzeitFreitagBis = tag.Add(z.FrBis),
-            AbholdatenSpaetesterAbholtermin = o?.SpaetesterAbholtermin,
-            Ladehilfe = z.Ladehilfen ? Ladehilfe(z) : null,
+            AbholdatenBemerkung = optional?.Bemerkungen,
+            AbholdatenAnsprechpartnerName = adr.AnsprechpartnerName ?? auftraggeber.AnsprechpartnerName,
+            AbholdatenAnsprechpartnerTelefon = adr.AnsprechpartnerTelefon ?? auftraggeber.AnsprechpartnerTelefon,
+            AbholdatenAnsprechpartnerEmail = adr.AnsprechpartnerEmail ?? auftraggeber.AnsprechpartnerEmail,
+            AbholdatenAbholzeitMontagBisDonnerstagVon = tag.Add(zeiten.MoDoVon),
+            AbholdatenAbholzeitMontagBisDonnerstagBis = tag.Add(zeiten.MoDoBis),
+            AbholdatenAbholzeitFreitagVon = tag.Add(zeiten.FrVon),
+            AbholdatenAbholzeitFreitagBis = tag.Add(zeiten.FrBis),
+            AbholdatenSpaetesterAbholtermin = optional?.SpaetesterAbholtermin,
+            Ladehilfe = zeiten.Ladehilfen ? Ladehilfe(zeiten) : null,
             Positionen = JsonConvert.SerializeObject(GlobalData.FreimeldungSpulen.Select(x => new FreimeldungPositionMessage { Spulennummer = x.Spulennummer, QUALANORType = x.QUALANORType, Menge = x.Menge })),
             Sprache = GlobalData.Sprache,
             AbholadresseSpeichern = adr.AbholadresseSpeichern
