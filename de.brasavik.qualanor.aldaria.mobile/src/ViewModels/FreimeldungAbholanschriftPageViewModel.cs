@@ -253,7 +253,7 @@ namespace de.brasavik.qualanor.aldaria.mobile.ViewModels
                      .OrderBy(x => x.Bezeichnung)
                      .ToList();
 
-            var se = lst.Select(x =>
+            var adressen = lst.Select(x =>
             {
                 var moDoVon = ConvertToAbholzeit(x.AbholzeitMontagBisDonnerstagVon);
                 var moDoBis = ConvertToAbholzeit(x.AbholzeitMontagBisDonnerstagBis);
@@ -291,7 +291,7 @@ namespace de.brasavik.qualanor.aldaria.mobile.ViewModels
                 };
             })
                 .ToList();
-            Abholadressen.ReplaceRange(se);
+            Abholadressen.ReplaceRange(adressen);
         }
 
         /// <summary>
