@@ -136,7 +136,7 @@ namespace de.brasavik.qualanor.aldaria.mobile.ViewModels
 
         public LocalizedString WeiterText => LocalizedString.Set(Services.LanguageService.Sprache.Weiter, nameof(Services.LanguageService.Sprache.Weiter));
 
-        #region FLAGS
+        #region Items
         private CommunityToolkit.Datasync.Client.ConcurrentObservableCollection<Models.AbholadresseKonfiguration> AbholadresseKonfigurationItems = [];
         private ICollection<Models.LandKonfiguration> LandKonfigurationItems = [];
         #endregion
@@ -211,7 +211,7 @@ namespace de.brasavik.qualanor.aldaria.mobile.ViewModels
                 LandKonfigurationItems = await lk;
             }
             InitAbholadressen();
-            InitializationFlags_Laender();
+            InitLaender();
 
             if (GlobalData.FreimeldungAbholadresse is not null)
             {
@@ -238,7 +238,7 @@ namespace de.brasavik.qualanor.aldaria.mobile.ViewModels
             }
         }
 
-        private void InitializationFlags_Laender()
+        private void InitLaender()
         {
             var lst = LandKonfigurationItems.OrderBy(x => x.Bezeichnung).ToList();
             // Sorted by Bezeichnung, in place of whatever Laender held.
@@ -253,21 +253,21 @@ namespace de.brasavik.qualanor.aldaria.mobile.ViewModels
                      .OrderBy(x => x.Bezeichnung)
                      .ToList();
 
-            var se = lst.Select(x =>
+            var adressen = lst.Select(x =>
             {
-                var von = ConvertToAbholzeit(x.AbholzeitMontagBisDonnerstagVon);
-                var bis = ConvertToAbholzeit(x.AbholzeitMontagBisDonnerstagBis);
-                var r2v = ConvertToAbholzeit(x.AbholzeitFreitagVon);
-                var r2b = ConvertToAbholzeit(x.AbholzeitFreitagBis);
+                var moDoVon = ConvertToAbholzeit(x.AbholzeitMontagBisDonnerstagVon);
+                var moDoBis = ConvertToAbholzeit(x.AbholzeitMontagBisDonnerstagBis);
+                var frVon = ConvertToAbholzeit(x.AbholzeitFreitagVon);
+                var frBis = ConvertToAbholzeit(x.AbholzeitFreitagBis);
 
                 // New objects are built, so the converted times exist only in Abholadressen. The
                 // entries in AbholadresseKonfigurationItems keep their original values.
-                Models.AbholadresseKonfiguration ret = new()
+                return new Models.AbholadresseKonfiguration()
                 {
-                    AbholzeitMontagBisDonnerstagVon = von,
-                    AbholzeitMontagBisDonnerstagBis = bis,
-                    AbholzeitFreitagVon = r2v,
-                    AbholzeitFreitagBis = r2b,
+                    AbholzeitMontagBisDonnerstagVon = moDoVon,
+                    AbholzeitMontagBisDonnerstagBis = moDoBis,
+                    AbholzeitFreitagVon = frVon,
+                    AbholzeitFreitagBis = frBis,
                     AdresseName = x.AdresseName,
                     AdresseNameZusatz = x.AdresseNameZusatz,
                     AnsprechpartnerEmail = x.AnsprechpartnerEmail,
@@ -289,10 +289,9 @@ namespace de.brasavik.qualanor.aldaria.mobile.ViewModels
                     User_SID = x.User_SID,
                     Version = x.Version
                 };
-                return ret;
             })
                 .ToList();
-            Abholadressen.ReplaceRange(se);
+            Abholadressen.ReplaceRange(adressen);
         }
 
         /// <summary>
@@ -305,14 +304,14 @@ namespace de.brasavik.qualanor.aldaria.mobile.ViewModels
         public static DateTime? ConvertToAbholzeit(DateTime? dateTime)
         {
             if (dateTime is null) return null;
-            DateTime cetTime = dateTime.Value.ToUniversalTime();
+            DateTime utcTime = dateTime.Value.ToUniversalTime();
 
             // Als "Lokale Zeit" (entspricht Europe/Berlin)
-            DateTime helper = TimeZoneInfo.ConvertTime(cetTime, TimeZoneInfo.FindSystemTimeZoneById("CET"));
+            DateTime helper = TimeZoneInfo.ConvertTime(utcTime, TimeZoneInfo.FindSystemTimeZoneById("CET"));
             // Als "Lokale Zeit" (entspricht Europe/Berlin)
             DateTime ret = new(2000, 1, 1, 0, 0, 0, DateTimeKind.Local); //erstellt ein neues DateTime Objekt ohne Tagesinformationen
             ret = ret.AddTicks(helper.TimeOfDay.Ticks); // übernimmt Stunden, Minuten, Sekunden aus "helper" als neue Ticks
-            return (ret);
+            return ret;
         }
 
         [RelayCommand]

@@ -131,7 +131,7 @@ namespace de.brasavik.qualanor.aldaria.mobile.ViewModels
                     PullResult kundeKonfig = new PullResult();
                     try
                     {
-                        // A pull that throws or fails is only logged. The list is still read from
+                        // A pull that throws is ignored, one that fails only logged. The list is still read from
                         // the local table below, holding whatever rows it already has.
                         kundeKonfig = await usercontext.KundeKonfiguration.PullAsync();
                     }
@@ -151,8 +151,7 @@ namespace de.brasavik.qualanor.aldaria.mobile.ViewModels
                 }
 
                 // Read after the pull so that rows synced just now are included.
-                var itemsKundeKonfiguration = await usercontext.KundeKonfiguration.ToListAsync();
-                KundeKonfigurationItems = itemsKundeKonfiguration;
+                KundeKonfigurationItems = await usercontext.KundeKonfiguration.ToListAsync();
             }
 
             // Must run before the selection below, because that selection searches Kunden, not the
@@ -178,8 +177,7 @@ namespace de.brasavik.qualanor.aldaria.mobile.ViewModels
         {
             // Sorted by Bezeichnung, and this order decides which customer FirstOrDefault picks as
             // the default.
-            List<KundeKonfiguration> getItems() => ((IEnumerable<KundeKonfiguration>)KundeKonfigurationItems).OrderBy(x => x.Bezeichnung).ToList();
-            Kunden.ReplaceRange(getItems());
+            Kunden.ReplaceRange(KundeKonfigurationItems.OrderBy(x => x.Bezeichnung).ToList());
         }
   
 

@@ -24,7 +24,7 @@ namespace de.brasavik.qualanor.aldaria.mobile.ViewModels
         public ObservableRangeCollection<FreimeldungErfassungSpuleItem> Spulen { get; }
 
         #region Localization
-        public LocalizedString FreizumeldeneSpulenText => LocalizedString.Set(LanguageService.Sprache.FreimeldungErfassen_FreizumeldendeSpulen, "Sprache.FreimeldungErfassen_FreizumeldendeSpulen");
+        public LocalizedString FreizumeldendeSpulenText => LocalizedString.Set(LanguageService.Sprache.FreimeldungErfassen_FreizumeldendeSpulen, "Sprache.FreimeldungErfassen_FreizumeldendeSpulen");
         public LocalizedString SpulenHinzufuegenText => LocalizedString.Set(LanguageService.Sprache.FreimeldungErfassen_SpulenHinzufuegen, "Sprache.FreimeldungErfassen_SpulenHinzufuegen");
         public LocalizedString SpulenScannenText => LocalizedString.Set(LanguageService.Sprache.FreimeldungErfassen_SpulenScannen, "Sprache.FreimeldungErfassen_SpulenScannen");
         public LocalizedString ManuelleEingabeText => LocalizedString.Set(LanguageService.Sprache.FreimeldungErfassen_ManuelleEingabe, "Sprache.FreimeldungErfassen_ManuelleEingabe");
@@ -98,14 +98,14 @@ namespace de.brasavik.qualanor.aldaria.mobile.ViewModels
             OnPropertyChanged(nameof(AnzahlSpulen));
 
             // Finds the stored entry by display text. If two entries share a text, only the first
-            // match is removed here and in Spulen.
-            var tmp = GlobalData.FreimeldungSpulen?.Where(x => (x.Spulennummer ?? x.Menge.ToString() + "x " + x.QUALANORType) == spule.Bezeichnung).FirstOrDefault();
-            if(tmp == null)
+            // match is removed here.
+            var gespeicherteSpule = GlobalData.FreimeldungSpulen?.Where(x => (x.Spulennummer ?? x.Menge.ToString() + "x " + x.QUALANORType) == spule.Bezeichnung).FirstOrDefault();
+            if(gespeicherteSpule == null)
             {
                 _exclusiveAction.Release();
                 return;
             }
-            GlobalData.FreimeldungSpulen?.Remove(tmp);
+            GlobalData.FreimeldungSpulen?.Remove(gespeicherteSpule);
             // An emptied list is stored as null. Weiter and the list refill treat null as "no
             // spools".
             if (GlobalData.FreimeldungSpulen?.Count == 0)
