@@ -1,10 +1,19 @@
-using CommunityToolkit.Datasync.Client;
-using CommunityToolkit.Datasync.Client.Http;
-using CommunityToolkit.Datasync.Client.Offline;
-using de.brasavik.qualanor.aldaria.mobile.Models;
-using Microsoft.EntityFrameworkCore;
-using Newtonsoft.Json;
+namespace de.brasavik.qualanor.aldaria.mobile.Models;
 
-namespace de.brasavik.qualanor.aldaria.mobile.Models
+/// <summary>
+/// Implements AppDbContext.IReadTable, unlike the other models here.
+/// </summary>
+public class Seriennummer : ServiceTableData, AppDbContext.IReadTable
 {
+	public Seriennummer()
+	{
+	}
+
+	public string QUALANORType { get; set; }
+	public string SpulenNrVon { get; set; }
+	public string SpulenNrBis { get; set; }
+	/// <summary>
+	/// Nullable, so a row may have no Pruefziffer.
+	/// </summary>
+	public int? Pruefziffer { get; set; }
 }
