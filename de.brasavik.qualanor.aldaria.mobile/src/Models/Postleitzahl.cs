@@ -7,7 +7,7 @@ using Newtonsoft.Json;
 namespace de.brasavik.qualanor.aldaria.mobile.Models
 {
     /// <summary>
-    /// Not part of any context shown here, so it is neither stored nor synced.
+    /// Read from postleitzahl.db, which PostleitzahlDbContext fetches whole from the service; it is not synced.
     /// </summary>
     public class Postleitzahl : ServiceTableData
     {

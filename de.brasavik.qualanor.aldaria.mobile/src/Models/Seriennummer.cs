@@ -1,7 +1,7 @@
 namespace de.brasavik.qualanor.aldaria.mobile.Models;
 
 /// <summary>
-/// Implements AppDbContext.IReadTable, unlike the other models here.
+/// Implements AppDbContext.IReadTable, so AppDbContext.SynchronizeAsync pulls it like Artikel and LandKonfiguration.
 /// </summary>
 public class Seriennummer : ServiceTableData, AppDbContext.IReadTable
 {
