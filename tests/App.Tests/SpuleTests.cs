@@ -80,10 +80,10 @@ public class SpuleTests(ServiceFixture service)
 
         // The signed text does not depend on the device's calendar or separators.
         var message = new MaterialverbrauchMessage(Guid.NewGuid()) { Spulennummer = "100000011", Bewegungsnummer = "1", Datum = DateTimeOffset.Now, Verbrauch = 1 };
-        var signatur = await SigningKeyHelper2.GetSignatureAsync(message);
+        var signatur = await SystemTextJsonSigningKeyHelper.GetSignatureAsync(message);
         var culture = CultureInfo.CurrentCulture;
         CultureInfo.CurrentCulture = new CultureInfo("th-TH");
-        try { Assert.Equal(signatur, await SigningKeyHelper2.GetSignatureAsync(message)); }
+        try { Assert.Equal(signatur, await SystemTextJsonSigningKeyHelper.GetSignatureAsync(message)); }
         finally { CultureInfo.CurrentCulture = culture; }
     }
 

@@ -12,7 +12,7 @@ namespace de.brasavik.qualanor.aldaria.mobile
     /// Signs messages like SigningKeyHelper, but builds the JSON text with System.Text.Json. Any
     /// change to these options changes the signed bytes.
     /// </summary>
-    public static class SigningKeyHelper2
+    public static class SystemTextJsonSigningKeyHelper
     {
         static readonly JsonSerializerOptions settings = new JsonSerializerOptions
         {
