@@ -111,7 +111,7 @@ namespace de.brasavik.qualanor.aldaria.mobile.Services
                 // other current tab skips navigation silently.
                 if (flyoutItem?.CurrentItem.Route == tabtarget)
                 {
-                    await Shell.Current.GoToAsync(state, parameters);;
+                    await Shell.Current.GoToAsync(state, parameters);
                 }
             }
             finally
@@ -126,7 +126,7 @@ namespace de.brasavik.qualanor.aldaria.mobile.Services
                 DisableTabs();
                 if (flyoutItem?.CurrentItem.Route == tabtarget)
                 {
-                    await Shell.Current.GoToAsync(state); ;
+                    await Shell.Current.GoToAsync(state);
                 }
             }
             finally
@@ -164,7 +164,6 @@ namespace de.brasavik.qualanor.aldaria.mobile.Services
         internal async Task OpenSpuleninfoPage(Dictionary<string, object> navParams)
         {
             await Shell.Current.GoToAsync(nameof(Views.SpuleninfoPage), navParams);
-            await Task.CompletedTask;
         }
     }
 }
