@@ -12,7 +12,7 @@ public class ProjektSpuleAddMessage : ServiceTableData, AppDbContext.IMessage
 	public ProjektSpuleAddMessage(Guid id) : base()
 	{
 		this.Message_ID = id;
-		this.Id = $"{id.ToString()}";
+		this.Id = id.ToString();
 	}
 
 	public Guid Message_ID { get; set; }

@@ -13,7 +13,7 @@ public class ProjektSpuleDeleteMessage : ServiceTableData, AppDbContext.IMessage
 	public ProjektSpuleDeleteMessage(Guid id) : base()
 	{
 		this.Message_ID = id;
-		this.Id = $"{id.ToString()}";
+		this.Id = id.ToString();
 	}
 
 	public Guid Message_ID { get; set; }

@@ -12,7 +12,7 @@ public class SpuleStandortMessage : ServiceTableData, AppDbContext.IMessage
 	public SpuleStandortMessage(Guid id) : base()
 	{
 		this.Message_ID = id;
-		this.Id = $"{id.ToString()}";
+		this.Id = id.ToString();
 	}
 
 	public Guid Message_ID { get; set; }
