@@ -10,10 +10,10 @@ namespace qualanor.aldariaMaui.Services;
 /// </summary>
 public class GlobalData{
 
-    IPreferencesService pe;
+    IPreferencesService preferencesService;
     public GlobalData(IPreferencesService preferencesService)
     {
-        pe = preferencesService;
+        this.preferencesService = preferencesService;
     }
 
 
@@ -66,20 +66,20 @@ public class GlobalData{
     /// </summary>
     public void ReadProperties()
     {	
-        CurrentUserClaims = pe.ReadProperty<List<UserClaim>>("CurrentUserClaims", null);
-        NewUserClaims = pe.ReadProperty<List<UserClaim>>("NewUserClaims", null);
-        CurrentUserDetails = pe.ReadProperty<UserDetails>("CurrentUserDetails", null);
-        FreimeldungSpulen = pe.ReadProperty<List<FreimeldungSpule>>("FreimeldungSpulen", null);
-        FreimeldungAbholadresse = pe.ReadProperty<FreimeldungAbholadresse>("FreimeldungAbholadresse", null);
-        FreimeldungAbholzeiten = pe.ReadProperty<FreimeldungAbholzeiten>("FreimeldungAbholzeiten", null);
-        FreimeldungAuftraggeberAnsprechpartner = pe.ReadProperty<FreimeldungAuftraggeberAnsprechpartner>("FreimeldungAuftraggeberAnsprechpartner", null);
-        FreimeldungOptionaleAngaben = pe.ReadProperty<FreimeldungOptionaleAngaben>("FreimeldungOptionaleAngaben", null);
-        ProjekteSpulen = pe.ReadProperty<List<string>>("ProjekteSpulen", null); 
-        StandortDenyCount = pe.ReadProperty("StandortDenyCount", 0);
-        CameraDenyCount = pe.ReadProperty("CameraDenyCount", 0);
-        Sprache = pe.ReadProperty("Sprache", "de");
-        LastSyncedVersion = pe.ReadProperty<Version>("LastSyncedVersion", null);
-        PostleitzahlHash = pe.ReadProperty("PostleitzahlHash", null);
+        CurrentUserClaims = preferencesService.ReadProperty<List<UserClaim>>("CurrentUserClaims", null);
+        NewUserClaims = preferencesService.ReadProperty<List<UserClaim>>("NewUserClaims", null);
+        CurrentUserDetails = preferencesService.ReadProperty<UserDetails>("CurrentUserDetails", null);
+        FreimeldungSpulen = preferencesService.ReadProperty<List<FreimeldungSpule>>("FreimeldungSpulen", null);
+        FreimeldungAbholadresse = preferencesService.ReadProperty<FreimeldungAbholadresse>("FreimeldungAbholadresse", null);
+        FreimeldungAbholzeiten = preferencesService.ReadProperty<FreimeldungAbholzeiten>("FreimeldungAbholzeiten", null);
+        FreimeldungAuftraggeberAnsprechpartner = preferencesService.ReadProperty<FreimeldungAuftraggeberAnsprechpartner>("FreimeldungAuftraggeberAnsprechpartner", null);
+        FreimeldungOptionaleAngaben = preferencesService.ReadProperty<FreimeldungOptionaleAngaben>("FreimeldungOptionaleAngaben", null);
+        ProjekteSpulen = preferencesService.ReadProperty<List<string>>("ProjekteSpulen", null); 
+        StandortDenyCount = preferencesService.ReadProperty("StandortDenyCount", 0);
+        CameraDenyCount = preferencesService.ReadProperty("CameraDenyCount", 0);
+        Sprache = preferencesService.ReadProperty("Sprache", "de");
+        LastSyncedVersion = preferencesService.ReadProperty<Version>("LastSyncedVersion", null);
+        PostleitzahlHash = preferencesService.ReadProperty("PostleitzahlHash", null);
     }
 
     /// <summary>
@@ -89,19 +89,19 @@ public class GlobalData{
     /// </summary>
     public void SaveProperties()
     {
-        pe.SaveProperty("CurrentUserClaims", CurrentUserClaims);	
-        pe.SaveProperty("NewUserClaims", NewUserClaims);
-        pe.SaveProperty("CurrentUserDetails", CurrentUserDetails);
-        pe.SaveProperty("FreimeldungSpulen", FreimeldungSpulen);
-        pe.SaveProperty("FreimeldungAbholadresse", FreimeldungAbholadresse);
-        pe.SaveProperty("FreimeldungAbholzeiten", FreimeldungAbholzeiten);
-        pe.SaveProperty("FreimeldungAuftraggeberAnsprechpartner", FreimeldungAuftraggeberAnsprechpartner);
-		pe.SaveProperty("FreimeldungOptionaleAngaben", FreimeldungOptionaleAngaben);
-        pe.SaveProperty("ProjekteSpulen", ProjekteSpulen);
-        pe.SaveProperty("StandortDenyCount", StandortDenyCount);
-        pe.SaveProperty("CameraDenyCount", CameraDenyCount);
-        pe.SaveProperty("Sprache", Sprache);
-        pe.SaveProperty("LastSyncedVersion", LastSyncedVersion);
-        pe.SaveProperty("PostleitzahlHash", PostleitzahlHash);
+        preferencesService.SaveProperty("CurrentUserClaims", CurrentUserClaims);	
+        preferencesService.SaveProperty("NewUserClaims", NewUserClaims);
+        preferencesService.SaveProperty("CurrentUserDetails", CurrentUserDetails);
+        preferencesService.SaveProperty("FreimeldungSpulen", FreimeldungSpulen);
+        preferencesService.SaveProperty("FreimeldungAbholadresse", FreimeldungAbholadresse);
+        preferencesService.SaveProperty("FreimeldungAbholzeiten", FreimeldungAbholzeiten);
+        preferencesService.SaveProperty("FreimeldungAuftraggeberAnsprechpartner", FreimeldungAuftraggeberAnsprechpartner);
+		preferencesService.SaveProperty("FreimeldungOptionaleAngaben", FreimeldungOptionaleAngaben);
+        preferencesService.SaveProperty("ProjekteSpulen", ProjekteSpulen);
+        preferencesService.SaveProperty("StandortDenyCount", StandortDenyCount);
+        preferencesService.SaveProperty("CameraDenyCount", CameraDenyCount);
+        preferencesService.SaveProperty("Sprache", Sprache);
+        preferencesService.SaveProperty("LastSyncedVersion", LastSyncedVersion);
+        preferencesService.SaveProperty("PostleitzahlHash", PostleitzahlHash);
     }
 }
