@@ -19,11 +19,4 @@ namespace de.brasavik.qualanor.aldaria.mobile.Models
         public string? Typ { get; set; }
         public decimal? Durchmesser { get; set; }
     }
-    public class ArtikelKonfiguration : ServiceTableData
-        , AppDbContext.IReadTable
-    {
-        public string? QUALANORType { get; set; }
-        public string? Bezeichnung { get; set; }
-
-    }
 }

@@ -6,4 +6,11 @@ using Newtonsoft.Json;
 
 namespace de.brasavik.qualanor.aldaria.mobile.Models
 {
+    public class ArtikelKonfiguration : ServiceTableData
+        , AppDbContext.IReadTable
+    {
+        public string? QUALANORType { get; set; }
+        public string? Bezeichnung { get; set; }
+
+    }
 }
