@@ -40,11 +40,11 @@ namespace de.brasavik.qualanor.aldaria.mobile.Models
             {
                 using (var client = this.httpClientFactory.CreateClient("WithAuth"))
                 {
-                    var result = await client.GetAsync($"postleitzahl/csvindex");
+                    var result = await client.GetAsync("postleitzahl/csvindex");
                     string hash = await result.Content.ReadAsStringAsync();
                     if (hash != this.globalData.PostleitzahlHash)
                     {
-                        using (var zip = new System.IO.Compression.ZipArchive(await (await client.GetAsync($"postleitzahl/csv")).Content.ReadAsStreamAsync()))
+                        using (var zip = new System.IO.Compression.ZipArchive(await (await client.GetAsync("postleitzahl/csv")).Content.ReadAsStreamAsync()))
                         {
                             var entry = zip.GetEntry("postleitzahl.db");
                             if (entry != null)
