@@ -25,8 +25,8 @@ public class CustomAndroidShellHandler : Microsoft.Maui.Controls.Handlers.Compat
         // hides the keyboard as a side effect.
         e.Handled = false;
 
-        var view = Microsoft.Maui.ApplicationModel.Platform.CurrentActivity;
-        if (view != null)
+        var activity = Microsoft.Maui.ApplicationModel.Platform.CurrentActivity;
+        if (activity != null)
         {
             // CurrentActivity is re-read rather than reusing the checked value, so it is assumed
             // not to change between the null check and here.
