@@ -88,7 +88,7 @@ public partial class AppShellViewModel : ViewModelBase
     Task Appearing() => AppearingAsync();
 
     [RelayCommand]
-    Task OpenTap(string route) => NavigationService.SelectTabAsync(route);
+    Task OpenTab(string route) => NavigationService.SelectTabAsync(route);
 
     /// <summary>
     /// Opens the privacy page for the current language in the browser.
