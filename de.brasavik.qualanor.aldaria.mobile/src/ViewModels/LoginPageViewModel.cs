@@ -144,10 +144,10 @@ public partial class LoginPageViewModel : ViewModelBase
 
                 // Filters by the e-mail as typed. If no row matches, FirstOrDefault stores null as
                 // the current user details.
-                var userdetailses = await RemoteTableClientHelper.GetClient<UserDetails>(httpClientFactory).Where(x => x.EMail == EMail)
+                var userDetails = await RemoteTableClientHelper.GetClient<UserDetails>(httpClientFactory).Where(x => x.EMail == EMail)
                     .ToListAsync();
 
-                GlobalData.CurrentUserDetails = userdetailses.FirstOrDefault();
+                GlobalData.CurrentUserDetails = userDetails.FirstOrDefault();
                 GlobalData.SaveProperties();
             }
             catch (HttpRequestException)
