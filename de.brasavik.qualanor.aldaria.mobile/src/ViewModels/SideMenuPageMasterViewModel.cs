@@ -77,23 +77,23 @@ namespace de.brasavik.qualanor.aldaria.mobile.ViewModels
 			});
 			// A claim counts only if its type starts with "AR" and its value equals the given
 			// identifier exactly.
-			if (claims.Any(x => x.Type.StartsWith("AR") && x.Value == "edffceb8-5cf7-ea11-b298-82ea2b11832b"))
+			if (claims.Any(x => x.Type.StartsWith("AR") && x.Value == AppShellViewModel.RechtSpulenstammdaten))
 			{
 				TopMenuItems.Add(new SideMenuPageMenuItem() { Id = 2, TargetPage = "SpuleManuellPage", Title = LanguageService.Sprache.SideMenuPageMaster_Materialverbrauchbuchen, Icon = "ic_material_w.png", TabChild = true });
 			}
-			if (claims.Any(x => x.Type.StartsWith("AR") && x.Value == "6436d18d-62d3-4feb-a5e9-a684c930c2ad"))
+			if (claims.Any(x => x.Type.StartsWith("AR") && x.Value == AppShellViewModel.RechtFreimeldung))
 			{
 				TopMenuItems.Add(new SideMenuPageMenuItem() { Id = 3, TargetPage = "FreimeldungErfassenPage", Title = LanguageService.Sprache.SideMenuPageMaster_Freimeldung, Icon = "ic_delivery_truck_w.png", TabChild = true });
 			}
 			// Projects need the same role as entries 2 and 5 plus one of two further roles.
-			if (claims.Any(x => x.Type.StartsWith("AR") && x.Value == "edffceb8-5cf7-ea11-b298-82ea2b11832b"))
+			if (claims.Any(x => x.Type.StartsWith("AR") && x.Value == AppShellViewModel.RechtSpulenstammdaten))
 			{
-				if (claims.Any(x => x.Type.StartsWith("AR") && (x.Value == "48ab05a5-f112-eb11-b29a-82ea2b11832b" || x.Value == "49ab05a5-f112-eb11-b29a-82ea2b11832b")))
+				if (claims.Any(x => x.Type.StartsWith("AR") && (x.Value == AppShellViewModel.RechtProjektadministration || x.Value == AppShellViewModel.RechtProjektverwaltung)))
 				{
 					TopMenuItems.Add(new SideMenuPageMenuItem() { Id = 4, TargetPage = "ProjektePage", Title = LanguageService.Sprache.SideMenuPageMaster_Projekte, Icon = "ic_folder_w.png", TabChild = true });
 				}
 			}
-			if (claims.Any(x => x.Type.StartsWith("AR") && x.Value == "edffceb8-5cf7-ea11-b298-82ea2b11832b"))
+			if (claims.Any(x => x.Type.StartsWith("AR") && x.Value == AppShellViewModel.RechtSpulenstammdaten))
 			{
 				TopMenuItems.Add(new SideMenuPageMenuItem() { Id = 5, TargetPage = "StandortTabPage", Title = LanguageService.Sprache.SideMenuPageMaster_Standortaktualisieren, Icon = "ic_location_pin_w.png", TabChild = true });
 			}

@@ -21,8 +21,7 @@ public class BoolToFalseIfNullConverter : ICommunityToolkitValueConverter
     {
         if (value is bool)
         {
-            var val = (bool)value;
-            return val;
+            return value;
         }
         return false;
     }

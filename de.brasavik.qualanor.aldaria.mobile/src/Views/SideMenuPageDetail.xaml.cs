@@ -1,4 +1,5 @@
 using de.brasavik.common.mobile.service;
+using de.brasavik.qualanor.aldaria.mobile.ViewModels;
 using Prism.Common;
 using Prism.Ioc;
 using Prism.Navigation;
@@ -36,7 +37,7 @@ namespace de.brasavik.qualanor.aldaria.mobile.Views
 			if (userclaims != null)
 			{
 				// Values must match exactly, and only claims whose type starts with "AR" count.
-				if (userclaims.Any(x => x.Type.StartsWith("AR") && x.Value == "6436d18d-62d3-4feb-a5e9-a684c930c2ad"))
+				if (userclaims.Any(x => x.Type.StartsWith("AR") && x.Value == AppShellViewModel.RechtFreimeldung))
 				{
 					FreimeldungErfassenPage freimeldungpage = new FreimeldungErfassenPage();
 					freimeldungpage.IconImageSource = ImageSource.FromFile("ic_delivery_truck_b.png");
@@ -46,10 +47,10 @@ namespace de.brasavik.qualanor.aldaria.mobile.Views
 
 			if (userclaims != null)
 			{
-				if (userclaims.Any(x => x.Type.StartsWith("AR") && x.Value == "edffceb8-5cf7-ea11-b298-82ea2b11832b"))
+				if (userclaims.Any(x => x.Type.StartsWith("AR") && x.Value == AppShellViewModel.RechtSpulenstammdaten))
 				{
 					// The project tab needs the claim above plus one of these two.
-					if (userclaims.Any(x => x.Type.StartsWith("AR") && (x.Value == "48ab05a5-f112-eb11-b29a-82ea2b11832b" || x.Value == "49ab05a5-f112-eb11-b29a-82ea2b11832b")))
+					if (userclaims.Any(x => x.Type.StartsWith("AR") && (x.Value == AppShellViewModel.RechtProjektadministration || x.Value == AppShellViewModel.RechtProjektverwaltung)))
 					{
 						ProjektePage projektepage = new ProjektePage();
 						projektepage.IconImageSource = ImageSource.FromFile("ic_folder_b.png");
@@ -60,7 +61,7 @@ namespace de.brasavik.qualanor.aldaria.mobile.Views
 
 			if (userclaims != null)
 			{
-				if (userclaims.Any(x => x.Type.StartsWith("AR") && x.Value == "edffceb8-5cf7-ea11-b298-82ea2b11832b"))
+				if (userclaims.Any(x => x.Type.StartsWith("AR") && x.Value == AppShellViewModel.RechtSpulenstammdaten))
 				{
 					StandortTabPage standorttabpage = new StandortTabPage();
 					standorttabpage.IconImageSource = ImageSource.FromFile("ic_location_pin_b.png");
@@ -76,15 +77,13 @@ namespace de.brasavik.qualanor.aldaria.mobile.Views
 			NavigationPage navPage = service.GetType().GetMethod("CreatePageFromSegment", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(service, new object[] { "NavigationPage" }) as NavigationPage;
 			if (navPage != null)
 			{
-				Page internalPage = page as Page;
-
-				navPage.PushAsync(internalPage);
+				navPage.PushAsync(page);
 
 				// If the created NavigationPage already had a root page, it is removed so the
 				// pushed page becomes the root.
 				if (navPage.Navigation.NavigationStack.Count > 1) navPage.Navigation.RemovePage(navPage.Navigation.NavigationStack[0]);
-				if (titel) navPage.Title = internalPage.Title;
-				navPage.IconImageSource = internalPage.IconImageSource;
+				if (titel) navPage.Title = page.Title;
+				navPage.IconImageSource = page.IconImageSource;
 
 				// Tabs appear in the order they are added.
 				Children.Add(navPage);
