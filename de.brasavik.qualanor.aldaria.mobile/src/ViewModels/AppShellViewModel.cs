@@ -112,8 +112,8 @@ public partial class AppShellViewModel : ViewModelBase
         {
             await tokenService.LogoutAsync();
 
-            var loginpage = provider.GetRequiredService<LoginPageViewModel>();
-            App.Current!.Windows[0].Page = new NavigationPage(new LoginPage(loginpage));
+            var loginViewModel = provider.GetRequiredService<LoginPageViewModel>();
+            App.Current!.Windows[0].Page = new NavigationPage(new LoginPage(loginViewModel));
         }
         finally
         {

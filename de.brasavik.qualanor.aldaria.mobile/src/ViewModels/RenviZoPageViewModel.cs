@@ -91,8 +91,8 @@ public partial class RenviZoPageViewModel : ViewModelBase
 
             // A fresh login view model is resolved, and the login page replaces the whole shell as the
             // window's root inside a new NavigationPage.
-            var loginpage = serviceProvider.GetRequiredService<LoginPageViewModel>();
-            App.Current!.Windows[0].Page = new NavigationPage(new LoginPage(loginpage));
+            var loginViewModel = serviceProvider.GetRequiredService<LoginPageViewModel>();
+            App.Current!.Windows[0].Page = new NavigationPage(new LoginPage(loginViewModel));
         }
         finally
         {
