@@ -88,7 +88,7 @@ public partial class AppShellViewModel : ViewModelBase
     Task Appearing() => AppearingAsync();
 
     [RelayCommand]
-    Task OpenTap(string route) => NavigationService.SelectTabAsync(route);
+    Task OpenTab(string route) => NavigationService.SelectTabAsync(route);
 
     /// <summary>
     /// Opens the privacy page for the current language in the browser.
@@ -112,8 +112,8 @@ public partial class AppShellViewModel : ViewModelBase
         {
             await tokenService.LogoutAsync();
 
-            var loginpage = provider.GetRequiredService<LoginPageViewModel>();
-            App.Current!.Windows[0].Page = new NavigationPage(new LoginPage(loginpage));
+            var loginViewModel = provider.GetRequiredService<LoginPageViewModel>();
+            App.Current!.Windows[0].Page = new NavigationPage(new LoginPage(loginViewModel));
         }
         finally
         {
