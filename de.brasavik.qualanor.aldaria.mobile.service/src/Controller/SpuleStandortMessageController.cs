@@ -86,7 +86,7 @@ namespace de.brasavik.qualanor.aldaria.mobile.service.Controller
             // The signature covers the JSON of the item without SigningKey and the system properties, using the
             // same date converters. The client must serialise the item identically, since any
             // change to the property set or the date format breaks every signature.
-            var tmp = JsonConvert.SerializeObject(item, new JsonSerializerSettings()
+            var message = JsonConvert.SerializeObject(item, new JsonSerializerSettings()
             {
                 Converters = new List<JsonConverter>() { new DateTimeOffsetConverter(), new DateTimeConverter() },
                 ContractResolver = new IgnorePropertiesResolver(new[] { "SigningKey", "Id", "Version", "UpdatedAt", "Deleted", "CreatedAt" })
@@ -95,7 +95,7 @@ namespace de.brasavik.qualanor.aldaria.mobile.service.Controller
 
             // The signature is checked against every remaining key of the user, and a report that
             // matches none is rejected with 400.
-            if (!SigningKeyHelper.VerifySignedHash(Encoding.UTF8.GetBytes(tmp), Convert.FromBase64String(item.SigningKey), keys))
+            if (!SigningKeyHelper.VerifySignedHash(Encoding.UTF8.GetBytes(message), Convert.FromBase64String(item.SigningKey), keys))
             {
                 var responseMsg2 = new HttpResponseMessage(HttpStatusCode.BadRequest)
                 {
