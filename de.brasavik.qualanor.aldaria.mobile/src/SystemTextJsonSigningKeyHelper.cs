@@ -87,7 +87,7 @@ namespace de.brasavik.qualanor.aldaria.mobile
 
         private class DateTimeConverter : System.Text.Json.Serialization.JsonConverter<DateTime>
         {
-            public override DateTime Read(ref Utf8JsonReader reader, Type typeToConvert, JsonSerializerOptions serializer)
+            public override DateTime Read(ref Utf8JsonReader reader, Type typeToConvert, JsonSerializerOptions options)
             {
                 throw new NotImplementedException();
             }
@@ -102,7 +102,7 @@ namespace de.brasavik.qualanor.aldaria.mobile
 
         public class DateTimeNullConverter : System.Text.Json.Serialization.JsonConverter<DateTime?>
         {
-            public override DateTime? Read(ref Utf8JsonReader reader, Type typeToConvert, JsonSerializerOptions serializer)
+            public override DateTime? Read(ref Utf8JsonReader reader, Type typeToConvert, JsonSerializerOptions options)
             {
                 throw new NotImplementedException();
             }
