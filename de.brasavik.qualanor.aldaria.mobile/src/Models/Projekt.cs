@@ -7,7 +7,7 @@ using Newtonsoft.Json;
 namespace de.brasavik.qualanor.aldaria.mobile.Models
 {
     /// <summary>
-    /// Project data that is not registered in any context shown here, so it is not synced.
+    /// Project data read from the service when a project is opened; it is registered in no context, so it is not synced.
     /// </summary>
     public class Projekt : ServiceTableData
 

@@ -7,7 +7,7 @@ using Newtonsoft.Json;
 namespace de.brasavik.qualanor.aldaria.mobile.Models
 {
     /// <summary>
-    /// Not registered in any context shown here, so it is neither pulled nor stored.
+    /// Read from the service for the project list; it is registered in no context, so it is neither synced nor stored.
     /// </summary>
     public class ProjektKonfiguration : ServiceTableData
     {
