@@ -23,8 +23,8 @@ public class MinConverter : IValueConverter
             parameter = valueParameter;
         }
 
-        // The result type follows the winner: value 2 with "3" gives 3.0, and value 5 with "3"
-        // gives 5. Other numeric types throw.
+        // An int and a double give a double, whichever is larger: value 2 with "3" gives 3.0, and
+        // value 5 with "3" gives 5.0. Other numeric types throw.
         if (value is int intValue && parameter is int intParameter)
             return intValue > intParameter ? intValue : intParameter;
 
