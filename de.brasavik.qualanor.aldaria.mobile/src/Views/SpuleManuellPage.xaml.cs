@@ -53,7 +53,7 @@ public partial class SpuleManuellPage : ContentPage
     {
         base.OnAppearing();
         ((SpuleManuellPageViewModel)BindingContext).InView = true;
-        WeakReferenceMessenger.Default.Register<SpulennummerEntyFocusMessage>(this, async (sender, message) =>
+        WeakReferenceMessenger.Default.Register<SpulennummerEntyFocusMessage>(this, async (recipient, message) =>
         {
             switch (message.Value)
             {
