@@ -111,7 +111,7 @@ namespace de.brasavik.qualanor.aldaria.mobile.service.Controller
                 {
                     var returnValue = await base.InsertAsync(item);
 
-                    // Devices are notified only after the insert has succeeded.
+                    // The main database is changed only after the insert has succeeded.
                     await this.PushProjektSpuleAddMessage(item.Message_ID);
                     return returnValue;
                 }

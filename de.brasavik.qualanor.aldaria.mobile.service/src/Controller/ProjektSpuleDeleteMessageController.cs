@@ -109,8 +109,8 @@ namespace de.brasavik.qualanor.aldaria.mobile.service.Controller
                 {
                     var returnValue = await base.InsertAsync(item);
 
-                    // The push follows the successful insert, so devices only hear of removals
-                    // that were saved.
+                    // The push follows the successful insert, so the main database only loses
+                    // reels whose removal was saved.
                     await this.PushProjektSpuleDeleteMessage(item.Message_ID);
                     return returnValue;
                 }

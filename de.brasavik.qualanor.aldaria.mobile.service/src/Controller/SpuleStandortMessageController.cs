@@ -47,7 +47,7 @@ namespace de.brasavik.qualanor.aldaria.mobile.service.Controller
         protected override IQueryable<SpuleStandortMessage> Query()
         {
             // Reading is refused outright, so the reports are write-only for clients and reach
-            // devices only through the push after insert.
+            // the main database only through the push after insert.
             var responseMsg = new HttpResponseMessage(HttpStatusCode.Forbidden)
             {
                 Content = new StringContent("Das Abfragen von Datensätzen wird nicht unterstützt."),
@@ -128,8 +128,8 @@ namespace de.brasavik.qualanor.aldaria.mobile.service.Controller
                     {
                         var returnValue = await base.InsertAsync(item);
 
-                        // The push is sent only after the insert succeeded, so devices are never
-                        // told about a message that was not saved.
+                        // The push is sent only after the insert succeeded, so the main database
+                        // never gets a message that was not saved.
                         await this.PushSpuleStandortMessage(item.Message_ID);
                         return returnValue;
                     }
