@@ -25,7 +25,7 @@ namespace de.brasavik.qualanor.renvizo.data
             e.Property(a => a.Password).HasMaxLength(255).IsOptional();
             e.Property(a => a.PasswordSalt).HasMaxLength(255).IsOptional();
             // This repeats the column name from the earlier mapping and adds the length and
-            // required rules; both calls must agree on "Status" or the model fails to build.
+            // required rules; had the two names differed, this later one would have won.
             e.Property(a => a.StatusString).HasColumnName("Status").HasMaxLength(255).IsRequired();
             e.Property(a => a.ResetToken).HasMaxLength(512);
             e.Property(a => a.InvitedRegistrationToken).HasMaxLength(512);
