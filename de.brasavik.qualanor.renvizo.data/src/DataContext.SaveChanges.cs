@@ -80,22 +80,22 @@ namespace de.brasavik.qualanor.renvizo.data
                 : GetUserId(HttpContext.Current.User.Identity)?.ToString() ?? "Anonymous"
                 );
 
-            foreach (var entity in
+            foreach (var entry in
                 ChangeTracker.Entries()
                 .Where(x => x.Entity != null && x.Entity is IEntityBase)
                 .Where(x => x.State == EntityState.Added || x.State == EntityState.Modified))
             {
                 // The creation fields are never written on update, even if the caller changed
                 // them. They are only filled for Added entries below.
-                entity.Property("DateCreated").IsModified = false;
-                entity.Property("UserCreated").IsModified = false;
-                if (entity.State == EntityState.Added)
+                entry.Property("DateCreated").IsModified = false;
+                entry.Property("UserCreated").IsModified = false;
+                if (entry.State == EntityState.Added)
                 {
-                    ((IEntityBase)entity.Entity).DateCreated = DateTime.Now;
-                    ((IEntityBase)entity.Entity).UserCreated = user;
+                    ((IEntityBase)entry.Entity).DateCreated = DateTime.Now;
+                    ((IEntityBase)entry.Entity).UserCreated = user;
                 }
-                ((IEntityBase)entity.Entity).DateModified = DateTime.Now;
-                ((IEntityBase)entity.Entity).UserModified = user;
+                ((IEntityBase)entry.Entity).DateModified = DateTime.Now;
+                ((IEntityBase)entry.Entity).UserModified = user;
             }
         }
 
@@ -107,7 +107,7 @@ namespace de.brasavik.qualanor.renvizo.data
                 : GetUserId(HttpContext.Current.User.Identity)?.ToString() ?? "Anonymous"
                 );
 
-            foreach (var entity in
+            foreach (var entry in
                 ChangeTracker.Entries()
                 .Where(x => x.Entity != null && x.Entity is IVersionedEntityBase)
                 .Where(x => x.State == EntityState.Modified))
@@ -115,15 +115,15 @@ namespace de.brasavik.qualanor.renvizo.data
                 // Counts the modified properties other than the audit columns and RowVersion. When
                 // none are left, the entry is treated as having no real change, and the audit
                 // columns are not sent.
-                if (((IObjectContextAdapter)this).ObjectContext.ObjectStateManager.GetObjectStateEntry(entity.Entity).GetModifiedProperties().Count(e => e != "DateCreated" && e != "UserCreated" && e != "DateModified" && e != "UserModified" && e != "RowVersion") < 1)
+                if (((IObjectContextAdapter)this).ObjectContext.ObjectStateManager.GetObjectStateEntry(entry.Entity).GetModifiedProperties().Count(e => e != "DateCreated" && e != "UserCreated" && e != "DateModified" && e != "UserModified" && e != "RowVersion") < 1)
                 {
-                    entity.Property("DateCreated").IsModified = false;
-                    entity.Property("UserCreated").IsModified = false;
-                    entity.Property("DateModified").IsModified = false;
-                    entity.Property("UserModified").IsModified = false;
+                    entry.Property("DateCreated").IsModified = false;
+                    entry.Property("UserCreated").IsModified = false;
+                    entry.Property("DateModified").IsModified = false;
+                    entry.Property("UserModified").IsModified = false;
                 }
                 // RowVersion is never written by the application; the database maintains it.
-                entity.Property("RowVersion").IsModified = false;
+                entry.Property("RowVersion").IsModified = false;
             }
         }
 
@@ -135,22 +135,22 @@ namespace de.brasavik.qualanor.renvizo.data
                 : GetUserId(HttpContext.Current.User.Identity)?.ToString() ?? "Anonymous"
                 );
 
-            foreach (var entity in
+            foreach (var entry in
                 ChangeTracker.Entries()
                 .Where(x => x.Entity != null && x.Entity is IRevisionedEntityBase))
             {
                 // A delete of a row whose database value is already Deleted, or that no longer
                 // exists, is dropped. GetDatabaseValues queries the database once per entry and
                 // returns null if the row no longer exists.
-                if (entity.State == EntityState.Deleted && ((bool?)entity.GetDatabaseValues()?["Deleted"] ?? true))
+                if (entry.State == EntityState.Deleted && ((bool?)entry.GetDatabaseValues()?["Deleted"] ?? true))
                 {
-                    entity.State = EntityState.Unchanged;
+                    entry.State = EntityState.Unchanged;
                 }
 
-                if (entity.State == EntityState.Modified)
+                if (entry.State == EntityState.Modified)
                 {
                     // The Deleted flag can't be changed through an ordinary update.
-                    entity.Property("Deleted").IsModified = false;
+                    entry.Property("Deleted").IsModified = false;
                 }
             }
         }
