@@ -30,11 +30,11 @@ namespace de.brasavik.qualanor.aldaria.mobile.service.Controller
             var query = base.Query();
             var user_sid = de.brasavik.common.mobile.service.helper.UserHelper.GetUserID(this.User);
             // Distinct drops duplicate customer numbers before they go into the IN list.
-            var UserCredits = db.UserCredits.Where(x => x.User_SID == user_sid).Select(x => x.Kundennummer).Distinct().ToList();
+            var kundennummern = db.UserCredits.Where(x => x.User_SID == user_sid).Select(x => x.Kundennummer).Distinct().ToList();
             // A row is visible if its customer number is credited to the user or the user owns it
-            // directly. UserCredits is materialised first so EF can translate Contains into an IN
+            // directly. The customer numbers are materialised first so EF can translate Contains into an IN
             // list. An empty list leaves only owned rows.
-            query = query.Where(x => UserCredits.Contains(x.Kundennummer) || x.User_SID == user_sid);
+            query = query.Where(x => kundennummern.Contains(x.Kundennummer) || x.User_SID == user_sid);
             return query;
         }
 
@@ -44,11 +44,11 @@ namespace de.brasavik.qualanor.aldaria.mobile.service.Controller
             var returnValue = base.Lookup(id);
             //check credentials
             var user_sid = de.brasavik.common.mobile.service.helper.UserHelper.GetUserID(this.User);
-            var UserCredits = db.UserCredits.Where(x => x.User_SID == user_sid).Select(x => x.Kundennummer).Distinct().ToList();
+            var kundennummern = db.UserCredits.Where(x => x.User_SID == user_sid).Select(x => x.Kundennummer).Distinct().ToList();
             // Either check is enough. SingleOrDefault runs up to twice, and a missing id yields
             // null on both sides, so the request is refused unless a credit or the user id is
             // itself null.
-            if (UserCredits.Any(y => y == returnValue.Queryable.SingleOrDefault()?.Kundennummer) || user_sid == returnValue.Queryable.SingleOrDefault()?.User_SID)
+            if (kundennummern.Any(y => y == returnValue.Queryable.SingleOrDefault()?.Kundennummer) || user_sid == returnValue.Queryable.SingleOrDefault()?.User_SID)
             {
                 return returnValue;
             }

@@ -42,10 +42,10 @@ namespace de.brasavik.qualanor.aldaria.mobile.service.Controller
             var user_sid = de.brasavik.common.mobile.service.helper.UserHelper.GetUserID(this.User);
             // Lookup is granted by customer number from UserCredits, while Query filters on
             // User_SID, so the two paths follow different rules.
-            var UserCredits = db.UserCredits.Where(x => x.User_SID == user_sid).Select(x => x.Kundennummer).Distinct().ToList();
+            var kundennummern = db.UserCredits.Where(x => x.User_SID == user_sid).Select(x => x.Kundennummer).Distinct().ToList();
             // SingleOrDefault gives null when no record has this id, so the lookup is refused
             // unless one of the user's credited customer numbers is itself null.
-            if (UserCredits.Any(y => y == returnValue.Queryable.SingleOrDefault()?.Kundennummer))
+            if (kundennummern.Any(y => y == returnValue.Queryable.SingleOrDefault()?.Kundennummer))
             {
                 return returnValue;
             }
